@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UserExploreData {
+	public int exploreid;
+	public int cleared_stageid;
+}

@@ -1,0 +1,10 @@
+public class ExploreBattleInfo
+{
+	public int battleid;
+	public string battlename;
+	public string battledesc;
+
+	public ExploreBattleInfo()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using SimpleJSON;
+
+public class NetworkMessageReceiver : MonoBehaviour
+{
+	virtual public void	ProcessNetworkMessage(string order, JSONNode data) {
+		
+	}
+}

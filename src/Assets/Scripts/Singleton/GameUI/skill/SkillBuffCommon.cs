@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SkillBuffCommon : SkillBuff {
+	public void Init() {
+	}
+}

@@ -1,0 +1,4 @@
+using System.Xml.Serialization;
+using UnityEngine;
+
+public class Weapon : MonoBehaviour {}

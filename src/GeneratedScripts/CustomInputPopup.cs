@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class CustomInputPopup : MonoBehaviour {
+	
+	public UILabel lbTitle = null;
+	public UILabel lbText = null;
+	
+	public InputLabel inputLabel = null;
+	
+	private GameObject receiver = null; 
+	private string okFunction = null;
+	
+	public void Init(string title, string text, GameObject _receiver, string _okFunction)
+	{
+		lbTitle.text = title;
+		lbText.text = text;
+		
+		receiver = _receiver;
+		okFunction = _okFunction;
+		
+		inputLabel.submitEventReceiver = receiver;
+		inputLabel.submitEventName = okFunction;
+		
+		SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
+	}
+	
+	public void OnClickOk()
+	{
+		if (receiver != null && receiver.activeInHierarchy && okFunction != null) {
+			receiver.SendMessage(okFunction, inputLabel.mInput.value);
+		}
+		
+		SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
+	}
+	
+	public void OnClickCancel()
+	{
+		SoundManager.Instance.PlayUISound("일반 취소 효과음");
+	}
+}
