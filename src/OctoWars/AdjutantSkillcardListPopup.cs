@@ -33,7 +33,7 @@ public class AdjutantSkillcardListPopup : MonoBehaviour
 	Dictionary<int, int> compositeSlotSkillcards = new Dictionary<int, int>();
 	bool not_enough_resource = true;
 	
-	public void Init(string _cate, int _selected_adjutant, int _selected_adjutant_slot, char _selected_slot_role, int _enhance_skillcard_no = 0)
+	public void Init(string _cate, int _selected_adjutant = 0, int _selected_adjutant_slot = 0, char _selected_slot_role = ' ', int _enhance_skillcard_no = 0)
 	{
 		cate = _cate;
 		selected_adjutant = _selected_adjutant;
@@ -942,7 +942,7 @@ public class AdjutantSkillcardListPopup : MonoBehaviour
 	}
 	Dictionary<int, SkillcardCountData> skillcardCounts = new Dictionary<int, SkillcardCountData>();
 	
-	public void ShowAcquireSkillcardPopup(int skillcardno, string _startingMode, string _buyClass, string _buyRole)
+	public void ShowAcquireSkillcardPopup(int skillcardno, string _startingMode, string _buyClass = "B", string _buyRole = "R")
 	{
 		GameObject popupObj = UIManager.Instance.GetInstantPanelPopup("UI", "AdjutantAcquireSkillcardPopup", true);
 

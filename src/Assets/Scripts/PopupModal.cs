@@ -15,7 +15,7 @@ public class PopupModal : Popup
 
 	public float hidingTime = 0.2f;
 
-	public void InitModal(PopupFullscreen _parentFullPopup)
+	public void InitModal(PopupFullscreen _parentFullPopup = null)
 	{
 		SoundManager.Instance.PlayUISound("windows_open");
 		UIManager.Instance.sceneBase.AddPopup(this);

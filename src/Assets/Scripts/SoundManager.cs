@@ -149,7 +149,7 @@ public class SoundManager : MonoBehaviour
 	/// reserveMaxTime초보다 더 미래에 이 사운드를 재생할 예약이 되어있으면 그리고 이 예약을 취소하고, reserveTimeDiff초버다 더 이전에 이 사운드가 재생된 적이 있으면 바로 재생시키고, 최근에 이 사운드가 재생된 적이 없을 경우 바로 재생되고, 최근에 이 사운드가 재생된 경우 reserveTimeDiff초이후에 재생을 예약해둔다.
 	/// 사운드가 너무 한꺼번에 겹쳐 재생되어 시끄러운 것을 방지하기 위한 기능.
 	/// </summary>
-	public void PlayEffectSound(string name, float volume, float reserveMaxTime, float reserveTimeDiff)
+	public void PlayEffectSound(string name, float volume = 1.0f, float reserveMaxTime = 0.0f, float reserveTimeDiff = 0.0f)
 	{
 		if(optionEffectOn == true) {
 			if(effectLastPlayTimes.ContainsKey(name) == true) {

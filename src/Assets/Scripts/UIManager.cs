@@ -258,10 +258,10 @@ public class UIManager : NetworkMessageReceiver
 		}
 	}
 
-	public void ShowInstantMessage(string message, int lifetime = 2)
+	public void ShowInstantMessage(string message, float lifetime = 2)
 	{
 		if(_instantMessage != null) {
-			_instantMessage.ShowMessage(message, lifetime);
+			_instantMessage.ShowMessage(message, (int)lifetime);
 		} else {
 			GameManager.Instance.Log("ShowInstantMessage...there is no instantMessage object.");
 		}

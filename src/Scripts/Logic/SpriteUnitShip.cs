@@ -216,7 +216,7 @@ public class SpriteUnitShip : SpriteUnit {
 		pos = _pos;
 	}
 
-	public override void Die(bool _silent) {
+	public override void Die(bool _silent = false) {
 		if (isHallucination) {
 			base.Die(true);
 		} else {

@@ -345,7 +345,7 @@ public class DefenseScript : SceneBase
         base.OnEndScene(nextSceneName);
     }
 
-	public void FocusDefenseUnit(int focus_unitno, bool bScroll)
+	public void FocusDefenseUnit(int focus_unitno, bool bScroll = true)
 	{
 		DefenseSpaceObject[] cList = space.GetComponentsInChildren<DefenseSpaceObject>();
 		for (int j = 0; j < cList.Length; j++){

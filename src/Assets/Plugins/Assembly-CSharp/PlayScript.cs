@@ -2023,7 +2023,7 @@ public class PlayScript : SceneBase
 
 	public void OnClickSearchNextEnemy()
 	{
-        var soundHandle = SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
+        SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
 
         var post_data = new WWWForm();
 		post_data.AddField("wantnew", 1);
@@ -2079,7 +2079,7 @@ public class PlayScript : SceneBase
             else
             {
                 EndBattle();
-                var soundHandle = SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
+                SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
             }
         }
         else
@@ -2088,7 +2088,7 @@ public class PlayScript : SceneBase
             will_exit = true;
             GameManager.Instance.ChangeScene("Defense");
 
-            var soundHandle = SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
+            SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
 
         }
 	}
@@ -2110,7 +2110,7 @@ public class PlayScript : SceneBase
     {
         UIManager.Instance.sceneBase.SetTutorialEvent("clickreadybattle");
 
-        var soundHandle = SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
+        SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
 
         SetUIForReadyBattle();
 
@@ -2903,7 +2903,7 @@ public class PlayScript : SceneBase
         }
     }
 
-	public override void ShowTutorialStepCallback(string tutorialname, int substep_id, TutorialStepInfo tutorialStepInfo)
+	public override void ShowTutorialStepCallback(string tutorialname, int substep_id, AdviceStepInfo tutorialStepInfo)
 	{
     }
 

@@ -10,7 +10,7 @@ public class AdjutantSkillcard : MonoBehaviour
     public UILabel lbName;
     public UILabel lbEffect;
 
-    public void Init(int _skillcard_id, int _skillcard_class, int _adjutant_level,int _adjutant_professional_type)
+    public void Init(int _skillcard_id, int _skillcard_class, int _adjutant_level = 0,int _adjutant_professional_type = 0)
     {
         if (GameManager.Instance.adjutantSkillcardInfos.ContainsKey(_skillcard_id))
         {

@@ -39,7 +39,7 @@ public class AdjutantSkillcardInfoPopup : MonoBehaviour {
 	private Dictionary<int,UserAdjutantSkillcardData> adjutantSkillcardData;
 
 	public void Init(int _skillcard_no, int _skillcard_id, int _skillcard_class, int _equipped_adjutant_id, int _equipped_adjutant_slot, int _equipped_adjutant_level, 
-		int _equipped_adjutant_professional_type,string _cate, int _selected_adjutant_id, int _selected_adjutant_slot, int _selected_adjutant_level)
+		int _equipped_adjutant_professional_type,string _cate, int _selected_adjutant_id = 0, int _selected_adjutant_slot = 0, int _selected_adjutant_level = 0)
 	{
 		skillcard_no = _skillcard_no;
 		skillcard_id = _skillcard_id;

@@ -26,7 +26,7 @@ public class TutorialFullscreenPopup : MonoBehaviour
 
 	private TutorialInfo tutorialInfo;
 
-	private TutorialStepInfo tutorialStepInfo;
+	private AdviceStepInfo tutorialStepInfo;
 
 	public void Init(string _tutorial_name, int _substep_id, float bgAlpha, bool _fadeIn, float _preventClickTime)
 	{

@@ -22,7 +22,7 @@ public class TutorialWindow : MonoBehaviour
 
 	private TutorialInfo tutorialInfo;
 
-	private TutorialStepInfo tutorialStepInfo;
+	private AdviceStepInfo tutorialStepInfo;
 
 	private bool useVisiblePosition;
 

@@ -31,7 +31,7 @@ public class SpaceObject : MonoBehaviour {
         return transform.localPosition;
     }
 
-    public void SetStealthAlphaState(StealthAlphaState _stealth_alpha_state, bool imediately, bool camouflage) {
+    public void SetStealthAlphaState(StealthAlphaState _stealth_alpha_state, bool imediately, bool camouflage = false) {
         if (camouflage) {
             if ((stealth_alpha_state == StealthAlphaState.Normal && _stealth_alpha_state != StealthAlphaState.Normal)
             || (stealth_alpha_state != StealthAlphaState.Normal && _stealth_alpha_state == StealthAlphaState.Normal)) {

@@ -109,7 +109,7 @@ public class SpriteUnit : MonoBehaviour {
         return isLockDowned;
     }
 
-    public void ShowHp(bool _showHp, bool _showRp) {
+    public void ShowHp(bool _showHp, bool _showRp = false) {
         showHp = _showHp;
         showRp = _showRp;
 

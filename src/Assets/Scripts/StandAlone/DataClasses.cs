@@ -115,7 +115,7 @@ public class PlaySpaceObject : SpaceObject {
     private SkillBuffShield skillBuffShieldLaser;
     private SkillBuffFlare skillBuffFlare;
 
-    public virtual void Init(int _owner_type, int _unitno, int _unitid, int _unitcount, int _unitlevel, int _specializationId, int _x, int _y, bool _isAttacker, int _crystal, int _gas, int _antimatter) {
+    public virtual void Init(int _owner_type, int _unitno, int _unitid, int _unitcount, int _unitlevel, int _specializationId, int _x, int _y, bool _isAttacker, int _crystal = 0, int _gas = 0, int _antimatter = 0) {
 		playScript = transform.parent.parent.GetComponent<PlayScript>();
 
         // 모든 속성은 서버에서 넘어온 값임.

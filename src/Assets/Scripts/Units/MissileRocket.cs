@@ -36,7 +36,7 @@ public class MissileRocket : MonoBehaviour {
     private int attack_type = 2;
 	public string prefabName = "MissileRocket";
 
-	public void Init(Vector3 _startPos, TargetPoint _targetPoint, float _damage, bool _fireUpDir) {
+	public void Init(Vector3 _startPos, TargetPoint _targetPoint, float _damage, bool _fireUpDir = false) {
 		if(UIManager.Instance.trTrailPanel == null) return;
 		worldOrigin = UIManager.Instance.trTrailPanel;
 		

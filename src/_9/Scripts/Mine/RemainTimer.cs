@@ -25,7 +25,7 @@ public class RemainTimer : MonoBehaviour
 	public string secondText = "초";
 	public string noneText = "없음";
 
-	public void Init(int _targettime, GameObject _receiver, string _complete_function)
+	public void Init(int _targettime, GameObject _receiver = null, string _complete_function = null)
 	{
 		this.targettime = _targettime;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MilaRoManager;
 using System.Collections.Generic;
 
 public class SkillObjectAdjutant : SkillObject

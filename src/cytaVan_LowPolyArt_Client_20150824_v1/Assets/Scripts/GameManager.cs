@@ -1825,7 +1825,7 @@ public class GameManager : NetworkMessageReceiver
 	}
 
 	/* 우주탐사 팝업 */
-	public void StartOpenPopupExplore(int exploreid, float delayTime)
+	public void StartOpenPopupExplore(int exploreid, float delayTime = 0f)
 	{
 		this.StartCoroutine(this.OpenPopupExplore(exploreid, delayTime));
 	}
@@ -3221,7 +3221,7 @@ public class GameManager : NetworkMessageReceiver
                 TutorialInfo info = new TutorialInfo ();
                 info.tutorial_name = n1.Value;
 				info.scene = n2.Value;
-				info.tutorialStepInfos = new Dictionary<int, TutorialStepInfo>();
+				info.tutorialStepInfos = new Dictionary<int, AdviceStepInfo>();
 				
 				for (int x = 0; x < childNode.ChildNodes.Count; x++)
 				{
@@ -3237,7 +3237,7 @@ public class GameManager : NetworkMessageReceiver
 					XmlAttribute n10 = tutorialStepNode.Attributes["title"];
 					XmlAttribute n11 = tutorialStepNode.Attributes["text"];
 					
-					TutorialStepInfo tutorialStepInfo = new TutorialStepInfo();
+					AdviceStepInfo tutorialStepInfo = new AdviceStepInfo();
 					tutorialStepInfo.substep_id = int.Parse(n3.Value);
 					tutorialStepInfo.showtype = n4.Value;
 					tutorialStepInfo.showparam = int.Parse(n5.Value);

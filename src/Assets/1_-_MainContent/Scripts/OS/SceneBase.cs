@@ -338,7 +338,7 @@ public class SceneBase : NetworkMessageReceiver
 		
 			if (tutorialInfo.tutorialStepInfos.ContainsKey (substep_id)) {
 
-				TutorialStepInfo tutorialStepInfo = tutorialInfo.tutorialStepInfos [substep_id];
+				AdviceStepInfo tutorialStepInfo = tutorialInfo.tutorialStepInfos [substep_id];
 
 				if(tutorialStepInfo.showtype  == "fullscreen") {	//튜토리얼 표시형태 "FULLSCREEN"
 					target_obj = UIManager.Instance.GetInstantPanelPopup("UI", "TutorialFullscreenPopup", true);
@@ -394,7 +394,7 @@ public class SceneBase : NetworkMessageReceiver
 		return target_obj;
 	}
 
-	public virtual void ShowTutorialStepCallback(string tutorialname, int substep_id, TutorialStepInfo tutorialStepInfo) {
+	public virtual void ShowTutorialStepCallback(string tutorialname, int substep_id, AdviceStepInfo tutorialStepInfo) {
 
 	}
 	#endregion 튜토리얼 관련 함수들
@@ -412,7 +412,7 @@ public class SceneBase : NetworkMessageReceiver
 	}
 
 	//adviceInfo 기술된 조언들을 보여줍니다.
-	public virtual void ShowAdviceStep(string advicename, int substep_id, Transform parentTransform) {
+	public virtual void ShowAdviceStep(string advicename, int substep_id, Transform parentTransform = null) {
 
 		current_advice_name = null;
 		current_advice_step = 0;

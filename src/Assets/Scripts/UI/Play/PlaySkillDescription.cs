@@ -11,7 +11,7 @@ public class PlaySkillDescription : MonoBehaviour
 	private string message;
 	
 	// Use this for initialization
-	public void Init(string _message, float _showDuration) 
+	public void Init(string _message, float _showDuration = 0) 
 	{
 		showTime = Time.time;
 		showDuration = _showDuration;

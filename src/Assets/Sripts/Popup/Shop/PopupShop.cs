@@ -375,7 +375,7 @@ public class PopupShop : PopupFullscreen
                                 buySkillcardIdList.Add(int.Parse(strIdArray[i]));
                             }
                             
-                            GameObject      objPopup = UIManager.Instance.GetInstantPanelPopup("UI", "AdjutantAcquireSkillcardPopup", true);
+                            objPopup = UIManager.Instance.GetInstantPanelPopup("UI", "AdjutantAcquireSkillcardPopup", true);
                             if(objPopup != null)
                             {
                                 objPopup.SetActive(true);

@@ -1,13 +1,7 @@
 using System.Collections.Generic;
-using Cognitoys.UI;
-using Elysium;
-using PathologicalGames;
-using SmartMath;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using SimpleJSON;
-using Cognitoys.Json;
-using dr;
 
 public class UserInfo : GenericSingleton<UserInfo>
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BestHTTP;
 using SimpleJSON;
 
 public class SelectAdjutantPopup : MonoBehaviour {				// 부관 선택 팝업

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
-using BestHTTP;
 using SimpleJSON;
 
 public class SettingPopup : PopupFullscreen {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Facebook.MiniJSON;
 
 public class SkillObjectCannon : SkillObject 
 {

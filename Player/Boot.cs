@@ -1,0 +1,183 @@
+// The start: does the host's part (what Unity's player, scenes and prefabs do) and no more.
+// It registers the scene table and the prefab table with the engine stand-in, loads Splash,
+// runs the frame loop and turns typed commands into what a user's taps would deliver.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace GamePlayer
+{
+	public static class Boot
+	{
+		// Prefabs whose component is not the class of their own name ("" = a prefab with no component).
+		static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
+		{
+		};
+
+		public static bool Quit { get { return EngineHost.QuitRequested; } }
+
+		public static void Start()
+		{
+			EngineHost.Reset();
+			foreach (var kv in prefabs) EngineHost.PrefabComponents[kv.Key] = kv.Value;
+			EngineHost.Scenes["Splash"] = () => Activate(Root(typeof(SplashScript)));
+			EngineHost.Scenes["Loading"] = () => Activate(Root(typeof(LoadingScript)));
+			EngineHost.Scenes["Intro"] = () => Activate(Root(typeof(IntroScript)));
+			EngineHost.Scenes["SelectAdjutant"] = () => Activate(Root(typeof(SelectAdjutantScript)));
+			EngineHost.Scenes["Defense"] = () => Activate(Space(Root(typeof(DefenseScript)), typeof(DefenseFloatingDragController), typeof(DefenseFloatingDragControllerForPatrolPoint)));
+			EngineHost.Scenes["Play"] = () => Activate(Space(Root(typeof(PlayScript)), typeof(PlayFloatingDragController), null));
+			EngineHost.Scenes["Test"] = () => Activate(Root(typeof(TestScript)));
+			Application.LoadLevel("Splash");
+			EngineHost.RunFrame();
+		}
+
+		// A scene's "UI Root" with UIRoot, a Camera child and the scene's script; built inactive so
+		// that its fields are wired before Awake, as a scene file would have them.
+		static GameObject Root(Type script)
+		{
+			GameObject root = new GameObject("UI Root");
+			root.SetActive(false);
+			root.AddComponent<UIRoot>();
+			GameObject camera = Child(root, "Camera");
+			camera.AddComponent<Camera>();
+			camera.AddComponent<UICamera>();
+			root.AddComponent(script);
+			return root;
+		}
+
+		// The battle and home base scenes: Space with its trail panel and drag controllers, the scroll panel and zoom.
+		static GameObject Space(GameObject root, Type dragController, Type patrolDragController)
+		{
+			GameObject space = Child(root, "Space");
+			Child(space, "TrailPanel");
+			Child(space, "FloatingDragController").AddComponent(dragController);
+			if (patrolDragController != null) Child(space, "FloatingDragControllerForPatrolPoint").AddComponent(patrolDragController);
+			GameObject scrollSpace = Child(root, "ScrollSpace");
+			scrollSpace.AddComponent<UIPanel>();
+			scrollSpace.AddComponent<UIScrollView>();
+			root.AddComponent<TouchZoom>();
+			root.GetComponent<SceneBase>().GetType().GetField("space").SetValue(root.GetComponent<SceneBase>(), space);
+			return root;
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child;
+		}
+
+		static void Activate(GameObject root)
+		{
+			foreach (Component c in root.GetComponentsInChildren<Component>(true)) EngineHost.FillWiredFields(c, 3);
+			root.SetActive(true);
+		}
+
+		// One typed command: show [path] | send <path> <Method> [argument] | input <path> <text> | wait <seconds> | quit
+		public static string Execute(string line)
+		{
+			string[] words = line.Trim().Split(' ', 2);
+			string rest = words.Length > 1 ? words[1].Trim() : "";
+			switch (words[0])
+			{
+				case "": return "";
+				case "show": return Show(rest.Length > 0 ? rest : "UI Root");
+				case "wait": EngineHost.RunFor(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return "";
+				case "quit": EngineHost.QuitRequested = true; return "";
+				case "send": return Send(rest);
+				case "input": return Input(rest);
+			}
+			return "unknown command: " + words[0] + "\n";
+		}
+
+		static string Send(string rest)
+		{
+			string[] p = SplitPath(rest, 3);
+			GameObject go = GameObject.Find(p[0]);
+			if (go == null) return "no object " + p[0] + "\n";
+			if (p.Length < 2) return "send <path> <Method> [argument]\n";
+			object arg = p.Length > 2 ? Argument(go, p[1], p[2]) : null;
+			if (arg == null) go.SendMessage(p[1]); else go.SendMessage(p[1], arg);
+			EngineHost.RunFrame();
+			return "";
+		}
+
+		static string Input(string rest)
+		{
+			string[] p = SplitPath(rest, 2);
+			GameObject go = GameObject.Find(p[0]);
+			UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+			if (input == null) return "no input " + p[0] + "\n";
+			input.value = p.Length > 1 ? p[1] : "";
+			EngineHost.RunFrame();
+			return "";
+		}
+
+		// A path may hold spaces ("UI Root/..."): it runs up to the first word after a '/'-free word boundary that names no child.
+		static string[] SplitPath(string rest, int parts)
+		{
+			string[] words = rest.Split(' ');
+			int n = words.Length;
+			for (int i = n; i >= 1; i--)
+			{
+				string path = string.Join(" ", words, 0, i);
+				if (GameObject.Find(path) != null)
+				{
+					var result = new List<string> { path };
+					if (i < n)
+					{
+						if (parts == 2) result.Add(string.Join(" ", words, i, n - i));
+						else
+						{
+							result.Add(words[i]);
+							if (i + 1 < n) result.Add(string.Join(" ", words, i + 1, n - i - 1));
+						}
+					}
+					return result.ToArray();
+				}
+			}
+			return new[] { rest };
+		}
+
+		// The argument as the receiving method takes it.
+		static object Argument(GameObject go, string method, string text)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				for (Type t = c.GetType(); t != null; t = t.BaseType)
+				{
+					MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+					if (m != null && m.GetParameters().Length == 1)
+						return Convert.ChangeType(text, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+			return text;
+		}
+
+		// The screen: active objects under the path with each label's text, sprite's name and input's value.
+		public static string Show(string path)
+		{
+			GameObject go = GameObject.Find(path);
+			if (go == null) return "no object " + path + "\n";
+			var sb = new StringBuilder();
+			Show(go.transform, 0, sb);
+			return sb.ToString();
+		}
+
+		static void Show(Transform t, int depth, StringBuilder sb)
+		{
+			if (!t.gameObject.activeSelf) return;
+			sb.Append(' ', depth * 2).Append(t.name);
+			UILabel label = t.GetComponent<UILabel>();
+			if (label != null) sb.Append(" [label] ").Append((label.text ?? "").Replace("\n", "\\n"));
+			UISprite sprite = t.GetComponent<UISprite>();
+			if (sprite != null) sb.Append(" [sprite] ").Append(sprite.spriteName);
+			UIInput input = t.GetComponent<UIInput>();
+			if (input != null) sb.Append(" [input] ").Append(input.value);
+			sb.Append('\n');
+			foreach (Transform child in t) Show(child, depth + 1, sb);
+		}
+	}
+}

@@ -1,0 +1,4 @@
+public class UserFormationData {
+	public int formationid;
+	public bool usable;
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public class AdviceInfo
+{
+	public string advice_name;
+	public Dictionary<int, AdviceStepInfo> adviceStepInfos;
+}

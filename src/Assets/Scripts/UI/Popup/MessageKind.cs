@@ -1,0 +1,5 @@
+public static class MessageKind
+{
+	/* 오류 메시지 표시 시간(초) - UIManager.ShowInstantMessage() */
+	public const int ERROR = 3;
+}
