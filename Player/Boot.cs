@@ -14,7 +14,49 @@ namespace GamePlayer
 		// Prefabs whose component is not the class of their own name ("" = a prefab with no component).
 		static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 		{
+			{ "Camera_for_particle", "Camera" }, { "BlackCover", "" }, { "LoadingCircle1", "" }, { "FadeOutCover", "Fade" },
+			{ "ConfirmPopupSystem", "ConfirmPopup" }, { "OKCancelPopup", "OkCancelPopup" }, { "OKCancelPopupExit", "OkCancelPopup" },
+			{ "SoundPackLoading", "SoundPack" }, { "SoundPackBgm", "SoundPack" }, { "SoundPackUI", "SoundPack" }, { "SoundPackEffect", "SoundPack" },
+			{ "SoundPackVoiceAdjutant", "SoundPack" }, { "SoundPackVoiceShip", "SoundPack" },
+			{ "AdviceWindowBottom", "AdviceWindow" }, { "DefenseArea", "ScrollRelative" }, { "ExploreStageSelector", "" }, { "PlaySkill", "PlayUISkill" },
+			{ "RankPopupPlayerAccumItem", "RankPopupPlayerItem" }, { "ShopItemEventAdjutantPackS5FixedA1", "" }, { "ShopItemEventFixedA1", "" },
+			{ "ShopItemEventFixedA3", "" }, { "ShopItemEventFixedS3", "" },
+			{ "TutorialArrowBottom", "TutorialWindow" }, { "TutorialArrowLeft", "TutorialWindow" }, { "TutorialArrowRight", "TutorialWindow" },
+			{ "TutorialArrowUp", "TutorialWindow" }, { "TutorialWindowBottom", "TutorialWindow" }, { "TutorialWindowLeft", "TutorialWindow" },
+			{ "TutorialWindowRight", "TutorialWindow" }, { "TutorialWindowUp", "TutorialWindow" },
+			{ "NoticeEventPopupBannerPack", "NoticeEventPopupLink" }, { "ExploreSpace", "PopupExploreSpace" }, { "SpaceSkillIconSet", "SpriteHolder" },
+			{ "ExploreSpaceDust01", "" }, { "ExploreSpaceDust02", "" }, { "ExploreSpaceDust03", "" }, { "ExploreSpaceStar01", "" },
+			{ "ExploreSpaceStar02", "" }, { "ExploreSpaceStar03", "" }, { "ExploreSpaceStar04", "" }, { "SpaceBgDust01", "" }, { "SpaceBgDust02", "" },
+			{ "SpaceBgDust03", "" }, { "SpaceBgStar01", "" }, { "SpaceBgStar02", "" }, { "SpaceBgStar03", "" }, { "SpaceBgStar04", "" },
+			{ "DefenseBuilderUnitBig", "DefenseBuilderUnit" }, { "DefenseSpaceObjectEtcForceField", "DefenseSpaceObjectForceField" },
+			{ "PlaySpaceObjectEtcForceField", "PlaySpaceObjectForceField" },
+			{ "Boom", "ExplosionBoom" }, { "BoomBig", "ExplosionBoom" }, { "BoomNats", "ExplosionBoom" }, { "BoomShield", "ExplosionBoom" },
+			{ "BoomLaserPierceHit", "BuffEffectBoom" }, { "BoomShieldEmergency", "BuffEffectBoom" }, { "EmergencyShieldEffect", "BuffEffect" },
+			{ "NatsBuffEffect", "BuffEffect" }, { "ExplosionParticles", "ExplosionParticle" }, { "ForceFieldResistanceAdjutant", "ForceFieldResistance" },
+			{ "ForceFieldResistanceBig", "ForceFieldResistance" }, { "ForceFieldResistanceBigAdjutant", "ForceFieldResistance" },
+			{ "HackingEffect", "CamouflageEffect" }, { "HologramEffect", "CamouflageEffect" }, { "MultiMissileRocket", "MissileRocket" },
+			{ "SkillBuffAggra", "" }, { "SkillBuffECMField", "SkillBuffECM" }, { "SkillBuffShieldCannon", "SkillBuffShield" },
+			{ "SkillBuffShieldLaser", "SkillBuffShield" }, { "SkillObjectEmpCruiser", "SkillObjectEmp" }, { "SkillObjectEmpSatellite", "SkillObjectEmp" },
 		};
+
+		// Prefabs named after a unit or explore id.
+		static void AddNumberedPrefabs()
+		{
+			for (int id = 100; id < 1100; id++)
+			{
+				string n = id.ToString();
+				foreach (string p in new[] { "SpriteUnitShip", "SpriteUnitSatellite", "SpriteUnitEtcTradeCenter", "SpriteUnitCoreBuilding" })
+					EngineHost.PrefabComponents[p + n] = p;
+				EngineHost.PrefabComponents["SpriteUnitShip" + n + "_hired"] = "SpriteUnitShip";
+				EngineHost.PrefabComponents["SpriteUnitShip" + n + "_lora"] = "SpriteUnitShip";
+				EngineHost.PrefabComponents["DefenseBuilderUnitCoreBuilding" + n] = "DefenseBuilderUnit";
+			}
+			for (int id = 1000; id <= 9000; id += 1000)
+			{
+				EngineHost.PrefabComponents["ExplorePlanets" + id] = "";
+				EngineHost.PrefabComponents["ExploreStages" + id] = "ExploreStage";
+			}
+		}
 
 		public static bool Quit { get { return EngineHost.QuitRequested; } }
 
@@ -22,12 +64,16 @@ namespace GamePlayer
 		{
 			EngineHost.Reset();
 			foreach (var kv in prefabs) EngineHost.PrefabComponents[kv.Key] = kv.Value;
+			AddNumberedPrefabs();
+			// values that prefab files set beyond wired fields
+			EngineHost.PrefabValues["DefenseArea"] = go => Child(go, "OuterZone");
+			EngineHost.PrefabValues["IntroNicknamePopup"] = go => go.GetComponent<IntroNicknamePopup>().inputLabel.submitEventName = "SetNickname";
 			EngineHost.Scenes["Splash"] = () => Activate(Root(typeof(SplashScript)));
 			EngineHost.Scenes["Loading"] = () => Activate(Root(typeof(LoadingScript)));
 			EngineHost.Scenes["Intro"] = () => Activate(Root(typeof(IntroScript)));
 			EngineHost.Scenes["SelectAdjutant"] = () => Activate(Root(typeof(SelectAdjutantScript)));
-			EngineHost.Scenes["Defense"] = () => Activate(Space(Root(typeof(DefenseScript)), typeof(DefenseFloatingDragController), typeof(DefenseFloatingDragControllerForPatrolPoint)));
-			EngineHost.Scenes["Play"] = () => Activate(Space(Root(typeof(PlayScript)), typeof(PlayFloatingDragController), null));
+			EngineHost.Scenes["Defense"] = () => Space(Root(typeof(DefenseScript)), typeof(DefenseFloatingDragController), typeof(DefenseFloatingDragControllerForPatrolPoint)).SetActive(true);
+			EngineHost.Scenes["Play"] = () => Space(Root(typeof(PlayScript)), typeof(PlayFloatingDragController), null).SetActive(true);
 			EngineHost.Scenes["Test"] = () => Activate(Root(typeof(TestScript)));
 			Application.LoadLevel("Splash");
 			EngineHost.RunFrame();
@@ -52,12 +98,12 @@ namespace GamePlayer
 		{
 			GameObject space = Child(root, "Space");
 			Child(space, "TrailPanel");
-			Child(space, "FloatingDragController").AddComponent(dragController);
-			if (patrolDragController != null) Child(space, "FloatingDragControllerForPatrolPoint").AddComponent(patrolDragController);
+			EngineHost.FillWiredFields(Child(space, "FloatingDragController").AddComponent(dragController), 3);
+			if (patrolDragController != null) EngineHost.FillWiredFields(Child(space, "FloatingDragControllerForPatrolPoint").AddComponent(patrolDragController), 3);
 			GameObject scrollSpace = Child(root, "ScrollSpace");
 			scrollSpace.AddComponent<UIPanel>();
 			scrollSpace.AddComponent<UIScrollView>();
-			root.AddComponent<TouchZoom>();
+			root.AddComponent<TouchZoom>().scrollPanel = scrollSpace.GetComponent<UIPanel>();
 			root.GetComponent<SceneBase>().GetType().GetField("space").SetValue(root.GetComponent<SceneBase>(), space);
 			return root;
 		}
@@ -69,6 +115,7 @@ namespace GamePlayer
 			return child;
 		}
 
+		// A scene whose script's public fields the scene file wires.
 		static void Activate(GameObject root)
 		{
 			foreach (Component c in root.GetComponentsInChildren<Component>(true)) EngineHost.FillWiredFields(c, 3);

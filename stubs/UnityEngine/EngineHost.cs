@@ -18,6 +18,8 @@ namespace UnityEngine
 		public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 		// Prefab name -> component class name when it differs from the name; "" = a prefab with no component.
 		public static readonly Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
+		// prefab name -> the values its prefab file sets beyond wired fields, applied before Awake
+		public static readonly Dictionary<string, Action<GameObject>> PrefabValues = new Dictionary<string, Action<GameObject>>();
 		// Set by Application.Quit.
 		public static bool QuitRequested;
 		// Every url given to Application.OpenURL, in order.
@@ -110,6 +112,7 @@ namespace UnityEngine
 			s_LoadedLevel = "";
 			Scenes.Clear();
 			PrefabComponents.Clear();
+			PrefabValues.Clear();
 			QuitRequested = false;
 			OpenedUrls.Clear();
 			s_Clock.Restart();
@@ -497,6 +500,7 @@ namespace UnityEngine
 					Component c = go.AddComponent(type);
 					if (c != null) FillWiredFields(c, 3);
 				}
+				if (PrefabValues.TryGetValue(name, out Action<GameObject> values)) values(go);
 				if (active) go.SetActive(true);
 				return go;
 			}
