@@ -12,7 +12,28 @@ namespace UnityEngine
 	// The standard http_proxy variable is honoured, so a stand-in server can answer for any host name.
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseProxy = true }) { Timeout = TimeSpan.FromSeconds(60) };
+		static HttpClient s_Client;
+		static string s_Proxy;
+
+		// One client per value of http_proxy (read at each request, so a host can point it at another server).
+		static HttpClient Client
+		{
+			get
+			{
+				lock (typeof(WWW))
+				{
+					string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? "";
+					if (s_Client == null || proxy != s_Proxy)
+					{
+						s_Proxy = proxy;
+						HttpClientHandler handler = new HttpClientHandler();
+						if (proxy.Length > 0) handler.Proxy = new System.Net.WebProxy(proxy);
+						s_Client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(60) };
+					}
+					return s_Client;
+				}
+			}
+		}
 
 		readonly string m_Url;
 		volatile bool m_Done;
@@ -34,13 +55,13 @@ namespace UnityEngine
 				HttpResponseMessage response;
 				if (postData == null)
 				{
-					response = await s_Client.GetAsync(m_Url).ConfigureAwait(false);
+					response = await Client.GetAsync(m_Url).ConfigureAwait(false);
 				}
 				else
 				{
 					ByteArrayContent content = new ByteArrayContent(postData);
 					content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-					response = await s_Client.PostAsync(m_Url, content).ConfigureAwait(false);
+					response = await Client.PostAsync(m_Url, content).ConfigureAwait(false);
 				}
 				using (response)
 				{

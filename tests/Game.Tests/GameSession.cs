@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The program as it is joined: the servers' stand-in in its own process, the game booted through Player's Boot
+// and driven with the commands a user types.
+public sealed class GameSession : IDisposable
+{
+	static readonly string root = FindRoot();
+	readonly Process server;
+	readonly string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	public GameSession(string nickname = "")
+	{
+		Directory.CreateDirectory(dir);
+		int port = FreePort();
+		var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + "\" " + port + " \"" + Path.Combine(dir, "state.json") + "\"")
+		{
+			WorkingDirectory = root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
+		};
+		start.Environment["GAMESERVER_NICKNAME"] = nickname;
+		server = Process.Start(start);
+		Assert.Contains("listening", server.StandardOutput.ReadLine());
+		System.Threading.Tasks.Task.Run(() => server.StandardOutput.ReadToEnd());
+		System.Threading.Tasks.Task.Run(() => server.StandardError.ReadToEnd());
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+		Environment.SetEnvironmentVariable("GAME_CACHE_DIR", Path.Combine(dir, "cache"));
+		EngineHost.PlayerPrefsFolder = Path.Combine(dir, "prefs");
+		Boot.Start();
+	}
+
+	// Runs frames until the condition holds (fails after the timeout).
+	public void WaitFor(Func<bool> condition, float seconds = 20)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out; screen:\n" + Boot.Show("UI Root"));
+			EngineHost.RunFor(0.05f);
+		}
+	}
+
+	public bool Shows(string path) { return GameObject.Find(path) != null; }
+
+	public string Do(string command) { return Boot.Execute(command); }
+
+	public string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
+
+	// A new user's way in: terms, guest login, the download question.
+	public void LogInAsGuest()
+	{
+		WaitFor(() => Shows("UI Root/InstantPanel/ConfirmContractPopup"));
+		Do("send UI Root/InstantPanel/ConfirmContractPopup OnClickOk");
+		WaitFor(() => Shows("UI Root/objGuestButton"));
+		Do("send UI Root OnClickGuestLogin");
+		WaitFor(() => Shows("UI Root/InstantPanel/ConfirmPopupSystem"));
+		Do("send UI Root/InstantPanel/ConfirmPopupSystem OnClickOk");
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		try { server.Kill(true); } catch (Exception) { }
+		try { Directory.Delete(dir, true); } catch (Exception) { }
+	}
+
+	static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	static string FindRoot()
+	{
+		for (string d = AppContext.BaseDirectory; d != null; d = Path.GetDirectoryName(d))
+			if (File.Exists(Path.Combine(d, "Game.csproj"))) return d;
+		throw new DirectoryNotFoundException("Game.csproj");
+	}
+}
