@@ -9,8 +9,25 @@ using UnityEngine;
 
 namespace GamePlayer
 {
-	public static class Boot
+	// Each area's prefab values live in its own file: static readonly bool x = Values(new Dictionary<...> { ... });
+	public static partial class Boot
 	{
+		static Dictionary<string, Action<GameObject>> prefabValues;
+
+		static bool Values(Dictionary<string, Action<GameObject>> values)
+		{
+			prefabValues ??= new Dictionary<string, Action<GameObject>>();
+			foreach (var kv in values) prefabValues[kv.Key] = kv.Value;
+			return true;
+		}
+
+		// values that the start's prefab files set beyond wired fields
+		static readonly bool start = Values(new Dictionary<string, Action<GameObject>>
+		{
+			{ "DefenseArea", go => Child(go, "OuterZone") },
+			{ "IntroNicknamePopup", go => go.GetComponent<IntroNicknamePopup>().inputLabel.submitEventName = "SetNickname" },
+		});
+
 		// Prefabs whose component is not the class of their own name ("" = a prefab with no component).
 		static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 		{
@@ -65,9 +82,7 @@ namespace GamePlayer
 			EngineHost.Reset();
 			foreach (var kv in prefabs) EngineHost.PrefabComponents[kv.Key] = kv.Value;
 			AddNumberedPrefabs();
-			// values that prefab files set beyond wired fields
-			EngineHost.PrefabValues["DefenseArea"] = go => Child(go, "OuterZone");
-			EngineHost.PrefabValues["IntroNicknamePopup"] = go => go.GetComponent<IntroNicknamePopup>().inputLabel.submitEventName = "SetNickname";
+			foreach (var kv in prefabValues) EngineHost.PrefabValues[kv.Key] = kv.Value;
 			EngineHost.Scenes["Splash"] = () => Activate(Root(typeof(SplashScript)));
 			EngineHost.Scenes["Loading"] = () => Activate(Root(typeof(LoadingScript)));
 			EngineHost.Scenes["Intro"] = () => Activate(Root(typeof(IntroScript)));
@@ -108,7 +123,7 @@ namespace GamePlayer
 			return root;
 		}
 
-		static GameObject Child(GameObject parent, string name)
+		internal static GameObject Child(GameObject parent, string name)
 		{
 			GameObject child = new GameObject(name);
 			child.transform.parent = parent.transform;

@@ -42,9 +42,19 @@ namespace GameServer
 		public int Int(string name, int fallback = 0) { return int.TryParse(Str(name), out int i) ? i : fallback; }
 	}
 
-	public static class Orders
+	// The table is filled by each area's file: static readonly bool x = Add(new Dictionary<...> { ... });
+	public static partial class Orders
 	{
-		public static readonly Dictionary<string, Func<Req, JsonObject>> Table = new Dictionary<string, Func<Req, JsonObject>>
+		static Dictionary<string, Func<Req, JsonObject>> table;
+		public static Dictionary<string, Func<Req, JsonObject>> Table { get { return table ??= new Dictionary<string, Func<Req, JsonObject>>(); } }
+
+		static bool Add(Dictionary<string, Func<Req, JsonObject>> orders)
+		{
+			foreach (var kv in orders) Table[kv.Key] = kv.Value;
+			return true;
+		}
+
+		static readonly bool start = Add(new Dictionary<string, Func<Req, JsonObject>>
 		{
 			["get_app_info"] = GetAppInfo,
 			["get_account"] = GetAccount,
@@ -55,7 +65,7 @@ namespace GameServer
 			["get_shield_status"] = GetShieldStatus,
 			["get_empire_status"] = GetEmpireStatus,
 			["get_starcredit"] = GetStarcredit,
-		};
+		});
 
 		public const int AppVersion = 38; // AppInfo.appVersion of the client
 

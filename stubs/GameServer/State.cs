@@ -42,6 +42,8 @@ namespace GameServer
 		public List<UnitState> Units = new List<UnitState>();
 		public List<DefenseUnit> Defense = new List<DefenseUnit>();
 		public int NextUnitno = 1;
+		/// <summary>What the orders of each area keep beyond the above (research, ships, messages, friends, ...), by key.</summary>
+		public System.Text.Json.Nodes.JsonObject Areas = new System.Text.Json.Nodes.JsonObject();
 	}
 
 	public class ServerState

@@ -17,11 +17,20 @@ public sealed class GameSession : IDisposable
 	readonly Process server;
 	readonly string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
-	public GameSession(string nickname = "")
+	// A returning player's device: terms agreed, guest sign-in, bundles confirmed and every tutorial cleared;
+	// the account has a nickname, so the program goes straight to the home base.
+	public static GameSession AtHomeBase()
+	{
+		var game = new GameSession("Commander", "ConfirmContract", "SignInMode", "ConfirmDownload", "Tutorial_*");
+		game.WaitFor(() => Application.loadedLevelName == "Defense" && game.Shows("UI Root/UI"), 40);
+		return game;
+	}
+
+	public GameSession(string nickname = "", params string[] prefs)
 	{
 		Directory.CreateDirectory(dir);
 		int port = FreePort();
-		var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + "\" " + port + " \"" + Path.Combine(dir, "state.json") + "\"")
+		var start = new ProcessStartInfo("dotnet", "\"" + ServerDll() + "\" " + port + " \"" + Path.Combine(dir, "state.json") + "\"")
 		{
 			WorkingDirectory = root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
 		};
@@ -33,6 +42,14 @@ public sealed class GameSession : IDisposable
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 		Environment.SetEnvironmentVariable("GAME_CACHE_DIR", Path.Combine(dir, "cache"));
 		EngineHost.PlayerPrefsFolder = Path.Combine(dir, "prefs");
+		EngineHost.ResourcesRoot = Path.Combine(root, "src/Assets/Resources");
+		foreach (string key in prefs)
+		{
+			if (key == "Tutorial_*")
+				foreach (var name in System.Xml.Linq.XDocument.Load(Path.Combine(root, "src/Assets/Bundles/xml/tutorial.xml")).Root.Elements())
+					PlayerPrefs.SetInt("Tutorial_" + name.Attribute("tutorial_name").Value, 1);
+			else PlayerPrefs.SetInt(key, key == "ConfirmDownload" ? 2 : 1);
+		}
 		Boot.Start();
 	}
 
@@ -71,6 +88,13 @@ public sealed class GameSession : IDisposable
 		try { Directory.Delete(dir, true); } catch (Exception) { }
 	}
 
+	// The servers' stand-in as built beside the tests (an artifacts folder) or in its own folder.
+	static string ServerDll()
+	{
+		string beside = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../GameServer/debug/GameServer.dll"));
+		return File.Exists(beside) ? beside : Path.Combine(root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll");
+	}
+
 	static int FreePort()
 	{
 		var l = new TcpListener(IPAddress.Loopback, 0);
@@ -80,9 +104,9 @@ public sealed class GameSession : IDisposable
 		return port;
 	}
 
-	static string FindRoot()
+	static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string source = "")
 	{
-		for (string d = AppContext.BaseDirectory; d != null; d = Path.GetDirectoryName(d))
+		for (string d = Path.GetDirectoryName(source); d != null; d = Path.GetDirectoryName(d))
 			if (File.Exists(Path.Combine(d, "Game.csproj"))) return d;
 		throw new DirectoryNotFoundException("Game.csproj");
 	}
