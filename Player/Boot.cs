@@ -137,7 +137,7 @@ namespace GamePlayer
 			root.SetActive(true);
 		}
 
-		// One typed command: show [path] | send <path> <Method> [argument] | input <path> <text> | wait <seconds> | quit
+		// One typed command: show [path] | send <path> <Method> [argument] | input <path> <text> | key <KeyCode> | wait <seconds> | quit
 		public static string Execute(string line)
 		{
 			string[] words = line.Trim().Split(' ', 2);
@@ -150,6 +150,7 @@ namespace GamePlayer
 				case "quit": EngineHost.QuitRequested = true; return "";
 				case "send": return Send(rest);
 				case "input": return Input(rest);
+				case "key": EngineHost.PressKey(Enum.Parse<KeyCode>(rest)); EngineHost.RunFrame(); EngineHost.RunFrame(); return "";
 			}
 			return "unknown command: " + words[0] + "\n";
 		}
