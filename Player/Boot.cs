@@ -113,7 +113,7 @@ namespace GamePlayer
 		{
 			GameObject space = Child(root, "Space");
 			Child(space, "TrailPanel");
-			EngineHost.FillWiredFields(Child(space, "FloatingDragController").AddComponent(dragController), 3);
+			Child(space, "FloatingDragController").AddComponent(dragController); // its controller is given at run time (Init)
 			if (patrolDragController != null) EngineHost.FillWiredFields(Child(space, "FloatingDragControllerForPatrolPoint").AddComponent(patrolDragController), 3);
 			GameObject scrollSpace = Child(root, "ScrollSpace");
 			scrollSpace.AddComponent<UIPanel>();

@@ -60,6 +60,17 @@ namespace GameServer
 			PlaceBuildings(a);
 			int sat = FirstUnit(201, 204, 201);
 			if (sat > 0) AddDefense(a, sat, 1, 1, 100, -400);
+			foreach (var (ship, count) in new[] { (102, 5), (103, 2) }) // an attack fleet (the first attack's fighters and bombers)
+			{
+				if (GameData.Unit(ship) == null) continue;
+				var u = UnitForChange(a, ship);
+				u.Level = 1; u.Count = count;
+				a.Values["starport_population_use"] += GameData.Int(GameData.Unit(ship), "population") * count;
+			}
+			var debris = AddDefense(a, 9997, 1, 1, -450, -380); // left by the attack that the opening replays
+			if (debris != null) { debris.Crystal = 300; debris.Gas = 200; }
+			Recount(a);
+			Orders.AddMessage(a, now, 1); // the welcome gift in the inbox (OrdersShop.cs)
 		}
 
 		public static void FillRival(Account a, int now)
@@ -107,9 +118,43 @@ namespace GameServer
 			double scale = Math.Min(1.0, Math.Min((maxx - minx) / 1400.0, (maxy - miny) / 900.0));
 			int x = Math.Clamp(cx + (int)(dx * scale), minx, maxx) / 10 * 10;
 			int y = Math.Clamp(cy + (int)(dy * scale), miny, maxy) / 10 * 10;
+			return Place(a, unitid, level, count, x, y);
+		}
+
+		/// <summary>Places a unit at a position of the base.</summary>
+		public static DefenseUnit Place(Account a, int unitid, int level, int count, int x, int y)
+		{
 			var d = new DefenseUnit { Unitno = a.NextUnitno++, Unitid = unitid, Unitlevel = level, Unitcount = count, X = x, Y = y, PatrolX = x, PatrolY = y };
 			a.Defense.Add(d);
 			return d;
+		}
+
+		/// <summary>The builder robots at work and the satellites' population, as the base now stands.</summary>
+		public static void Recount(Account a)
+		{
+			a.Values["building_queue_use"] = a.Defense.Count(d => d.UpgradeCompleteTime > 0);
+			a.Values["defense_population_use"] = SatellitePopulation(a);
+		}
+
+		public static int SatellitePopulation(Account a)
+		{
+			return a.Defense.Where(d => d.Unitid > 200 && d.Unitid < 300).Sum(d => GameData.Int(GameData.Unit(d.Unitid), "population") * d.Unitcount);
+		}
+
+		/// <summary>A construction done: one level up, its robot free, its build_exp gained (a level up is notified once).</summary>
+		public static void FinishConstruction(Account a, DefenseUnit d)
+		{
+			d.Unitlevel++;
+			d.UpgradeCompleteTime = 0;
+			Recount(a);
+			a.Values["userexp"] = a.Values.GetValueOrDefault("userexp") + GameData.Int(GameData.UnitLevel(d.Unitid, 0, d.Unitlevel), "build_exp");
+			while (a.Values.GetValueOrDefault("userexpmax") > 0 && a.Values["userexp"] >= a.Values["userexpmax"])
+			{
+				a.Values["userexp"] -= a.Values["userexpmax"];
+				a.Values["userlevel"] = a.Values.GetValueOrDefault("userlevel") + 1;
+				a.Values["userexpmax"] = a.Values["userlevel"] * 100;
+				a.Values["levelup_notify_required"] = 1;
+			}
 		}
 
 		// ---- unit kinds ----
@@ -125,13 +170,22 @@ namespace GameServer
 
 		/// <summary>The account's state of a unit kind; a default one (not stored) when unchanged: its first specialization
 		/// in unit.xml, level 1 if that specialization's level-1 row needs no research (or unit.xml does not exist yet),
-		/// else 0 (to be researched), no free ships, at most 10.</summary>
+		/// else 0 (to be researched), no free ships, at most Maxcount.</summary>
 		public static UnitState UnitOf(Account a, int unitid)
 		{
 			var u = a.Units.FirstOrDefault(x => x.Unitid == unitid);
 			if (u != null) return u;
 			int spec = GameData.FirstSpecialization(unitid);
-			return new UnitState { Unitid = unitid, Level = DefaultLevel(unitid, spec), Count = 0, SpecializationId = spec, Maxcount = 10 };
+			return new UnitState { Unitid = unitid, Level = DefaultLevel(unitid, spec), Count = 0, SpecializationId = spec, Maxcount = Maxcount(a, unitid) };
+		}
+
+		/// <summary>How many of a unit the base may hold: the add_&lt;id&gt;_count of the level row of the lab (mines, force fields)
+		/// or of the core (controllers, trade centres) at its present level; 10 for the others.</summary>
+		static int Maxcount(Account a, int unitid)
+		{
+			var mother = a.Defense.FirstOrDefault(d => d.Unitid == (unitid == 301 || unitid == 302 ? 1005 : 1001));
+			var row = mother == null ? null : GameData.UnitLevel(mother.Unitid, 0, mother.Unitlevel);
+			return row?.Attribute("add_" + unitid + "_count") != null ? GameData.Int(row, "add_" + unitid + "_count") : 10;
 		}
 
 		/// <summary>The stored state of a unit kind, created from the default when first changed.</summary>
@@ -160,6 +214,32 @@ namespace GameServer
 			return GameData.Int(row, "required_research") > 0 ? 0 : 1;
 		}
 
+		// ---- adjutants and skill cards ----
+
+		/// <summary>The account's adjutant of that id, hired now (level 1) if it has none.</summary>
+		public static AdjutantState AddAdjutant(Account a, int id)
+		{
+			var j = a.Adjutants.FirstOrDefault(x => x.Adjutantid == id);
+			if (j == null) a.Adjutants.Add(j = new AdjutantState { Adjutantid = id });
+			return j;
+		}
+
+		public static Skillcard AddSkillcard(Account a, int id, int cls, int now)
+		{
+			var c = new Skillcard { Skillcardno = a.NextSkillcardno++, Skillcardid = id, Skillcardclass = cls, Regtime = now };
+			a.Skillcards.Add(c);
+			return c;
+		}
+
+		/// <summary>A returning player: first adjutant 1 chosen (level 3) and the skill cards it has gathered.</summary>
+		public static void FillReturningPlayer(Account a, int now)
+		{
+			a.Values["main_adjutant_id"] = 1;
+			AddAdjutant(a, 1).Levelno = 3;
+			int[] ids = { 304, 101, 101, 201, 302 };
+			for (int i = 0; i < ids.Length; i++) AddSkillcard(a, ids[i], 1, now - ids.Length + i);
+		}
+
 		// ---- resources and energy ----
 
 		/// <summary>Production per hour of a resource ("crystal", "gas", "antimatter"): the sum of the add_&lt;res&gt;_inc_hour
@@ -171,9 +251,8 @@ namespace GameServer
 			foreach (var d in a.Defense)
 			{
 				if (d.Destroyed > 0) continue;
-				int level = d.UpgradeCompleteTime > now ? d.Unitlevel - 1 : d.Unitlevel;
-				if (level < 1) continue;
-				sum += GameData.Int(GameData.UnitLevel(d.Unitid, 0, level), "add_" + res + "_inc_hour");
+				if (d.Unitlevel < 1) continue; // a unit keeps its level while it is upgraded
+				sum += GameData.Int(GameData.UnitLevel(d.Unitid, 0, d.Unitlevel), "add_" + res + "_inc_hour");
 			}
 			return sum;
 		}
@@ -181,6 +260,8 @@ namespace GameServer
 		/// <summary>Brings resources and energy up to now (production up to the maximum; 1 energy per 300 s).</summary>
 		public static void Accrue(Account a, int now)
 		{
+			Orders.SettlePlanet(a, now); // planet constructions, researches and ships finished by now
+			foreach (var d in a.Defense.Where(d => d.UpgradeCompleteTime > 0 && d.UpgradeCompleteTime <= now).ToList()) FinishConstruction(a, d);
 			if (now > a.ResourceTime)
 			{
 				double hours = (now - a.ResourceTime) / 3600.0;

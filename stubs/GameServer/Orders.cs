@@ -121,8 +121,8 @@ namespace GameServer
 			o["empireno"] = a.Empireno;
 			o["is_warsim"] = a.IsWarsim;
 			o["is_gm"] = a.IsGm;
-			o["new_friend_request"] = 0;
-			o["new_support_request"] = 0;
+			o["new_friend_request"] = NewFriendRequests(r, a);
+			o["new_support_request"] = NewSupportRequests(r, a);
 			o["shieldtime"] = a.Shieldtime;
 			o["support_remain_time"] = a.SupportRemainTime;
 			return o;
@@ -191,6 +191,8 @@ namespace GameServer
 		static JsonObject GetDefenseData(Req r)
 		{
 			var a = r.Account;
+			if (r.Int("changescene") > 0) HbArrive(r); // OrdersHomeBase.cs: arrival notices
+			OpeningRaid(r, a); // OrdersBattle.cs: the raid before the player came (once)
 			var o = Ok(r);
 			o["userdata"] = Replies.UserData(a, r.Now);
 			o["unitdata"] = Replies.UnitData(a);
@@ -214,16 +216,7 @@ namespace GameServer
 		/// <summary>DefenseScript / PopupEmpireChat: empireno, notify_*, messages[], warreports[] (empireno 0 = no empire).</summary>
 		static JsonObject GetEmpireStatus(Req r)
 		{
-			var a = r.Account;
-			var o = Ok(r);
-			o["empireno"] = a.Empireno;
-			o["notify_newbie"] = 0;
-			o["notify_applyer"] = 0;
-			o["notify_message"] = 0;
-			o["notify_explore"] = 0;
-			o["messages"] = new JsonArray();
-			o["warreports"] = new JsonArray();
-			return o;
+			return EmpireStatus(r); // OrdersEmpire.cs: from the empire list
 		}
 
 		/// <summary>GameManager: starcredit, starcredit_gift.</summary>

@@ -20,12 +20,20 @@ namespace GameServer
 			"increase_exp_gain", "increase_max_energy", "increase_satellite_refund",
 		};
 
+		/// <summary>The userdata fields that ask the client for a notice (level up, league up, attendance, briefing).</summary>
+		static readonly string[] Notices =
+		{
+			"levelup_notify_required", "leagueup_notify_required", "daily_point_now", "briefing_gather_crystal", "briefing_gather_gas",
+			"briefing_gather_antimatter", "briefing_stolen_crystal", "briefing_stolen_gas", "briefing_stolen_antimatter",
+		};
+
 		/// <summary>userdata{}: applied by the client only when its own ret &gt; 0.</summary>
 		public static JsonObject UserData(Account a, int now)
 		{
 			Bases.Accrue(a, now);
 			var o = new JsonObject { ["ret"] = 1 };
 			foreach (var kv in a.Values) o[kv.Key] = kv.Value;
+			foreach (string k in Notices) if (a.Values.ContainsKey(k)) a.Values[k] = 0; // arrival notices go out once
 			o["userenergy"] = a.Energy;
 			o["userenergy_nextup_time"] = a.EnergyTime + Bases.EnergyPeriod;
 			foreach (string res in new[] { "crystal", "gas", "antimatter" })
@@ -36,6 +44,7 @@ namespace GameServer
 				if (!a.Values.ContainsKey(res + "_max")) o[res + "_max"] = 0;
 			}
 			o["starcredit_changed"] = 0;
+			o["current_skillcard_count"] = a.Skillcards.Count;
 			foreach (string f in UserFloats) o[f] = a.Floats.GetValueOrDefault(f);
 			// "null" = no adjutant levelled up (the parser splits any other text as {a,b}).
 			o["levelup_adjutant_ids"] = "null";
@@ -87,6 +96,42 @@ namespace GameServer
 					["destroyed"] = d.Destroyed, ["upgrade_complete_time"] = d.UpgradeCompleteTime,
 				});
 			}
+			return arr;
+		}
+
+		/// <summary>adjutantdata[]: the hired adjutants with the cards in their three extra slots.</summary>
+		public static JsonArray AdjutantData(Account a)
+		{
+			var arr = new JsonArray();
+			foreach (var j in a.Adjutants)
+			{
+				var o = new JsonObject
+				{
+					["adjutantid"] = j.Adjutantid, ["levelno"] = j.Levelno, ["exp"] = j.Exp, ["expmax"] = j.Expmax,
+					["action_complete_time"] = j.ActionCompleteTime, ["action_state"] = j.ActionState,
+				};
+				for (int slot = 1; slot <= 3; slot++)
+				{
+					var c = a.Skillcards.FirstOrDefault(x => x.EquippedAdjutantid == j.Adjutantid && x.EquippedAdjutantslot == slot);
+					o["additional_skillcardno" + slot] = c?.Skillcardno ?? 0;
+					o["additional_skillcardid" + slot] = c?.Skillcardid ?? 0;
+					o["additional_skillcardclass" + slot] = c?.Skillcardclass ?? 0;
+				}
+				arr.Add(o);
+			}
+			return arr;
+		}
+
+		/// <summary>adjutantskillcarddata[]: the skill cards the account holds.</summary>
+		public static JsonArray SkillcardData(Account a)
+		{
+			var arr = new JsonArray();
+			foreach (var c in a.Skillcards)
+				arr.Add(new JsonObject
+				{
+					["skillcardno"] = c.Skillcardno, ["skillcardid"] = c.Skillcardid, ["skillcardclass"] = c.Skillcardclass,
+					["regtime"] = c.Regtime, ["equipped_adjutantid"] = c.EquippedAdjutantid, ["equipped_adjutantslot"] = c.EquippedAdjutantslot,
+				});
 			return arr;
 		}
 

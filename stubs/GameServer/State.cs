@@ -22,6 +22,17 @@ namespace GameServer
 		public Dictionary<int, int> SpecLevels = new Dictionary<int, int>();
 	}
 
+	/// <summary>A hired adjutant (its extra slots are the cards equipped on it).</summary>
+	public class AdjutantState
+	{
+		public int Adjutantid, Levelno = 1, Exp, Expmax = 100, ActionCompleteTime, ActionState;
+	}
+
+	public class Skillcard
+	{
+		public int Skillcardno, Skillcardid, Skillcardclass, Regtime, EquippedAdjutantid, EquippedAdjutantslot;
+	}
+
 	public class Account
 	{
 		public string Uuid;
@@ -42,6 +53,9 @@ namespace GameServer
 		public List<UnitState> Units = new List<UnitState>();
 		public List<DefenseUnit> Defense = new List<DefenseUnit>();
 		public int NextUnitno = 1;
+		public List<AdjutantState> Adjutants = new List<AdjutantState>();
+		public List<Skillcard> Skillcards = new List<Skillcard>();
+		public int NextSkillcardno = 1;
 		/// <summary>What the orders of each area keep beyond the above (research, ships, messages, friends, ...), by key.</summary>
 		public System.Text.Json.Nodes.JsonObject Areas = new System.Text.Json.Nodes.JsonObject();
 	}
@@ -94,7 +108,8 @@ namespace GameServer
 
 		[System.Text.Json.Serialization.JsonIgnore] public Account Rival { get { return Find(RivalUuid); } }
 
-		/// <summary>The account of a uuid; a fresh uuid gets a new account (nickname from GAMESERVER_NICKNAME, else empty).</summary>
+		/// <summary>The account of a uuid; a fresh uuid gets a new account (nickname from GAMESERVER_NICKNAME, else empty;
+		/// level from GAMESERVER_USERLEVEL, else 1).</summary>
 		public Account GetOrCreate(string uuid, int now)
 		{
 			var a = Find(uuid);
@@ -103,6 +118,8 @@ namespace GameServer
 			if (nick != "" && Accounts.Any(x => x.Nickname == nick)) nick = "";
 			a = Create(uuid, nick);
 			Bases.FillNewPlayer(a, now);
+			if (int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_USERLEVEL"), out int level)) a.Values["userlevel"] = level;
+			if (nick != "") Bases.FillReturningPlayer(a, now);
 			return a;
 		}
 

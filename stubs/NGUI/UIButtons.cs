@@ -55,6 +55,9 @@ public class UIInput : MonoBehaviour
 	private string mValue = "";
 	private bool mSelected;
 
-	public string value { get { return mValue; } set { mValue = value ?? ""; } }
+	// the label that shows the typed text
+	public UILabel label;
+
+	public string value { get { return mValue; } set { mValue = value ?? ""; if (label != null) label.text = mValue; } }
 	public bool isSelected { get { return mSelected; } set { mSelected = value; } }
 }

@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UIPanel, UIScrollView, UIDragScrollView, UIDragObject and SpringPanel, written for this
 // project's callers: a panel holds its depth and clip region/offset; a scroll view measures its widgets and moves its
-// panel (transform and clip offset together, as a scroll does); a spring moves the panel to its target at once.
+// panel (transform and clip offset together, as a scroll does); a spring moves the panel to its target at once; a drag
+// object moves its target.
 // Nothing is drawn.
 using UnityEngine;
 
@@ -180,6 +181,12 @@ public class UIDragScrollView : MonoBehaviour
 public class UIDragObject : MonoBehaviour
 {
 	public Transform target;
+
+	// A drag moves the target by the drag's delta (nothing is drawn: taken in the target's own local units).
+	void OnDrag(Vector2 delta)
+	{
+		if (enabled && target != null) target.localPosition += new Vector3(delta.x, delta.y, 0f);
+	}
 }
 
 public class SpringPanel : MonoBehaviour

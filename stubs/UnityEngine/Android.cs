@@ -12,6 +12,9 @@ namespace UnityEngine
 		const string Receiver = "AndroidManager";
 		readonly string m_ClassName;
 
+		/// <summary>The sku and payload of the last BuyItem: what the purchase dialog holds (a test that pays answers with them).</summary>
+		public static string[] LastBuyItem;
+
 		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
 		public void Call(string methodName, params object[] args)
@@ -19,7 +22,10 @@ namespace UnityEngine
 			if (methodName == "Init")
 				EngineHost.QueueUnityMessage(Receiver, "JavaCallback", "{\"Callback\":\"JavaInitBillingOk\",\"Message\":\"billing ready (stand-in)\"}");
 			else if (methodName == "BuyItem")
+			{
+				LastBuyItem = new[] { (string)args[0], (string)args[1] };
 				EngineHost.QueueUnityMessage(Receiver, "JavaCallback", "{\"Callback\":\"JavaBuyItemFailResult\",\"Result\":-1005}");
+			}
 		}
 
 		public T GetStatic<T>(string fieldName)

@@ -924,6 +924,16 @@ public class DefenseUI : MonoBehaviour
 		}
 	}
 	
+	public void OnClickAddNewMapUnit()
+	{
+		GameObject pop = UIManager.Instance.GetInstantPanelPopup("UI", "AddNewMapUnitPopupForMapEditor", true);
+		if(pop != null)
+		{
+			pop.SetActive(true);
+			pop.GetComponent<AddNewMapUnitPopupForMapEditor>().Init(gameObject, "AddNewMapUnitPopupCallback");
+		}
+	}
+	
 	public void SaveMap(string _battleid)
 	{
 		int battleid = 0;
