@@ -14,7 +14,13 @@ namespace GamePlayer
 		{
 			var v = new Dictionary<string, Action<GameObject>>
 			{
-				{ "AttackEntrySpaceFormationLink", go => Child(Child(go, "Scaler"), "LineToTarget") },
+				{ "AttackEntrySpaceFormationLink", go =>
+					{
+						AttackEntrySpaceFormationLink link = go.GetComponent<AttackEntrySpaceFormationLink>();
+						Unwire(link.emptySlot1); Unwire(link.emptySlot2);
+						link.emptySlot1 = link.emptySlot2 = null;
+						Child(Child(go, "Scaler"), "LineToTarget");
+					} },
 				{ "AttackEntryFreeShips", go =>
 					{
 						for (int id = 101; id <= 110; id++)

@@ -639,7 +639,7 @@ namespace GameServer
 
 		// ---------------------------------------------------------------- result
 
-		/// <summary>Points for [core destroyed, 50 %, 100 %] by the winner (1 attacker / 2 defender) and destroy percent.</summary>
+		/// <summary>The attacker's points for [core destroyed, 50 %, 100 %] when it wins (winner 1) with so many stars; a loss costs 5.</summary>
 		static int[] RankGet(int winner, int stars) { return winner == 1 ? new[] { 10, stars >= 2 ? 5 : 0, stars >= 3 ? 5 : 0 } : new[] { -5, 0, 0 }; }
 
 		/// <summary>The end state into the result: destroy percent over the defender's units that count (detect type 1, 2), stars,
@@ -658,6 +658,7 @@ namespace GameServer
 			int winner = stars > 0 ? 1 : 2;
 			bool pvp = b.Kind == "attack" || b.Kind == "revenge", changes = pvp || b.Kind == "first" || b.Kind == "explore";
 			int[] get = pvp ? RankGet(winner, stars) : new int[3];
+			get[0] = Math.Max(get[0], -(att?.Values.GetValueOrDefault("ranking_point") ?? 0)); // points do not go below 0
 			int[] defGet = get.Select(x => -x).ToArray();
 			var res = new JsonObject
 			{
@@ -679,7 +680,13 @@ namespace GameServer
 			res["attacker_ship_remain_counts"] = Replies.List(ships.Select(x => x.left));
 			int exp = changes ? 5 + 10 * stars : 0;
 			res["attacker_exp"] = exp; res["defender_exp"] = 0;
-			res["before_adjutantexp"] = 0; res["before_adjutantexpmax"] = 0; res["after_adjutantlevel"] = 1; res["after_adjutantexp"] = 0; res["after_adjutantexpmax"] = 0;
+			var adjutant = att?.Adjutants.FirstOrDefault(j => j.Adjutantid == b.AdjutantId); // as it was: no adjutant exp here
+			foreach (string when in new[] { "before", "after" })
+			{
+				res[when + "_adjutantexp"] = adjutant?.Exp ?? 0;
+				res[when + "_adjutantexpmax"] = adjutant?.Expmax ?? 0;
+			}
+			res["after_adjutantlevel"] = adjutant?.Levelno ?? 0;
 			res["before_userexp"] = att?.Values.GetValueOrDefault("userexp") ?? 0;
 			res["before_userexpmax"] = att?.Values.GetValueOrDefault("userexpmax") ?? 0;
 			if (att != null && changes)
@@ -694,7 +701,7 @@ namespace GameServer
 					att.Values["levelup_notify_required"] = 1;
 				}
 				att.Values["userexp"] = e;
-				att.Values["ranking_point"] = Math.Max(0, att.Values.GetValueOrDefault("ranking_point") + get.Sum());
+				att.Values["ranking_point"] = att.Values.GetValueOrDefault("ranking_point") + get.Sum();
 				att.Crystal += sc + bonus; att.Gas += sg + bonus; att.Antimatter += sm;
 				if (b.Kind != "first")
 					foreach (var x in ships)
@@ -747,7 +754,7 @@ namespace GameServer
 			{
 				["i_am_attacker"] = iAmAttacker, ["warsimno"] = b.Warsimno, ["warserver"] = r.ServerUri, ["opponentno"] = opponent.Accountno,
 				["opponentnickname"] = opponent.Nickname, ["regdate"] = r.Now, ["winner"] = res["winner"].DeepClone(), ["destroy_percent"] = percent,
-				["defenderpower"] = defender.Values.GetValueOrDefault("defense_power"), ["attacker_adjutant"] = b.AdjutantId, ["attacker_adjutant_level"] = b.AdjutantId > 0 ? 1 : 0,
+				["defenderpower"] = defender.Values.GetValueOrDefault("defense_power"), ["attacker_adjutant"] = b.AdjutantId, ["attacker_adjutant_level"] = attacker.Adjutants.FirstOrDefault(j => j.Adjutantid == b.AdjutantId)?.Levelno ?? 0,
 				["attacker_ranking"] = attacker.Values.GetValueOrDefault("ranking_point"), ["attacker_ranking_get"] = (int)res["attacker_ranking_get1"] + (int)res["attacker_ranking_get2"] + (int)res["attacker_ranking_get3"],
 				["attacker_rank"] = attacker.Values.GetValueOrDefault("rank"), ["defender_ranking"] = defender.Values.GetValueOrDefault("ranking_point"),
 				["defender_ranking_get"] = (int)res["defender_ranking_get1"] + (int)res["defender_ranking_get2"] + (int)res["defender_ranking_get3"],

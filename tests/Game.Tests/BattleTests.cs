@@ -12,11 +12,12 @@ public class BattleTests
 	const string Result = "UI Root/InstantPanel/PlayResultPopup";
 
 	static PlayInfo Play { get { return GenericSingleton<PlayInfo>.Instance; } }
+	static PlayScript Scene { get { return GameObject.Find("UI Root").GetComponent<PlayScript>(); } }
+
 	static string TutorialXml([System.Runtime.CompilerServices.CallerFilePath] string source = "")
 	{
 		return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(source), "../../src/Assets/Bundles/xml/tutorial.xml");
 	}
-	static PlayScript Scene { get { return GameObject.Find("UI Root").GetComponent<PlayScript>(); } }
 
 	// The attack entry with some fighters in the first slot, the search, the first adjutant offered: the enemy's base in the Play scene.
 	static void SetOut(GameSession game, int fighters, string open = "send UI Root/UI OnClickAttack")
@@ -35,7 +36,7 @@ public class BattleTests
 	static void Warp(GameSession game)
 	{
 		game.Do("send UI Root/UI OnClickReadyBattle");
-		game.Do("send UI Root/Space/PlaySpaceObjectSatellite(Clone) OnClick");
+		game.Do("send UI Root/Space/PlaySpaceObjectCore(Clone) OnClick");
 		game.WaitFor(() => Play.battle_started && Play.first_sync_ok);
 	}
 
@@ -101,8 +102,10 @@ public class BattleTests
 			Assert.Equal("전투시간", game.Label("UI Root/UI/playTimer/lbTimeLabel"));
 			PlaySpaceObject fighters = Scene.attackerPlaySpaceObjects.Values.Single(o => o.unitid == 102);
 			Assert.Equal(5, fighters.next_unit_count);
-			PlaySpaceObject enemyFleet = Scene.defensePlaySpaceObjects.Values.Single(o => o.unitid == 101);
-			enemyFleet.SendMessage("OnClick");
+			string enemy = "UI Root/Space/PlaySpaceObjectShips(Clone)"; // the Rival's fleet, set up before the player's
+			PlaySpaceObject enemyFleet = GameObject.Find(enemy).GetComponent<PlaySpaceObject>();
+			Assert.Equal(new[] { 2, 101 }, new[] { enemyFleet.owner_type, enemyFleet.unitid });
+			game.Do("send " + enemy + " OnClick");
 			game.WaitFor(() => enemyFleet.next_unit_count < 10);
 			Assert.Equal(1, enemyFleet.alive);
 			Assert.Equal(2, Scene.defensePlaySpaceObjects.Values.Count(o => o.unitid == 201 && o.alive == 1));
@@ -126,7 +129,7 @@ public class BattleTests
 			game.Do("send UI Root/InstantPanel/OKCancelPopup OnClickOk");
 			game.WaitFor(() => game.Shows(Result + "/ResultLabel"));
 			Assert.Equal("공격결과 :", game.Label(Result + "/ResultLabel"));
-			Assert.Equal("defeat_title", game.Shows(Result + "/BigTitle") ? GameObject.Find(Result + "/BigTitle").GetComponent<UISprite>().spriteName : "");
+			Assert.Equal("defeat_title", GameObject.Find(Result + "/BigTitle").GetComponent<UISprite>().spriteName);
 			Assert.Equal("0%", game.Label(Result + "/ObjectiveBg/Percent"));
 			string ships = game.Label(Result + "/AttackerShips/PlayResultPopupShip(Clone)/lbShipCount");
 			Assert.EndsWith("/5", ships);
@@ -184,8 +187,8 @@ public class BattleTests
 		}
 	}
 
-	// The first attack's tutorial (the only one not cleared): search_first_enemy leads to an abandoned AI base with the
-	// fighters the tutorial offers, and the tutorial pauses the battle while it explains (pause_battle), then resumes it.
+	// The first attack's tutorial (the only one not cleared): search_first_enemy leads to an abandoned AI base with a
+	// fighter of the 20 the tutorial offers, and in the battle the tutorial pauses it while it explains (pause_battle).
 	[Fact]
 	public void TheFirstAttacksTutorialFightsAnAbandonedBaseAndPausesTheBattle()
 	{
@@ -196,16 +199,25 @@ public class BattleTests
 		{
 			string tutorial = "UI Root/InstantPanel/TutorialFullscreenPopup";
 			game.WaitFor(() => Application.loadedLevelName == "Defense" && game.Shows(tutorial), 40);
-			SetOut(game, 2);
+			game.Do("send UI Root/UI OnClickAttack");
+			game.WaitFor(() => game.Shows(FreeShips + "FreeShip102/Ship"));
+			Assert.Equal("20", game.Label(FreeShips + "FreeShip102/Count"));
+			game.Do("send " + FreeShips + "FreeShip102 OnRepeatClick");
+			game.Do("send " + Entry + " OnClickSearchEnemy");
+			game.WaitFor(() => Application.loadedLevelName == "Play" && game.Shows("UI Root/UI/lbDefenderNickname") && game.Label("UI Root/UI/lbDefenderNickname") != "");
 			Assert.True(Play.is_tutorial_first_attack);
 			Assert.Equal("버려진 본부", game.Label("UI Root/UI/lbDefenderNickname"));
-			game.WaitFor(() => game.Shows(tutorial));
-			game.Do("send " + tutorial + " OnClickBg");
-			game.Do("send " + tutorial + " OnClickBg");
-			game.WaitFor(() => Scene.loading_complete);
+			foreach (string page in new[] { "[aad7c0]크하하! 이 기지는 이제 우리 것이다![-]", "[aad7c0]Commander 사령관님, 반격할 시간입니다.[-]" })
+			{
+				game.WaitFor(() => game.Shows(tutorial) && game.Label(tutorial + "/printingLabel/lbLabel") == page);
+				game.Do("wait 0.8");
+				game.Do("send " + tutorial + " OnClickBg");
+			}
 			Warp(game);
 			game.WaitFor(() => Play.battle_paused);
-			Assert.Equal("[aad7c0]함대가 적에게 다가가고 있습니다.[-]", game.Label(tutorial + "/printingLabel/lbLabel"));
+			game.WaitFor(() => game.Label(tutorial + "/printingLabel/lbLabel") == "[aad7c0]함대가 적에게 다가가고 있습니다.[-]");
+			Assert.True(Play.battle_paused);
+			game.Do("wait 0.8");
 			game.Do("send " + tutorial + " OnClickBg");
 			game.WaitFor(() => !Play.battle_paused);
 		}
@@ -219,7 +231,7 @@ public class BattleTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			game.Do("send UI Root/UI OnClickAttack");
-			game.WaitFor(() => game.Shows(FreeShips + "FreeShip102/Ship"));
+			game.WaitFor(() => game.Shows(FreeShips + "FreeShip102/Ship") && GenericSingleton<UserInfo>.Instance.consumableskillsData.Count > 0);
 			game.Do("send " + Entry + " OnClickSearchEnemy");
 			Assert.Equal("워프할 함대를 편성하지 않았습니다.\n함선을 투입하여 함대를 편성해주세요", game.Label("UI Root/InstantPanel/ConfirmPopup/label"));
 			game.Do("send UI Root/InstantPanel/ConfirmPopup OnClickOk");

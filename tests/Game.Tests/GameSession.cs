@@ -41,6 +41,7 @@ public sealed class GameSession : IDisposable
 		System.Threading.Tasks.Task.Run(() => server.StandardError.ReadToEnd());
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 		Environment.SetEnvironmentVariable("GAME_CACHE_DIR", Path.Combine(dir, "cache"));
+		ClearDataHolders();
 		EngineHost.PlayerPrefsFolder = Path.Combine(dir, "prefs");
 		EngineHost.ResourcesRoot = Path.Combine(root, "src/Assets/Resources");
 		foreach (string key in prefs)
@@ -51,6 +52,13 @@ public sealed class GameSession : IDisposable
 			else PlayerPrefs.SetInt(key, key == "ConfirmDownload" ? 2 : 1);
 		}
 		Boot.Start();
+	}
+
+	// Each session is a new start of the app: its data holders (static) begin empty.
+	public static void ClearDataHolders()
+	{
+		foreach (var t in new[] { typeof(GenericSingleton<UserInfo>), typeof(GenericSingleton<AppInfo>), typeof(GenericSingleton<PlayInfo>), typeof(GenericSingleton<VisitInfo>) })
+			t.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
 	// Runs frames until the condition holds (fails after the timeout).
