@@ -65,7 +65,7 @@ namespace GameServer
 				if (GameData.Unit(ship) == null) continue;
 				var u = UnitForChange(a, ship);
 				u.Level = 1; u.Count = count;
-				a.Values["starport_population_use"] += GameData.Int(GameData.Unit(ship), "population") * count;
+				a.Values["starport_population_use"] += GameData.Population(ship) * count;
 			}
 			var debris = AddDefense(a, 9997, 1, 1, -450, -380); // left by the attack that the opening replays
 			if (debris != null) { debris.Crystal = 300; debris.Gas = 200; }

@@ -89,6 +89,12 @@ namespace GameServer
 			return double.TryParse(a.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : fallback;
 		}
 
+		/// <summary>The rows (root's children) of a data file; none while the file does not exist.</summary>
+		public static IEnumerable<XElement> Rows(string name) { return Xml(name)?.Root?.Elements() ?? Enumerable.Empty<XElement>(); }
+
+		/// <summary>The population a unit takes (unit.xml @population).</summary>
+		public static int Population(int unitid) { return Int(Unit(unitid), "population"); }
+
 		// ---- unit.xml: units/* @id; specialization @specialization_id; level @level, cost_*, build_time, required_research, add_* ----
 
 		public static XElement Unit(int unitid)

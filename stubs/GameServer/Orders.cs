@@ -83,6 +83,16 @@ namespace GameServer
 			return new JsonObject { ["ret"] = ret, ["time"] = r.Now };
 		}
 
+		/// <summary>Spends star credits, the gifted ones first; false, with nothing spent, when there are not enough.</summary>
+		static bool SpendStarcredit(Account a, int cost)
+		{
+			if (a.Starcredit + a.StarcreditGift < cost) return false;
+			int gift = Math.Min(a.StarcreditGift, cost);
+			a.StarcreditGift -= gift;
+			a.Starcredit -= cost - gift;
+			return true;
+		}
+
 		// ---------------------------------------------------------------- launch / account
 
 		/// <summary>ResourceManager: appversion, maintainance, notice_ids/notice_contexts, the bundle catalogue

@@ -96,10 +96,7 @@ namespace GameServer
 			var a = r.Account;
 			var c = Card(a, r.Int("skillcardno"));
 			if (c == null || c.EquippedAdjutantid == 0) return Ok(r, -1);
-			if (a.Starcredit + a.StarcreditGift < 5) return Ok(r, -10002);
-			int gift = Math.Min(5, a.StarcreditGift);
-			a.StarcreditGift -= gift;
-			a.Starcredit -= 5 - gift;
+			if (!SpendStarcredit(a, 5)) return Ok(r, -10002);
 			c.EquippedAdjutantid = c.EquippedAdjutantslot = 0;
 			r.Changed = true;
 			var o = AdjutantReply(r, true);

@@ -83,7 +83,6 @@ namespace GameServer
 			r.Changed = true;
 		}
 
-		static Account AccountOf(ServerState s, long accountno) { return s.Accounts.FirstOrDefault(x => x.Accountno == accountno); }
 
 		// ---------------------------------------------------------------- attack entry
 
@@ -93,7 +92,7 @@ namespace GameServer
 			var o = Ok(r);
 			o["userdata"] = Replies.UserData(a, r.Now);
 			var formations = new JsonArray();
-			foreach (var f in GameData.Xml("formation")?.Root?.Elements() ?? Enumerable.Empty<XElement>())
+			foreach (var f in GameData.Rows("formation"))
 				formations.Add(new JsonObject { ["formationid"] = GameData.Int(f, "id"), ["usable"] = Researched(a, GameData.Int(f, "required_research")) ? 1 : 0 });
 			o["formationdata"] = formations;
 			o["adjutantdata"] = Replies.AdjutantData(a);
@@ -108,12 +107,11 @@ namespace GameServer
 			return code == 0 || ((int?)a.Areas["Planet"]?["research"]?[(code / 100).ToString()]?["level"] ?? 0) >= code % 100;
 		}
 
-		static IEnumerable<XElement> ConsumableSkills() { return GameData.Xml("consumable_skill")?.Root?.Elements() ?? Enumerable.Empty<XElement>(); }
 
 		/// <summary>The level of a tactical item the account has: the highest level row whose research is done (null: none).</summary>
 		static XElement ConsumableLevel(Account a, int id)
 		{
-			var skill = ConsumableSkills().FirstOrDefault(e => GameData.Int(e, "consumable_skill_id") == id);
+			var skill = GameData.Rows("consumable_skill").FirstOrDefault(e => GameData.Int(e, "consumable_skill_id") == id);
 			return skill?.Elements("level").Where(l => Researched(a, GameData.Int(l, "required_research"))).LastOrDefault();
 		}
 
@@ -122,7 +120,7 @@ namespace GameServer
 		{
 			var arr = new JsonArray();
 			var owned = (JsonObject)BattleArea(a)["cskills"];
-			foreach (int id in ConsumableSkills().Select(e => GameData.Int(e, "consumable_skill_id")))
+			foreach (int id in GameData.Rows("consumable_skill").Select(e => GameData.Int(e, "consumable_skill_id")))
 			{
 				var level = ConsumableLevel(a, id);
 				if (level != null) arr.Add(new JsonObject { ["skill_id"] = id, ["skill_level"] = GameData.Int(level, "level"), ["purchase_count"] = (int?)owned[id.ToString()] ?? 0 });
@@ -135,7 +133,7 @@ namespace GameServer
 		{
 			var a = r.Account;
 			int id = r.Int("consumable_skill_id");
-			var skill = ConsumableSkills().FirstOrDefault(e => GameData.Int(e, "consumable_skill_id") == id);
+			var skill = GameData.Rows("consumable_skill").FirstOrDefault(e => GameData.Int(e, "consumable_skill_id") == id);
 			var level = ConsumableLevel(a, id);
 			if (skill == null || level == null) return Ok(r, 0);
 			var owned = (JsonObject)BattleArea(a)["cskills"];
@@ -176,7 +174,7 @@ namespace GameServer
 			else if (kind == "revenge")
 			{
 				var report = Reports(a).FirstOrDefault(x => (long)x["warsimno"] == long.Parse(r.Str("reportwarsimno", "0")) && (int)x["i_am_attacker"] == 0);
-				enemy = report == null ? null : AccountOf(r.State, (long)report["opponentno"]);
+				enemy = report == null ? null : r.State.FindNo((long)report["opponentno"]);
 				if (enemy == null) return Ok(r, -10);
 				if (enemy.Shieldtime > r.Now) return Ok(r, -16);
 				if (enemy.IsWarsim > 0) return Ok(r, -15);
@@ -185,7 +183,7 @@ namespace GameServer
 			}
 			else if (kind == "excersice")
 			{
-				enemy = AccountOf(r.State, long.Parse(r.Str("friendno", "0")));
+				enemy = r.State.FindNo(long.Parse(r.Str("friendno", "0")));
 				if (enemy == null || enemy == a) return Ok(r, -10);
 			}
 			var area = BattleArea(a);
@@ -263,7 +261,7 @@ namespace GameServer
 		static JsonObject GetRevengeInfo(Req r)
 		{
 			var a = r.Account;
-			var enemy = AccountOf(r.State, long.Parse(r.Str("accountno", "0")));
+			var enemy = r.State.FindNo(long.Parse(r.Str("accountno", "0")));
 			if (enemy == null) return Ok(r, 0);
 			Bases.Accrue(enemy, r.Now);
 			var o = Ok(r);
@@ -314,8 +312,8 @@ namespace GameServer
 				if (b.SkillCount == 0) b.SkillId = 0;
 			}
 			SaveBattle(r, keeper, b);
-			var att = AccountOf(r.State, b.Attacker);
-			var def = AccountOf(r.State, b.Defender);
+			var att = r.State.FindNo(b.Attacker);
+			var def = r.State.FindNo(b.Defender);
 			var s = new JsonObject { ["regtime"] = b.Regtime };
 			Side(s, "attacker", att, r.Now);
 			Side(s, "defender", def, r.Now);
@@ -464,7 +462,7 @@ namespace GameServer
 			b.Started = 1;
 			b.ClockMs = Environment.TickCount64;
 			a.IsWarsim = 1;
-			var def = AccountOf(r.State, b.Defender);
+			var def = r.State.FindNo(b.Defender);
 			if (def != null) def.IsWarsim = 1;
 			SaveBattle(r, keeper, b);
 			return Ok(r);
@@ -649,8 +647,8 @@ namespace GameServer
 		/// opening only leaves its reports.</summary>
 		static void Finish(Req r, Battle b)
 		{
-			var att = AccountOf(r.State, b.Attacker);
-			var def = AccountOf(r.State, b.Defender);
+			var att = r.State.FindNo(b.Attacker);
+			var def = r.State.FindNo(b.Defender);
 			var counted = b.Units.Where(u => u.Owner == 2 && u.Level > 0 && (u.Detect == 1 || u.Detect == 2)).ToList();
 			int percent = counted.Count == 0 ? 0 : (int)Math.Round(counted.Count(u => u.Alive == 0) * 100.0 / counted.Count);
 			bool core = b.Units.Where(u => u.Owner == 2 && (u.Id == 1001 || (u.Id >= 1005 && u.Id <= 1008))).All(u => u.Alive == 0);

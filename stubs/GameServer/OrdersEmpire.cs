@@ -111,13 +111,12 @@ namespace GameServer
 			return book.Empires.FirstOrDefault(e => e.Members.Any(m => m.Accountno == r.Account.Accountno && m.IsMember == 1));
 		}
 
-		static Account EmpireAccount(Req r, long accountno) { return r.State.Accounts.FirstOrDefault(x => x.Accountno == accountno); }
 
 		static bool RulesEmpire(EmpireRow e, long accountno) { return e.Emperor == accountno || e.Ministers.Contains(accountno); }
 
 		static int EmpireScore(Req r, EmpireRow e)
 		{
-			return e.Members.Where(m => m.IsMember == 1).Sum(m => EmpireAccount(r, m.Accountno)?.Values.GetValueOrDefault("ranking_point") ?? 0);
+			return e.Members.Where(m => m.IsMember == 1).Sum(m => r.State.FindNo(m.Accountno)?.Values.GetValueOrDefault("ranking_point") ?? 0);
 		}
 
 		static void EmpireMark(JsonObject o, EmpireRow e)
@@ -166,7 +165,7 @@ namespace GameServer
 				messages.Add(new JsonObject
 				{
 					["messageno"] = m.Messageno, ["accountno"] = m.Accountno, ["warsimno"] = m.Warsimno,
-					["nickname"] = EmpireAccount(r, m.Accountno)?.Nickname ?? "", ["message"] = m.Message, ["regdate"] = m.Regdate,
+					["nickname"] = r.State.FindNo(m.Accountno)?.Nickname ?? "", ["message"] = m.Message, ["regdate"] = m.Regdate,
 				});
 				if (m.Warsimno > 0 && e.Reports[m.Warsimno.ToString()] is JsonNode report) reports.Add(report.DeepClone());
 			}
@@ -284,7 +283,7 @@ namespace GameServer
 			EmpireMark(info, e);
 			bool inside = EmpireOf(r, book) == e;
 			var members = new JsonArray();
-			foreach (var (m, a) in e.Members.Where(m => m.IsMember == 1 || inside).Select(m => (m, EmpireAccount(r, m.Accountno)))
+			foreach (var (m, a) in e.Members.Where(m => m.IsMember == 1 || inside).Select(m => (m, r.State.FindNo(m.Accountno)))
 				.Where(x => x.Item2 != null).OrderByDescending(x => x.Item2.Values.GetValueOrDefault("ranking_point")))
 			{
 				members.Add(new JsonObject
@@ -347,7 +346,7 @@ namespace GameServer
 			long me = r.Account.Accountno;
 			if (e == null || e.Empireno.ToString() != r.Str("empireno")) return Ok(r, 0);
 			var target = e.Members.FirstOrDefault(m => m.Accountno.ToString() == r.Str("accountno"));
-			var account = target == null ? null : EmpireAccount(r, target.Accountno);
+			var account = target == null ? null : r.State.FindNo(target.Accountno);
 			if (account == null || account.Accountno == me) return Ok(r, 0);
 			if (emperorOnly ? e.Emperor != me : !RulesEmpire(e, me)) return Ok(r, -112);
 			bool applicant = target.IsMember == 0;

@@ -108,7 +108,6 @@ namespace GameServer
 			if (time <= 0) Bases.FinishConstruction(a, d);
 		}
 
-		static int HbPopulation(int unitid) { return GameData.Int(GameData.Unit(unitid), "population"); }
 
 		// ---------------------------------------------------------------- orders
 
@@ -144,7 +143,7 @@ namespace GameServer
 				var row = HbLevelRow(unitid, 1);
 				if (row == null) return Ok(r, 0);
 				if (GameData.Int(GameData.Unit(unitid), "limit_maxcount") > 0 && a.Defense.Count(x => x.Unitid == unitid) >= Bases.UnitOf(a, unitid).Maxcount) return Ok(r, -100);
-				if (unitid > 200 && unitid < 300 && Bases.SatellitePopulation(a) + HbPopulation(unitid) > a.Values.GetValueOrDefault("defense_population_max")) return Ok(r, -101);
+				if (unitid > 200 && unitid < 300 && Bases.SatellitePopulation(a) + GameData.Population(unitid) > a.Values.GetValueOrDefault("defense_population_max")) return Ok(r, -101);
 				int refused = HbPay(a, row);
 				if (refused < 0) return Ok(r, refused);
 				d = Bases.Place(a, unitid, 0, 1, r.Int("x"), r.Int("y"));
@@ -177,10 +176,7 @@ namespace GameServer
 			var d = HbUnit(r);
 			if (d == null || d.UpgradeCompleteTime <= 0) return Ok(r, 0);
 			int price = Math.Max(1, (d.UpgradeCompleteTime - r.Now + 59) / 60); // the client's (seconds left / 60) + 1 of its fractional seconds
-			if (a.Starcredit + a.StarcreditGift < price) return Ok(r, -10002);
-			int fromGift = Math.Min(a.StarcreditGift, price);
-			a.StarcreditGift -= fromGift;
-			a.Starcredit -= price - fromGift;
+			if (!SpendStarcredit(a, price)) return Ok(r, -10002);
 			Bases.FinishConstruction(a, d);
 			r.Changed = true;
 			var o = HbReply(r, d.Unitno);
@@ -227,8 +223,8 @@ namespace GameServer
 			var d = HbUnit(r);
 			if (d == null || d.Unitid <= 200 || d.Unitid >= 300 || d.UpgradeCompleteTime > 0) return Ok(r, 0);
 			var storage = (JsonArray)HbArea(a)["storage"];
-			int used = storage.Sum(s => HbPopulation((int)s["unitid"]) * (int)s["unitcount"]);
-			if (used + HbPopulation(d.Unitid) * d.Unitcount > a.Values.GetValueOrDefault("storage_population_max") + a.Values.GetValueOrDefault("storage_population_max_add"))
+			int used = storage.Sum(s => GameData.Population((int)s["unitid"]) * (int)s["unitcount"]);
+			if (used + GameData.Population(d.Unitid) * d.Unitcount > a.Values.GetValueOrDefault("storage_population_max") + a.Values.GetValueOrDefault("storage_population_max_add"))
 				return Ok(r, -8);
 			var row = storage.FirstOrDefault(s => (int)s["unitid"] == d.Unitid && (int)s["unitlevel"] == d.Unitlevel);
 			if (row == null) storage.Add(new JsonObject { ["unitid"] = d.Unitid, ["unitlevel"] = d.Unitlevel, ["unitcount"] = d.Unitcount });
@@ -255,7 +251,7 @@ namespace GameServer
 			int unitid = r.Int("unitid");
 			var row = storage.FirstOrDefault(s => (int)s["unitid"] == unitid && (int)s["unitlevel"] == r.Int("unitlevel"));
 			if (row == null) return Ok(r, 0);
-			if (Bases.SatellitePopulation(a) + HbPopulation(unitid) > a.Values.GetValueOrDefault("defense_population_max")) return Ok(r, -8);
+			if (Bases.SatellitePopulation(a) + GameData.Population(unitid) > a.Values.GetValueOrDefault("defense_population_max")) return Ok(r, -8);
 			row["unitcount"] = (int)row["unitcount"] - 1;
 			if ((int)row["unitcount"] <= 0) storage.Remove(row);
 			var d = Bases.Place(a, unitid, r.Int("unitlevel"), 1, r.Int("x"), r.Int("y"));
@@ -273,7 +269,7 @@ namespace GameServer
 			int unitid = r.Int("unitid"), count = r.Int("unitcount");
 			if (d == null || !(d.Unitid == 0 || d.Unitid > 100 && d.Unitid < 200) || count < 0 || count > 0 && (unitid <= 100 || unitid >= 200)) return Ok(r, 0);
 			int free = count == 0 ? 0 : Bases.UnitOf(a, unitid).Count + (unitid == d.Unitid ? d.Unitcount : 0);
-			if (count > free || count * HbPopulation(unitid) > a.Values.GetValueOrDefault("defense_fleet_population_max")) return Ok(r, 0);
+			if (count > free || count * GameData.Population(unitid) > a.Values.GetValueOrDefault("defense_fleet_population_max")) return Ok(r, 0);
 			if (d.Unitid > 0) Bases.UnitForChange(a, d.Unitid).Count += d.Unitcount;
 			if (count > 0) Bases.UnitForChange(a, unitid).Count -= count;
 			d.Unitid = count > 0 ? unitid : 0;

@@ -44,9 +44,8 @@ namespace GameServer
 			return m;
 		}
 
-		static IEnumerable<XElement> MissionRows() { return GameData.Xml("mission")?.Root?.Elements() ?? Enumerable.Empty<XElement>(); }
 
-		static XElement MissionRow(int type) { return MissionRows().FirstOrDefault(e => GameData.Int(e, "mission_type") == type); }
+		static XElement MissionRow(int type) { return GameData.Rows("mission").FirstOrDefault(e => GameData.Int(e, "mission_type") == type); }
 
 		static List<int> RequiredShips(XElement row)
 		{
@@ -66,7 +65,7 @@ namespace GameServer
 			o["adjutantdata"] = Replies.AdjutantData(a);
 			o["unitdata"] = Replies.UnitData(a);
 			var list = new JsonArray();
-			foreach (var row in MissionRows())
+			foreach (var row in GameData.Rows("mission"))
 			{
 				int type = GameData.Int(row, "mission_type");
 				var run = running[type.ToString()];
@@ -130,10 +129,7 @@ namespace GameServer
 			var run = MissionArea(a)["running"][type.ToString()];
 			if (run == null) return Ok(r, -1);
 			int cost = Math.Max(0, (int)run["mission_time"] - r.Now - 1) / 60 + 1; // whole seconds left, as the client counts them
-			if (a.Starcredit + a.StarcreditGift < cost) return Ok(r, -10002);
-			int gift = Math.Min(cost, a.StarcreditGift);
-			a.StarcreditGift -= gift;
-			a.Starcredit -= cost - gift;
+			if (!SpendStarcredit(a, cost)) return Ok(r, -10002);
 			FinishMission(r, type);
 			var o = MissionReply(r);
 			o["userdata"]["starcredit_changed"] = 1;
@@ -171,9 +167,8 @@ namespace GameServer
 
 		// ---------------------------------------------------------------- explore
 
-		static IEnumerable<XElement> ExploreRows() { return GameData.Xml("explore2")?.Root?.Elements() ?? Enumerable.Empty<XElement>(); }
 
-		static XElement ExploreRow(int id) { return ExploreRows().FirstOrDefault(e => GameData.Int(e, "exploreid") == id); }
+		static XElement ExploreRow(int id) { return GameData.Rows("explore2").FirstOrDefault(e => GameData.Int(e, "exploreid") == id); }
 
 		static int Cleared(Account a, int exploreid) { return (int?)MissionArea(a)["explore"][exploreid.ToString()] ?? 0; }
 
@@ -183,7 +178,7 @@ namespace GameServer
 			var o = Ok(r);
 			o["userdata"] = Replies.UserData(r.Account, r.Now);
 			var list = new JsonArray();
-			foreach (var e in ExploreRows().Where(e => (string)e.Attribute("exploretype") != "empire" && (string)e.Attribute("locked") != "true"))
+			foreach (var e in GameData.Rows("explore2").Where(e => (string)e.Attribute("exploretype") != "empire" && (string)e.Attribute("locked") != "true"))
 				list.Add(new JsonObject { ["exploreid"] = GameData.Int(e, "exploreid"), ["cleared_stageid"] = Cleared(r.Account, GameData.Int(e, "exploreid")) });
 			o["exploredata"] = list;
 			return o;
@@ -318,7 +313,7 @@ namespace GameServer
 			if (r.Account.Empireno > 0 && EmpireState(run, r.Now) != 0)
 				foreach (var p in Plays(run).Where(p => (int)p["stageid"] == stageid).OrderByDescending(p => (int)p["regtime"]))
 				{
-					var m = r.State.Accounts.FirstOrDefault(x => x.Accountno == (long)p["accountno"]);
+					var m = r.State.FindNo((long)p["accountno"]);
 					list.Add(new JsonObject
 					{
 						["warsimno"] = (long)p["warsimno"], ["warserver"] = r.ServerUri, ["regtime"] = (int)p["regtime"], ["success"] = (int)p["success"],

@@ -47,7 +47,6 @@ namespace GameServer
 
 		static void AddUse(Account a, string value, int add) { a.Values[value] = Math.Max(0, a.Values.GetValueOrDefault(value) + add); }
 
-		static IEnumerable<XElement> XmlRows(string file) { return GameData.Xml(file)?.Root?.Elements() ?? Enumerable.Empty<XElement>(); }
 
 		/// <summary>Takes the costs of a row (energy, crystal, gas, antimatter under the given attribute names, times count):
 		/// -1 when paid, else which one is lacking (0 energy, 1 crystal, 2 gas, 3 antimatter), nothing taken.</summary>
@@ -74,13 +73,7 @@ namespace GameServer
 		/// so a second less), gifts spent first. False when the account lacks them.</summary>
 		static bool PayStarcredit(Req r, int secondsLeft)
 		{
-			var a = r.Account;
-			int cost = Math.Max(0, secondsLeft - 1) / 60 + 1;
-			if (a.Starcredit + a.StarcreditGift < cost) return false;
-			int gift = Math.Min(a.StarcreditGift, cost);
-			a.StarcreditGift -= gift;
-			a.Starcredit -= cost - gift;
-			return true;
+			return SpendStarcredit(r.Account, Math.Max(0, secondsLeft - 1) / 60 + 1);
 		}
 
 		/// <summary>Finishes what has run out by now: constructions, researches and produced ships (called by Bases.Accrue).</summary>
@@ -96,7 +89,7 @@ namespace GameServer
 				FinishResearch(a, int.Parse(kv.Key));
 			foreach (var q in ProduceQueues(a))
 			{
-				int unitid = Num(q, "unitid"), next = Num(q, "next"), pop = GameData.Int(GameData.Unit(unitid), "population");
+				int unitid = Num(q, "unitid"), next = Num(q, "next"), pop = GameData.Population(unitid);
 				while (Num(q, "count") > 0 && next > 0 && next <= now)
 				{
 					ShipsDone(a, unitid, 1, pop);
@@ -113,7 +106,7 @@ namespace GameServer
 
 		static XElement BuildingLevel(int id, int level)
 		{
-			return XmlRows("buildings").FirstOrDefault(b => GameData.Int(b, "id") == id)?.Elements("level").FirstOrDefault(l => GameData.Int(l, "no") == level);
+			return GameData.Rows("buildings").FirstOrDefault(b => GameData.Int(b, "id") == id)?.Elements("level").FirstOrDefault(l => GameData.Int(l, "no") == level);
 		}
 
 		/// <summary>PopupBuild's reply: userdata and buildingdata (every building of buildings.xml, level 0 until built).</summary>
@@ -123,7 +116,7 @@ namespace GameServer
 			var o = Ok(r, ret);
 			o["userdata"] = Replies.UserData(a, r.Now);
 			var table = PlanetArea(a, "buildings");
-			var ids = XmlRows("buildings").Select(b => GameData.Int(b, "id")).ToList();
+			var ids = GameData.Rows("buildings").Select(b => GameData.Int(b, "id")).ToList();
 			var slots = ids.Select(id => LevelSlot(table, id)).ToList();
 			o["buildingdata"] = new JsonObject
 			{
@@ -203,7 +196,7 @@ namespace GameServer
 
 		static XElement ResearchRow(int id, int level)
 		{
-			return XmlRows("research").FirstOrDefault(x => GameData.Int(x, "id") == id && GameData.Int(x, "level") == level);
+			return GameData.Rows("research").FirstOrDefault(x => GameData.Int(x, "id") == id && GameData.Int(x, "level") == level);
 		}
 
 		static JsonObject ResearchReply(Req r, int ret, bool units)
@@ -369,7 +362,7 @@ namespace GameServer
 			int ret = queueno < 0 || queueno >= qs.Count || (Num(qs[queueno], "count") > 0 && Num(qs[queueno], "unitid") != unitid) ? -1 : row == null ? -6 : 1;
 			if (ret == 1)
 			{
-				int pop = a.Values.GetValueOrDefault("starport_population_use") + count * GameData.Int(GameData.Unit(unitid), "population")
+				int pop = a.Values.GetValueOrDefault("starport_population_use") + count * GameData.Population(unitid)
 					+ qs.Sum(q => Num(q, "count") * GameData.Int(GameData.Unit(Num(q, "unitid")), "population"));
 				if (pop > a.Values.GetValueOrDefault("starport_population_max") + a.Values.GetValueOrDefault("starport_population_max_add")) ret = -8;
 			}
@@ -413,7 +406,7 @@ namespace GameServer
 			var q = qs[queueno];
 			int count = Num(q, "count");
 			if (!PayStarcredit(r, Num(q, "next") - r.Now + ShipBuildTime(a, unitid) * (count - 1))) return ShipyardReply(r, -10002);
-			ShipsDone(a, unitid, count, GameData.Int(GameData.Unit(unitid), "population"));
+			ShipsDone(a, unitid, count, GameData.Population(unitid));
 			q["unitid"] = 0; q["count"] = 0; q["next"] = 0;
 			a.Values["produce_queue_use"] = qs.Count(x => Num(x, "count") > 0);
 			var o = ShipyardReply(r, 1);

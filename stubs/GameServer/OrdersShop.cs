@@ -181,12 +181,7 @@ namespace GameServer
 			var o = Ok(r);
 			int ret = GiveShopItem(r, row, o);
 			if (ret <= 0) return Ok(r, ret);
-			if (type == "starcredit")
-			{
-				int gift = Math.Min(a.StarcreditGift, price);
-				a.StarcreditGift -= gift;
-				a.Starcredit -= price - gift;
-			}
+			if (type == "starcredit") SpendStarcredit(a, price);
 			else if (type == "crystal") a.Crystal -= price;
 			else if (type == "gas") a.Gas -= price;
 			else if (type == "antimatter") a.Antimatter -= price;

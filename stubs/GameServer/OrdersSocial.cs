@@ -87,7 +87,7 @@ namespace GameServer
 		{
 			EmpireBookOf(r);
 			long no = long.TryParse(r.Str(field), out long n) ? n : 0;
-			return r.State.Accounts.FirstOrDefault(x => x.Accountno == no);
+			return r.State.FindNo(no);
 		}
 
 		static int Value(Account a, string name) { return a.Values.GetValueOrDefault(name); }
@@ -112,7 +112,7 @@ namespace GameServer
 			var arr = new JsonArray();
 			foreach (var kv in Part(r, a, part))
 			{
-				var other = r.State.Accounts.FirstOrDefault(x => x.Accountno.ToString() == kv.Key);
+				var other = r.State.FindNo(long.Parse(kv.Key));
 				if (other != null) arr.Add(FriendRow(r, other, kv.Value));
 			}
 			return arr;
@@ -366,7 +366,6 @@ namespace GameServer
 
 		// ---------------------------------------------------------------- fleet support
 
-		static int Population(int unitid) { return GameData.Int(GameData.Unit(unitid), "population"); }
 
 		/// <summary>The account's support slot, emptied when the supporting ships' time is over.</summary>
 		static JsonObject SupportOf(Req r, Account a)
@@ -386,7 +385,7 @@ namespace GameServer
 		/// <summary>The friends who ask for ships (none of their friends has sent any yet).</summary>
 		static List<Account> FriendsAsking(Req r, Account a)
 		{
-			return Part(r, a, "friends").Select(kv => r.State.Accounts.FirstOrDefault(x => x.Accountno.ToString() == kv.Key))
+			return Part(r, a, "friends").Select(kv => r.State.FindNo(long.Parse(kv.Key)))
 				.Where(f => f != null && ((int?)SupportOf(r, f)["ship_id"] ?? 0) > 0 && ((int?)SupportOf(r, f)["count"] ?? 0) == 0).ToList();
 		}
 
@@ -401,7 +400,7 @@ namespace GameServer
 		{
 			var a = r.Account;
 			var s = SupportOf(r, a);
-			var from = r.State.Accounts.FirstOrDefault(x => x.Accountno == ((long?)s["friendno"] ?? 0)); // the friend whose ships are here
+			var from = r.State.FindNo((long?)s["friendno"] ?? 0); // the friend whose ships are here
 			var arr = new JsonArray
 			{
 				new JsonObject
@@ -430,7 +429,7 @@ namespace GameServer
 			var s = SupportOf(r, a);
 			s["ship_id"] = shipId;
 			s["friendno"] = from.Accountno;
-			s["count"] = Value(a, "support_population_max") / Population(shipId);
+			s["count"] = Value(a, "support_population_max") / GameData.Population(shipId);
 			a.SupportRemainTime = r.Now + SupportSeconds;
 			s["spec"] = spec;
 			s["level"] = level;
@@ -447,11 +446,11 @@ namespace GameServer
 			var a = r.Account;
 			var s = SupportOf(r, a);
 			int ship = r.Int("ship_id");
-			if (((int?)s["ship_id"] ?? 0) > 0 || ship < 101 || ship > 199 || Population(ship) <= 0) return SupportReply(r, -1);
+			if (((int?)s["ship_id"] ?? 0) > 0 || ship < 101 || ship > 199 || GameData.Population(ship) <= 0) return SupportReply(r, -1);
 			s["ship_id"] = ship;
 			r.Changed = true;
 			var rival = r.State.Rival;
-			if (rival != null && rival != a && Has(r, a, rival, "friends") && Value(a, "support_population_max") / Population(ship) > 0)
+			if (rival != null && rival != a && Has(r, a, rival, "friends") && Value(a, "support_population_max") / GameData.Population(ship) > 0)
 				Supply(r, a, rival, ship, GameData.FirstSpecialization(ship), Math.Max(1, Bases.UnitOf(rival, ship).Level));
 			return SupportReply(r, 1);
 		}
@@ -483,7 +482,7 @@ namespace GameServer
 			if (ship == 0) return SupportReply(r, -11);
 			if (((int?)s["count"] ?? 0) > 0) return SupportReply(r, -12);
 			var mine = Bases.UnitOf(a, ship);
-			int need = Value(b, "support_population_max") / Population(ship);
+			int need = Value(b, "support_population_max") / GameData.Population(ship);
 			if (need <= 0 || mine.Count < need) return SupportReply(r, 0);
 			Bases.UnitForChange(a, ship).Count -= need;
 			Supply(r, b, a, ship, mine.SpecializationId, mine.Level);

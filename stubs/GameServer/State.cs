@@ -105,6 +105,7 @@ namespace GameServer
 		}
 
 		public Account Find(string uuid) { return Accounts.FirstOrDefault(a => a.Uuid == uuid); }
+		public Account FindNo(long accountno) { return Accounts.FirstOrDefault(a => a.Accountno == accountno); }
 
 		[System.Text.Json.Serialization.JsonIgnore] public Account Rival { get { return Find(RivalUuid); } }
 
