@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -15,8 +14,6 @@ public class AdjutantsTests
 	const string CardInfo = P + "AdjutantSkillcardInfoPopup";
 
 	static UserInfo User { get { return GenericSingleton<UserInfo>.Instance; } }
-
-	static string Here([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
 	static void OpenAdjutants(GameSession game)
 	{
@@ -39,10 +36,7 @@ public class AdjutantsTests
 	[Fact]
 	public void ANewCommanderChoosesTheFirstAdjutant()
 	{
-		var prefs = System.Xml.Linq.XDocument.Load(Path.Combine(Here(), "../../src/Assets/Bundles/xml/tutorial.xml")).Root.Elements()
-			.Select(e => "Tutorial_" + e.Attribute("tutorial_name").Value).Where(n => n != "Tutorial_controlcenter")
-			.Concat(new[] { "ConfirmContract", "SignInMode", "ConfirmDownload" }).ToArray();
-		using (var game = new GameSession("", prefs))
+		using (var game = new GameSession("", GameSession.ReturningDevice("controlcenter")))
 		{
 			string input = P + "IntroNicknamePopup/inputLabel";
 			game.WaitFor(() => game.Shows(input), 40);

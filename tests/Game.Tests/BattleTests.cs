@@ -14,11 +14,6 @@ public class BattleTests
 	static PlayInfo Play { get { return GenericSingleton<PlayInfo>.Instance; } }
 	static PlayScript Scene { get { return GameObject.Find("UI Root").GetComponent<PlayScript>(); } }
 
-	static string TutorialXml([System.Runtime.CompilerServices.CallerFilePath] string source = "")
-	{
-		return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(source), "../../src/Assets/Bundles/xml/tutorial.xml");
-	}
-
 	// The attack entry with some fighters in the first slot, the search, the first adjutant offered: the enemy's base in the Play scene.
 	static void SetOut(GameSession game, int fighters, string open = "send UI Root/UI OnClickAttack")
 	{
@@ -192,10 +187,7 @@ public class BattleTests
 	[Fact]
 	public void TheFirstAttacksTutorialFightsAnAbandonedBaseAndPausesTheBattle()
 	{
-		var prefs = System.Xml.Linq.XDocument.Load(TutorialXml()).Root.Elements()
-			.Select(t => "Tutorial_" + t.Attribute("tutorial_name").Value).Where(t => t != "Tutorial_firstattack" && t != "Tutorial_play")
-			.Concat(new[] { "ConfirmContract", "SignInMode", "ConfirmDownload" }).ToArray();
-		using (var game = new GameSession("Commander", prefs))
+		using (var game = new GameSession("Commander", GameSession.ReturningDevice("firstattack", "play")))
 		{
 			string tutorial = "UI Root/InstantPanel/TutorialFullscreenPopup";
 			game.WaitFor(() => Application.loadedLevelName == "Defense" && game.Shows(tutorial), 40);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using GamePlayer;
@@ -17,13 +18,22 @@ public sealed class GameSession : IDisposable
 	readonly Process server;
 	readonly string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
-	// A returning player's device: terms agreed, guest sign-in, bundles confirmed and every tutorial cleared;
-	// the account has a nickname, so the program goes straight to the home base.
+	// A returning player's device (every tutorial cleared); the account has a nickname, so the program goes straight
+	// to the home base.
 	public static GameSession AtHomeBase()
 	{
-		var game = new GameSession("Commander", "ConfirmContract", "SignInMode", "ConfirmDownload", "Tutorial_*");
+		var game = new GameSession("Commander", ReturningDevice());
 		game.WaitFor(() => Application.loadedLevelName == "Defense" && game.Shows("UI Root/UI"), 40);
 		return game;
+	}
+
+	// A returning player's device's prefs: terms agreed, guest sign-in, bundles confirmed and every tutorial cleared
+	// but the given ones.
+	public static string[] ReturningDevice(params string[] openTutorials)
+	{
+		return System.Xml.Linq.XDocument.Load(Path.Combine(root, "src/Assets/Bundles/xml/tutorial.xml")).Root.Elements()
+			.Select(e => e.Attribute("tutorial_name").Value).Where(n => !openTutorials.Contains(n)).Select(n => "Tutorial_" + n)
+			.Concat(new[] { "ConfirmContract", "SignInMode", "ConfirmDownload" }).ToArray();
 	}
 
 	public GameSession(string nickname = "", params string[] prefs)
@@ -44,13 +54,7 @@ public sealed class GameSession : IDisposable
 		ClearDataHolders();
 		EngineHost.PlayerPrefsFolder = Path.Combine(dir, "prefs");
 		EngineHost.ResourcesRoot = Path.Combine(root, "src/Assets/Resources");
-		foreach (string key in prefs)
-		{
-			if (key == "Tutorial_*")
-				foreach (var name in System.Xml.Linq.XDocument.Load(Path.Combine(root, "src/Assets/Bundles/xml/tutorial.xml")).Root.Elements())
-					PlayerPrefs.SetInt("Tutorial_" + name.Attribute("tutorial_name").Value, 1);
-			else PlayerPrefs.SetInt(key, key == "ConfirmDownload" ? 2 : 1);
-		}
+		foreach (string key in prefs) PlayerPrefs.SetInt(key, key == "ConfirmDownload" ? 2 : 1);
 		Boot.Start();
 	}
 

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -14,16 +13,6 @@ public class SettingsTests
 	const string Page = P + "TutorialFullscreenPopup";
 
 	static UserInfo User { get { return GenericSingleton<UserInfo>.Instance; } }
-
-	// The device's prefs with every tutorial cleared except the given ones.
-	static string[] TutorialsLeft(params string[] open)
-	{
-		return System.Xml.Linq.XDocument.Load(Path.Combine(Here(), "../../src/Assets/Bundles/xml/tutorial.xml")).Root.Elements()
-			.Select(e => e.Attribute("tutorial_name").Value).Where(n => !open.Contains(n)).Select(n => "Tutorial_" + n)
-			.Concat(new[] { "ConfirmContract", "SignInMode", "ConfirmDownload" }).ToArray();
-	}
-
-	static string Here([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
 	static void AtHomeBase(GameSession game)
 	{
@@ -214,7 +203,7 @@ public class SettingsTests
 	[Fact]
 	public void ATutorialGuidesStepByStepAndIsKeptClearedOnTheDevice()
 	{
-		using (var game = new GameSession("Commander", TutorialsLeft("quest", "rank")))
+		using (var game = new GameSession("Commander", GameSession.ReturningDevice("quest", "rank")))
 		{
 			AtHomeBase(game);
 			game.WaitFor(() => game.Shows(Page + "/printingLabel"));
@@ -252,7 +241,7 @@ public class SettingsTests
 	{
 		GameSession game;
 		System.Environment.SetEnvironmentVariable("GAMESERVER_USERLEVEL", "5");
-		try { game = new GameSession("Commander", TutorialsLeft("firstskillcard", "congratulationplayer5")); }
+		try { game = new GameSession("Commander", GameSession.ReturningDevice("firstskillcard", "congratulationplayer5")); }
 		finally { System.Environment.SetEnvironmentVariable("GAMESERVER_USERLEVEL", null); }
 		using (game)
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -18,11 +17,6 @@ public class ShopTests
 	{
 		GameObject.Find(list).GetComponentsInChildren<T>().First(which).gameObject.SendMessage(method);
 		game.Do("wait 0.05");
-	}
-
-	static string TutorialXml([System.Runtime.CompilerServices.CallerFilePath] string source = "")
-	{
-		return Path.Combine(Path.GetDirectoryName(source), "../../src/Assets/Bundles/xml/tutorial.xml");
 	}
 
 	static void OpenShop(GameSession game, string button)
@@ -217,10 +211,7 @@ public class ShopTests
 	[Fact]
 	public void ARecommenderIsNamedOnce()
 	{
-		string[] prefs = XDocument.Load(TutorialXml()).Root.Elements()
-			.Select(e => "Tutorial_" + e.Attribute("tutorial_name").Value).Where(n => n != "Tutorial_check_recommend")
-			.Concat(new[] { "ConfirmContract", "SignInMode", "ConfirmDownload" }).ToArray();
-		using (var game = new GameSession("Commander", prefs))
+		using (var game = new GameSession("Commander", GameSession.ReturningDevice("check_recommend")))
 		{
 			string popup = "UI Root/InstantPanel/RecommenderInputPopup";
 			game.WaitFor(() => {
