@@ -158,10 +158,19 @@ namespace GamePlayer
 		static string Send(string rest)
 		{
 			string[] p = SplitPath(rest, 3);
-			GameObject go = GameObject.Find(p[0]);
+			GameObject go = Find(p[0]);
 			if (go == null) return "no object " + p[0] + "\n";
 			if (p.Length < 2) return "send <path> <Method> [argument]\n";
-			object arg = p.Length > 2 ? Argument(go, p[1], p[2]) : null;
+			// the Java side's message (the store's answer) is not a tap
+			if (p[1] == "JavaCallback") return "JavaCallback is the store's answer, not a tap\n";
+			object arg = null;
+			if (p.Length > 2)
+			{
+				try { arg = Argument(go, p[1], p[2]); }
+				catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) { return "cannot convert " + p[2] + ": " + e.Message + "\n"; }
+			}
+			// the pointer is where a finger on that object would be
+			if (UICamera.currentCamera != null) EngineHost.PointerPosition = UICamera.currentCamera.WorldToScreenPoint(go.transform.position);
 			if (arg == null) go.SendMessage(p[1]); else go.SendMessage(p[1], arg);
 			EngineHost.RunFrame();
 			return "";
@@ -170,23 +179,27 @@ namespace GamePlayer
 		static string Input(string rest)
 		{
 			string[] p = SplitPath(rest, 2);
-			GameObject go = GameObject.Find(p[0]);
-			UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+			GameObject go = Find(p[0]);
+			if (go == null) return "no object " + p[0] + "\n";
+			UIInput input = go.GetComponent<UIInput>();
 			if (input == null) return "no input " + p[0] + "\n";
 			input.value = p.Length > 1 ? p[1] : "";
 			EngineHost.RunFrame();
 			return "";
 		}
 
-		// A path may hold spaces ("UI Root/..."): it runs up to the first word after a '/'-free word boundary that names no child.
+		// A path may hold spaces ("UI Root/..."): it is the longest run of words that names an object, and never shorter
+		// than its first run of words that hold a '/'.
 		static string[] SplitPath(string rest, int parts)
 		{
 			string[] words = rest.Split(' ');
-			int n = words.Length;
-			for (int i = n; i >= 1; i--)
+			int n = words.Length, shortest = 1, first = Array.FindIndex(words, w => w.Contains('/'));
+			if (first >= 0)
+				for (shortest = first + 1; shortest < n && words[shortest].Contains('/'); shortest++) { }
+			for (int i = n; i >= shortest; i--)
 			{
 				string path = string.Join(" ", words, 0, i);
-				if (GameObject.Find(path) != null)
+				if (Find(path) != null)
 				{
 					var result = new List<string> { path };
 					if (i < n)
@@ -201,10 +214,37 @@ namespace GamePlayer
 					return result.ToArray();
 				}
 			}
-			return new[] { rest };
+			return new[] { string.Join(" ", words, 0, Math.Min(shortest, n)) };
 		}
 
-		// The argument as the receiving method takes it.
+		// An active object by path, as GameObject.Find; a step "name#n" is the n-th of the active siblings of that name.
+		public static GameObject Find(string path)
+		{
+			int numbered = path.IndexOf('#');
+			if (numbered < 0) return GameObject.Find(path);
+			int cut = path.LastIndexOf('/', numbered);
+			GameObject go = cut < 0 ? null : GameObject.Find(path.Substring(0, cut));
+			if (cut >= 0 && go == null) return null;
+			foreach (string step in path.Substring(cut + 1).Split('/'))
+			{
+				string[] nameAndNumber = step.Split('#');
+				int number = 1;
+				if (nameAndNumber.Length > 1 && !int.TryParse(nameAndNumber[1], out number)) return null;
+				IEnumerable<GameObject> siblings = go == null ? EngineHost.RootObjects : Children(go);
+				go = null;
+				foreach (GameObject sibling in siblings)
+					if (sibling.activeSelf && sibling.name == nameAndNumber[0] && --number == 0) { go = sibling; break; }
+				if (go == null) return null;
+			}
+			return go;
+		}
+
+		static IEnumerable<GameObject> Children(GameObject go)
+		{
+			foreach (Transform child in go.transform) yield return child.gameObject;
+		}
+
+		// The argument as the receiving method takes it; a Vector2/Vector3 is typed x,y or x,y,z.
 		static object Argument(GameObject go, string method, string text)
 		{
 			foreach (Component c in go.GetComponents<Component>())
@@ -212,8 +252,14 @@ namespace GamePlayer
 				for (Type t = c.GetType(); t != null; t = t.BaseType)
 				{
 					MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-					if (m != null && m.GetParameters().Length == 1)
-						return Convert.ChangeType(text, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+					if (m == null || m.GetParameters().Length != 1) continue;
+					Type type = m.GetParameters()[0].ParameterType;
+					if (type != typeof(Vector2) && type != typeof(Vector3))
+						return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+					string[] xyz = text.Split(',');
+					if (xyz.Length != (type == typeof(Vector2) ? 2 : 3)) throw new FormatException("a " + type.Name + " is typed " + (type == typeof(Vector2) ? "x,y" : "x,y,z"));
+					float[] v = Array.ConvertAll(xyz, x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+					return type == typeof(Vector2) ? new Vector2(v[0], v[1]) : (object)new Vector3(v[0], v[1], v[2]);
 				}
 			}
 			return text;
@@ -222,17 +268,19 @@ namespace GamePlayer
 		// The screen: active objects under the path with each label's text, sprite's name and input's value.
 		public static string Show(string path)
 		{
-			GameObject go = GameObject.Find(path);
+			GameObject go = Find(path);
 			if (go == null) return "no object " + path + "\n";
 			var sb = new StringBuilder();
 			Show(go.transform, 0, sb);
 			return sb.ToString();
 		}
 
-		static void Show(Transform t, int depth, StringBuilder sb)
+		// The 2nd, 3rd... of active siblings that share a name are printed name#2, name#3..., as they are typed back.
+		static void Show(Transform t, int depth, StringBuilder sb, int number = 1)
 		{
 			if (!t.gameObject.activeSelf) return;
 			sb.Append(' ', depth * 2).Append(t.name);
+			if (number > 1) sb.Append('#').Append(number);
 			UILabel label = t.GetComponent<UILabel>();
 			if (label != null) sb.Append(" [label] ").Append((label.text ?? "").Replace("\n", "\\n"));
 			UISprite sprite = t.GetComponent<UISprite>();
@@ -240,7 +288,13 @@ namespace GamePlayer
 			UIInput input = t.GetComponent<UIInput>();
 			if (input != null) sb.Append(" [input] ").Append(input.value);
 			sb.Append('\n');
-			foreach (Transform child in t) Show(child, depth + 1, sb);
+			var seen = new Dictionary<string, int>();
+			foreach (Transform child in t)
+			{
+				if (!child.gameObject.activeSelf) continue;
+				seen[child.name] = seen.TryGetValue(child.name, out int n) ? n + 1 : 1;
+				Show(child, depth + 1, sb, seen[child.name]);
+			}
 		}
 	}
 }

@@ -83,10 +83,10 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	// No pointer or touch arrives; keys come from EngineHost.PressKey.
+	// No touch arrives; the pointer is where the host's last tap landed (EngineHost.PointerPosition), keys come from EngineHost.PressKey.
 	public static class Input
 	{
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return EngineHost.PointerPosition; } }
 		public static int touchCount { get { return 0; } }
 		public static float GetAxis(string axisName) { return 0f; }
 		public static Touch GetTouch(int index) { return new Touch(); }

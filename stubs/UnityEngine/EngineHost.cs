@@ -45,6 +45,8 @@ namespace UnityEngine
 		// Input (Input.* reads these).
 		static readonly HashSet<KeyCode> s_PressedKeys = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
+		// The screen point of the host's last tap (Input.mousePosition).
+		public static Vector3 PointerPosition;
 
 		public static IEnumerable<GameObject> RootObjects
 		{
@@ -122,6 +124,7 @@ namespace UnityEngine
 			s_FrameCount = 0;
 			s_PressedKeys.Clear();
 			s_KeysUp.Clear();
+			PointerPosition = Vector3.zero;
 			Resources.ClearCache();
 			PlayerPrefs.ClearCache();
 			Social.ResetForHost();

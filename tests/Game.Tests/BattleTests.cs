@@ -27,11 +27,14 @@ public class BattleTests
 		game.WaitFor(() => Application.loadedLevelName == "Play" && game.Shows("UI Root/UI/objReadyBattleBtn"));
 	}
 
-	// Ready, then a tap on the enemy's base picks the warp point: the fleet warps in and the battle starts.
+	// Ready, then a tap on the enemy's base picks the warp point there; it is in the base's range, so the warp is
+	// confirmed: the fleet warps in and the battle starts.
 	static void Warp(GameSession game)
 	{
 		game.Do("send UI Root/UI OnClickReadyBattle");
 		game.Do("send UI Root/Space/PlaySpaceObjectCore(Clone) OnClick");
+		Assert.Equal("적의 본진과 너무 가깝습니다.\n이대로 워프를 진행하시겠습니까?", game.Label("UI Root/InstantPanel/OKCancelPopup/label"));
+		game.Do("send UI Root/InstantPanel/OKCancelPopup OnClickOk");
 		game.WaitFor(() => Play.battle_started && Play.first_sync_ok);
 	}
 
@@ -205,7 +208,8 @@ public class BattleTests
 				game.Do("wait 0.8");
 				game.Do("send " + tutorial + " OnClickBg");
 			}
-			Warp(game);
+			game.Do("send UI Root/UI OnClickReadyBattle");
+			game.Do("send UI Root/Space/PlaySpaceObjectEtcTradeCenter(Clone) OnClick"); // a warp point out of the base's range
 			game.WaitFor(() => Play.battle_paused);
 			game.WaitFor(() => game.Label(tutorial + "/printingLabel/lbLabel") == "[aad7c0]함대가 적에게 다가가고 있습니다.[-]");
 			Assert.True(Play.battle_paused);

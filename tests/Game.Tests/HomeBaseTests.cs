@@ -91,8 +91,8 @@ public class HomeBaseTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			int x = Unit(1002).x - 100, y = Unit(1002).y - 60;
-			Tap(game, 1002);
-			UnitObject(1002).dragObject.gameObject.SendMessage("OnDrag", new Vector2(-100, -60));
+			game.Do("send UI Root/Space/DefenseSpaceObjectEtcTradeCenter(Clone) OnClick");
+			Assert.Equal("", game.Do("send UI Root/Space/DefenseSpaceObjectEtcTradeCenter(Clone)/dragObject OnDrag -100,-60"));
 			game.Do("wait 0.1");
 			Answered(game, "send UI Root/Space/FloatingDragController OnPress False", () => Unit(1002).x == x);
 			Assert.Equal(y, Unit(1002).y);

@@ -54,7 +54,7 @@ public class ShopTests
 		{
 			string[] purchase = Pay(game, 1002);
 			foreach (string callback in new[] { "JavaPurchaseResultFunc", "JavaConsumeResultFunc" })
-				game.Do("send AndroidManager JavaCallback " + Callback(callback, purchase[0], purchase[1]));
+				Store(game, Callback(callback, purchase[0], purchase[1]));
 			game.WaitFor(() => game.Shows("UI Root/InstantPanel/ConfirmPopup"));
 			Assert.Equal("[ff0079]550스타크레딧[-]을 구매하였습니다.", game.Label("UI Root/InstantPanel/ConfirmPopup/label"));
 			Assert.Equal(650, User.starcredit);
@@ -77,8 +77,8 @@ public class ShopTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			string[] purchase = Pay(game, 1001);
-			game.Do("send AndroidManager JavaCallback " + Callback("JavaConsumeResultFunc", purchase[0], "forged"));
-			game.Do("send AndroidManager JavaCallback " + Callback("JavaPurchaseResultFunc", purchase[0], purchase[1]));
+			Store(game, Callback("JavaConsumeResultFunc", purchase[0], "forged"));
+			Store(game, Callback("JavaPurchaseResultFunc", purchase[0], purchase[1]));
 			game.Do("wait 2");
 			Assert.Equal(100, User.starcredit);
 			Assert.False(game.Shows("UI Root/InstantPanel/ConfirmPopup"));
@@ -103,6 +103,13 @@ public class ShopTests
 		Assert.Equal(100, User.starcredit);
 		Assert.Equal(item.ToString(), AndroidJavaObject.LastBuyItem[0]);
 		return AndroidJavaObject.LastBuyItem;
+	}
+
+	// The store's answer arrives from the Java side, not from a tap.
+	static void Store(GameSession game, string callback)
+	{
+		GameObject.Find("AndroidManager").SendMessage("JavaCallback", callback);
+		game.Do("wait 0.1");
 	}
 
 	static string Callback(string callback, string sku, string payload)
