@@ -113,7 +113,6 @@ namespace GameServer
 				if (req.HttpMethod == "GET" && path.StartsWith("bundles/"))
 				{
 					string name = path.Substring("bundles/".Length);
-					if (!Regex.IsMatch(name, "^[A-Za-z0-9_.-]+$") || name.Contains("..")) { Send(ctx, 404, "text/plain", "no such bundle"); return; }
 					byte[] zip = GameData.BundleZip(name);
 					Console.WriteLine("GameServer: GET bundles/" + name + " (" + zip.Length + " bytes)");
 					Send(ctx, 200, "application/zip", zip);

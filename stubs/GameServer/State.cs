@@ -81,11 +81,7 @@ namespace GameServer
 		public static ServerState Load(string path)
 		{
 			ServerState s = null;
-			if (File.Exists(path))
-			{
-				try { s = JsonSerializer.Deserialize<ServerState>(File.ReadAllText(path), Options); }
-				catch (Exception e) { Console.Error.WriteLine("GameServer: state file unreadable, starting fresh: " + e.Message); }
-			}
+			if (File.Exists(path)) s = JsonSerializer.Deserialize<ServerState>(File.ReadAllText(path), Options);
 			if (s == null) s = new ServerState();
 			s.Path = path;
 			if (s.Find(RivalUuid) == null)

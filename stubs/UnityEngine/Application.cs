@@ -51,7 +51,6 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			EngineHost.OpenedUrls.Add(url);
 			Console.WriteLine("OpenURL: " + url);
 		}
 	}
@@ -61,8 +60,6 @@ namespace UnityEngine
 		public static float time { get { return EngineHost.s_Time; } }
 		public static float deltaTime { get { return EngineHost.s_DeltaTime; } }
 		public static float timeScale { get { return EngineHost.s_TimeScale; } set { EngineHost.s_TimeScale = value < 0f ? 0f : value; } }
-		public static float realtimeSinceStartup { get { return EngineHost.RealTime; } }
-		public static int frameCount { get { return EngineHost.s_FrameCount; } }
 	}
 
 	public static class Screen
@@ -72,13 +69,10 @@ namespace UnityEngine
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -99,7 +93,6 @@ namespace UnityEngine
 
 		// Printed to standard output only when UNITY_LOG=1.
 		public static void Log(object message) { if (Enabled) Console.WriteLine(message); }
-		public static void LogWarning(object message) { if (Enabled) Console.WriteLine(message); }
 
 		// Errors of the engine stand-in and game exceptions go to standard error.
 		public static void LogError(object message) { Console.Error.WriteLine(message); }

@@ -22,8 +22,6 @@ namespace UnityEngine
 		public static readonly Dictionary<string, Action<GameObject>> PrefabValues = new Dictionary<string, Action<GameObject>>();
 		// Set by Application.Quit.
 		public static bool QuitRequested;
-		// Every url given to Application.OpenURL, in order.
-		public static readonly List<string> OpenedUrls = new List<string>();
 
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();   // scene objects, creation order
 		internal static readonly List<GameObject> s_Assets = new List<GameObject>();    // prefab assets (not in the scene)
@@ -40,7 +38,6 @@ namespace UnityEngine
 		static double s_LastFrameReal = -1;
 		internal static float s_Time, s_DeltaTime, s_TimeScale = 1f;
 		internal static int s_FrameCount;
-		internal static float RealTime { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
 
 		// Input (Input.* reads these).
 		static readonly HashSet<KeyCode> s_PressedKeys = new HashSet<KeyCode>();
@@ -116,7 +113,6 @@ namespace UnityEngine
 			PrefabComponents.Clear();
 			PrefabValues.Clear();
 			QuitRequested = false;
-			OpenedUrls.Clear();
 			s_Clock.Restart();
 			s_LastFrameReal = -1;
 			s_Time = s_DeltaTime = 0f;

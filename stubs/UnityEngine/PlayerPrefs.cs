@@ -53,7 +53,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		// Every change is written at once; Save writes again.

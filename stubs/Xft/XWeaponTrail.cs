@@ -11,10 +11,7 @@ namespace Xft
 		public Material MyMaterial;
 
 		Transform m_WorldOrigin;
-		bool m_Active;
 		bool m_Created;
-
-		public bool IsActive { get { return m_Active; } }
 
 		void Awake() { EnsurePoints(); }
 
@@ -46,20 +43,17 @@ namespace Xft
 		public void Activate()
 		{
 			EnsurePoints();
-			m_Active = true;
 			gameObject.SetActive(true);
 		}
 
 		public void Deactivate()
 		{
-			m_Active = false;
 			gameObject.SetActive(false);
 		}
 
 		// Fades out over fadeTime, then stops.
 		public void StopSmoothly(float fadeTime)
 		{
-			m_Active = false;
 		}
 
 		public void ChangeMaterial(Material m) { MyMaterial = m; }

@@ -15,12 +15,6 @@ public class ConfirmContractPopup : MonoBehaviour
 		SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");
 	}
 
-	// 약관 전문 보기
-	public void OnClickContract()
-	{
-		Application.OpenURL("http://cafe.example/official/4");
-	}
-
 	public void OnClickOk()
 	{
 		SoundManager.Instance.PlayUISound("일반 버튼 선택 효과음_Take");

@@ -41,7 +41,7 @@ public class MessagePopupMessagePanel : MonoBehaviour
 		int gap = (int)(DateTime.Now - GameUtils.ToDateTime(regdate)).TotalSeconds;
 		if (gap < 0) gap = 0;
 
-		// 기본 문구와 보상은 테이블에서, 메세지에 따로 온 값이 있으면 그 값으로
+		// 문구와 보상은 테이블에서
 		string title = string.Empty;
 		string text = string.Empty;
 		reward_starcredit = 0;
@@ -54,10 +54,6 @@ public class MessagePopupMessagePanel : MonoBehaviour
 			reward_starcredit = info.reward_starcredit;
 			reward_shop_item = info.reward_shop_item;
 		}
-		if (message["title"].Value != string.Empty) title = message["title"].Value;
-		if (message["message_text"].Value != string.Empty) text = message["message_text"].Value.Replace("\\n", Environment.NewLine);
-		if (message["reward_starcredit"].AsInt > 0) reward_starcredit = message["reward_starcredit"].AsInt;
-		if (message["reward_shop_item"].AsInt > 0) reward_shop_item = message["reward_shop_item"].AsInt;
 
 		lbTitle.text = title;
 		lbText.text = text;
