@@ -83,6 +83,7 @@ namespace GamePlayer
 			foreach (var kv in prefabs) EngineHost.PrefabComponents[kv.Key] = kv.Value;
 			AddNumberedPrefabs();
 			foreach (var kv in prefabValues) EngineHost.PrefabValues[kv.Key] = kv.Value;
+			AddNests();
 			EngineHost.Scenes["Splash"] = () => Activate(Root(typeof(SplashScript)));
 			EngineHost.Scenes["Loading"] = () => Activate(Root(typeof(LoadingScript)));
 			EngineHost.Scenes["Intro"] = () => Activate(Root(typeof(IntroScript)));

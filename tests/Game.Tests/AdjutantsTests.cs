@@ -110,7 +110,7 @@ public class AdjutantsTests
 			Assert.Equal("장착할 카드 선택", game.Label(List + "/lbTitle"));
 			game.Do("send " + Card + " OnClick");
 			Assert.Equal("레이더 교란", game.Label(CardInfo + "/lbNameBig"));
-			Assert.Equal("장착", game.Label(CardInfo + "/lbBtn1"));
+			Assert.Equal("장착", game.Label(CardInfo + "/btn1/lbBtn1"));
 			game.Do("send " + CardInfo + " OnClickBtn1");
 			game.WaitFor(() => User.adjutantsData[1].additional_skillcardid1 == 302);
 			Assert.Equal("card_302", GameObject.Find(P + "AdjutantInfoPopup/addSkillcard1/spImage").GetComponent<UISprite>().spriteName);
@@ -184,7 +184,7 @@ public class AdjutantsTests
 			Assert.Equal("5 / 20", game.Label(List + "/lbTitleCount"));
 			int crystal = User.crystal;
 			game.Do("send " + Card + " OnClick");
-			Assert.Equal("판매", game.Label(CardInfo + "/lbBtn1"));
+			Assert.Equal("판매", game.Label(CardInfo + "/btn1/lbBtn1"));
 			game.Do("send " + CardInfo + " OnClickBtn1");
 			game.Do("send " + P + "OKCancelPopup OnClickOk");
 			game.WaitFor(() => game.Label(List + "/lbTitleCount") == "4 / 20");

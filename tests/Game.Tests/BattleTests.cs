@@ -83,8 +83,8 @@ public class BattleTests
 			Assert.Equal(10, GenericSingleton<UserInfo>.Instance.energy_updater.GetCurrentValue());
 			SetOut(game, 0, "wait 0");
 			Assert.Equal(9, GenericSingleton<UserInfo>.Instance.energy_updater.GetCurrentValue());
-			Assert.Equal("Rival", game.Label("UI Root/UI/lbDefenderNickname"));
-			Assert.Equal("전투 준비!", game.Label("UI Root/UI/lbReadyBattleBtn"));
+			Assert.Equal("Rival", game.Label("UI Root/UI/objDefenderInfo/lbDefenderNickname"));
+			Assert.Equal("전투 준비!", game.Label("UI Root/UI/objReadyBattleBtn/lbReadyBattleBtn"));
 			Assert.Equal(new[] { 102, 3 }, new[] { PlayerPrefs.GetInt("SubFormation1_Slot1_UnitId"), PlayerPrefs.GetInt("SubFormation1_Slot1_UnitCount") });
 		}
 	}
@@ -107,7 +107,7 @@ public class BattleTests
 			game.WaitFor(() => enemyFleet.next_unit_count < 10);
 			Assert.Equal(1, enemyFleet.alive);
 			Assert.Equal(2, Scene.defensePlaySpaceObjects.Values.Count(o => o.unitid == 201 && o.alive == 1));
-			Assert.Equal("0%", game.Label("UI Root/UI/lbBattleStatusPercent"));
+			Assert.Equal("0%", game.Label("UI Root/UI/objBattleStatus/lbBattleStatusPercent"));
 		}
 	}
 
@@ -180,7 +180,7 @@ public class BattleTests
 			game.WaitFor(() => game.Shows(Report));
 			SetOut(game, 1, "send " + Report + " OnClickRevenge");
 			Assert.True(Play.is_revenge);
-			Assert.Equal("Rival", game.Label("UI Root/UI/lbDefenderNickname"));
+			Assert.Equal("Rival", game.Label("UI Root/UI/objDefenderInfo/lbDefenderNickname"));
 			Assert.False(game.Shows("UI Root/UI/objNextBtn"));
 		}
 	}
@@ -199,9 +199,9 @@ public class BattleTests
 			Assert.Equal("20", game.Label(FreeShips + "FreeShip102/Count"));
 			game.Do("send " + FreeShips + "FreeShip102 OnRepeatClick");
 			game.Do("send " + Entry + " OnClickSearchEnemy");
-			game.WaitFor(() => Application.loadedLevelName == "Play" && game.Shows("UI Root/UI/lbDefenderNickname") && game.Label("UI Root/UI/lbDefenderNickname") != "");
+			game.WaitFor(() => Application.loadedLevelName == "Play" && game.Shows("UI Root/UI/objDefenderInfo/lbDefenderNickname") && game.Label("UI Root/UI/objDefenderInfo/lbDefenderNickname") != "");
 			Assert.True(Play.is_tutorial_first_attack);
-			Assert.Equal("버려진 본부", game.Label("UI Root/UI/lbDefenderNickname"));
+			Assert.Equal("버려진 본부", game.Label("UI Root/UI/objDefenderInfo/lbDefenderNickname"));
 			foreach (string page in new[] { "[aad7c0]크하하! 이 기지는 이제 우리 것이다![-]", "[aad7c0]Commander 사령관님, 반격할 시간입니다.[-]" })
 			{
 				game.WaitFor(() => game.Shows(tutorial) && game.Label(tutorial + "/printingLabel/lbLabel") == page);

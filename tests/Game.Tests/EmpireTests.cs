@@ -87,6 +87,8 @@ public class EmpireTests
 			game.Do("input " + Input + "/inputLabel/mInput 받아주세요");
 			game.Do("send " + Input + " OnClickOk");
 			game.WaitFor(() => game.Label(Message) == "가입을 요청하였습니다. 제국장이 수락할 때까지 기다려 주세요.");
+			Assert.False(game.Shows(Input));
+			game.Do("send " + panel + " OnClickRequestBtn");
 			game.Do("send " + Input + " OnClickOk");
 			game.WaitFor(() => game.Label(Message) == "이미 가입을 요청한 제국입니다.");
 		}
@@ -120,7 +122,7 @@ public class EmpireTests
 			Assert.Equal("[81979f]총리[-]", game.Label(rival + "/lbPlace"));
 
 			game.Do("send " + Manage + "/trContext/TabButtonGroup/Tab1 OnClickTabButton");
-			Assert.Equal("탈퇴하기", game.Label(Manage + "/lbBtnEmpireJoin"));
+			Assert.Equal("탈퇴하기", game.Label(Manage + "/btnEmpireJoin/lbBtnEmpireJoin"));
 			game.Do("send " + Manage + " OnClickEmpireJoin");
 			game.Do("send " + OkCancel + " OnClickOk");
 			game.WaitFor(() => GenericSingleton<UserInfo>.Instance.empireno == 0 && !game.Shows(Manage) && !game.Shows(Chat));
@@ -186,7 +188,7 @@ public class EmpireTests
 		game.WaitFor(() => game.Shows(panel));
 		game.Do("send " + panel + " OnClickEmpire");
 		game.WaitFor(() => game.Shows(Manage) && game.Label(Manage + "/lbEmpireName") == "Nebula");
-		Assert.Equal("가입하기", game.Label(Manage + "/lbBtnEmpireJoin"));
+		Assert.Equal("가입하기", game.Label(Manage + "/btnEmpireJoin/lbBtnEmpireJoin"));
 		Assert.Equal("Rival", game.Label(Manage + "/playerInfoEmperor/lbNickname"));
 		game.Do("send " + Manage + " OnClickEmpireJoin");
 		game.Do("input " + Input + "/inputLabel/mInput 받아주세요");

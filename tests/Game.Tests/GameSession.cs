@@ -76,11 +76,13 @@ public sealed class GameSession : IDisposable
 		}
 	}
 
-	public bool Shows(string path) { return GameObject.Find(path) != null; }
+	// A path as the user types it (a step "name#n" is the n-th of that name).
+	public bool Shows(string path) { return Boot.Find(path) != null; }
 
 	public string Do(string command) { return Boot.Execute(command); }
 
-	public string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
+	// The label's text; null when it is not on the screen.
+	public string Label(string path) { return Boot.Find(path)?.GetComponent<UILabel>().text; }
 
 	// A new user's way in: terms, guest login, the download question.
 	public void LogInAsGuest()

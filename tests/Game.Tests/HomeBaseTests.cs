@@ -59,10 +59,10 @@ public class HomeBaseTests
 			Assert.Equal(User.defensesData.Keys.OrderBy(n => n), shown.Select(u => u.unitno).OrderBy(n => n));
 			Assert.Equal("100101_top", Sprite("UI Root/Space/DefenseSpaceObjectCore(Clone)/SpriteUnitCore(Clone)/spBodyTop"));
 			Assert.Equal("Commander", game.Label("UI Root/UI/lbPlayerNickname"));
-			Assert.Equal("0 / 1", game.Label("UI Root/UI/lbConstructionRobotCount"));
+			Assert.Equal("0 / 1", game.Label("UI Root/UI/spConstructionBg/lbConstructionRobotCount"));
 			Assert.Equal("10 / 10", game.Label("UI Root/UI/playerEnergy/Label"));
 			Assert.Equal("3,000", game.Label("UI Root/UI/playerCrystal/Label"));
-			Assert.Equal("100", game.Label("UI Root/UI/lbPlayerStarCreditAmount"));
+			Assert.Equal("100", game.Label("UI Root/UI/spPlayerStarCredit/lbPlayerStarCreditAmount"));
 			Assert.Equal("없음", game.Label("UI Root/UI/shieldTimer/lbTime1Text"));
 		}
 	}
@@ -113,7 +113,7 @@ public class HomeBaseTests
 			Assert.Equal(0, Unit(204).unitlevel);
 			Assert.True(Unit(204).upgrade_complete_time > 0);
 			Assert.NotNull(UnitObject(204).transform.Find("DefenseBuilderUnit"));
-			Assert.Equal("1 / 1", game.Label("UI Root/UI/lbConstructionRobotCount"));
+			Assert.Equal("1 / 1", game.Label("UI Root/UI/spConstructionBg/lbConstructionRobotCount"));
 			Assert.Equal(2800, User.crystal_updater.GetCurrentValue());
 			game.WaitFor(() => !game.Shows("UI Root/InstantPanel/PopupShop"));
 		}
@@ -126,22 +126,22 @@ public class HomeBaseTests
 		{
 			const string modal = "UI Root/InstantPanel/PopupDefenseInformationModal";
 			Tap(game, 1001);
-			Assert.Equal("[1cbdec]Lv.1[-] 본부", game.Label(Buttons + "/lbName"));
+			Assert.Equal("[1cbdec]Lv.1[-] 본부", game.Label(Buttons + "/objNameBg/lbName"));
 			game.Do("send " + Buttons + " OnClickInformation");
 			game.WaitFor(() => game.Shows(modal));
 			Assert.Equal("본부 [60e5f5]Lv.1[-]", game.Label(modal + "/lbTitle"));
 			game.Do("send " + Buttons + " OnClickUpgrade");
 			Assert.Equal("본부 [60e5f5]Lv.2[-]", game.Label(modal + "/lbTitle"));
 			Assert.Equal("500", game.Label(modal + "/lbResource2"));
-			Assert.Equal("5분", game.Label(modal + "/lbUpgradeTime"));
+			Assert.Equal("5분", game.Label(modal + "/btnUpgrade/lbUpgradeTime"));
 			Answered(game, "send " + modal + " OnClickUpgrade", () => Unit(1001).upgrade_complete_time > 0);
-			Assert.Equal("1 / 1", game.Label("UI Root/UI/lbConstructionRobotCount"));
+			Assert.Equal("1 / 1", game.Label("UI Root/UI/spConstructionBg/lbConstructionRobotCount"));
 			game.Do("send " + Buttons + " OnClickConstructNow");
 			Assert.Equal("[ff0079][b]5[/b] 스타크레딧[-]을 소모하여 건설을 즉시 완료합니다.", game.Label("UI Root/InstantPanel/OKCancelPopup/label"));
 			Answered(game, "send UI Root/InstantPanel/OKCancelPopup OnClickOk", () => Unit(1001).unitlevel == 2);
-			game.WaitFor(() => game.Label("UI Root/UI/lbPlayerStarCreditAmount") == "95");
-			Assert.Equal("[1cbdec]Lv.2[-] 본부", game.Label(Buttons + "/lbName"));
-			Assert.Equal("0 / 1", game.Label("UI Root/UI/lbConstructionRobotCount"));
+			game.WaitFor(() => game.Label("UI Root/UI/spPlayerStarCredit/lbPlayerStarCreditAmount") == "95");
+			Assert.Equal("[1cbdec]Lv.2[-] 본부", game.Label(Buttons + "/objNameBg/lbName"));
+			Assert.Equal("0 / 1", game.Label("UI Root/UI/spConstructionBg/lbConstructionRobotCount"));
 			Assert.Equal(20, User.userexp);
 		}
 	}
@@ -152,7 +152,7 @@ public class HomeBaseTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			Tap(game, 9997);
-			Assert.Equal("[1cbdec]Lv.1[-] 잔해", game.Label(Buttons + "/lbName"));
+			Assert.Equal("[1cbdec]Lv.1[-] 잔해", game.Label(Buttons + "/objNameBg/lbName"));
 			Answered(game, "send " + Buttons + " OnClickGather", () => Unit(9997) == null);
 			Says(game, "데브리의 자원을 수거하였습니다.");
 			Assert.Equal(3300, User.crystal_updater.GetCurrentValue());
@@ -269,7 +269,7 @@ public class HomeBaseTests
 			const string modal = "UI Root/InstantPanel/PopupDefenseInformationModal";
 			Tap(game, 1005);
 			game.Do("send " + Buttons + " OnClickUpgrade");
-			Assert.Equal("[ff0000]본부 2레벨 필요[-]", game.Label(modal + "/lbUpgrade"));
+			Assert.Equal("[ff0000]본부 2레벨 필요[-]", game.Label(modal + "/btnUpgrade/lbUpgrade"));
 			game.Do("send " + modal + " OnClickUpgrade");
 			Says(game, "본부를 먼저 업그레이드해야합니다.");
 			Assert.Equal(0, Unit(1005).upgrade_complete_time);

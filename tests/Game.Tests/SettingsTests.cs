@@ -73,7 +73,7 @@ public class SettingsTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			Assert.True(game.Shows(P + "NoticeEventPopup"));
-			Assert.Equal("NEW", game.Label("UI Root/UI/lbSettingNewLabel"));
+			Assert.Equal("NEW", game.Label("UI Root/UI/spSettingNew/lbSettingNewLabel"));
 			game.Do("send " + P + "NoticeEventPopup OnClickClose");
 			game.Do("send UI Root/UI OnClickSetting");
 			Assert.False(game.Shows("UI Root/UI/spSettingNew"));
@@ -92,7 +92,7 @@ public class SettingsTests
 			game.WaitFor(() => game.Label(AccountPage + "/lbBtnGoogle") == "[dca3a3]구글 계정에 연동됨[-]");
 			Assert.Equal("idtoken-localuser@google.example", User.google_email);
 			Assert.True(game.Shows(AccountPage + "/btnGoogleLogout"));
-			Assert.Equal("로그아웃", game.Label(AccountPage + "/lbBtnGoogleLogout"));
+			Assert.Equal("로그아웃", game.Label(AccountPage + "/btnGoogleLogout/lbBtnGoogleLogout"));
 			Assert.Equal(2, PlayerPrefs.GetInt("SignInMode"));
 		}
 	}
@@ -225,7 +225,7 @@ public class SettingsTests
 			game.Do("send " + P + "QuestPopup OnClose");
 			game.WaitFor(() => game.Shows(Page) && game.Label(Page + "/printingLabel/lbLabel") == "[aad7c0]다른 통치자들과 순위를 겨뤄 보세요.[-]");
 			game.Do("send UI Root/UI OnClickSetting");
-			Assert.Equal("튜토리얼 통과", game.Label(AccountPage + "/lbBtnClearTutorial"));
+			Assert.Equal("튜토리얼 통과", game.Label(AccountPage + "/btnClearTutorial/lbBtnClearTutorial"));
 			game.Do("send " + Setting + " OnClickClearTutorial");
 			game.Do("wait 0.1");
 			Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_rank"));

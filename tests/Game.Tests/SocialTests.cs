@@ -44,9 +44,9 @@ public class SocialTests
 	{
 		using (var game = GameSession.AtHomeBase())
 		{
-			Assert.Equal("1", game.Label("UI Root/UI/lbFriendNewLabel")); // the new request, counted at login
+			Assert.Equal("1", game.Label("UI Root/UI/spFriendNew/lbFriendNewLabel")); // the new request, counted at login
 			OpenFriendRequests(game);
-			Assert.Equal("1", game.Label(Friends + "/lbNewFriendRequestLabel"));
+			Assert.Equal("1", game.Label(Friends + "/spNewFriendRequest/lbNewFriendRequestLabel"));
 			Assert.Equal("1", game.Label(Friends + "/lbSubTitleCount"));
 			Assert.Equal("Rival", game.Label(FriendRow + "/lbNickname"));
 			Assert.True(game.Shows(FriendRow + "/btnAccept"));
@@ -112,7 +112,8 @@ public class SocialTests
 			Assert.Equal("Nebula", game.Label(Profile + "/lbEmpirename"));
 			Assert.Equal("방어력 300", game.Label(Profile + "/achieveItem03/lbDesc").Replace("[9a9e9f]", "").Replace("[-]", ""));
 			Assert.True(game.Shows(Profile + "/btnAddFriend"));
-			Assert.Contains(GameObject.Find(Profile + "/svShipScrollView").GetComponentsInChildren<PlayerInfoPopupShipItem>(), s => s.lbLevel.text == "[60e5f5]LV.1[-]");
+			game.Do("send " + Profile + " SelectTabButton 3");
+			Assert.Contains(GameObject.Find(Profile + "/objTabPage3/svShipScrollView").GetComponentsInChildren<PlayerInfoPopupShipItem>(), s => s.lbLevel.text == "[60e5f5]LV.1[-]");
 
 			game.Do("send " + Profile + " OnClickVisit");
 			game.WaitFor(() => GameManager.Instance.isVisitMode && game.Shows("UI Root/UI/objReturnBtn"));
@@ -215,13 +216,13 @@ public class SocialTests
 			game.WaitFor(() => game.Shows(Support + "/btnRequest"));
 			game.Do("send " + Support + " OnClickRequest");
 			game.Do("send " + Panel + "PopupSupportSelectShipModal/shipItem02 OnClick");
-			game.WaitFor(() => game.Label(Support + "/lbSupportedNickname") == "Rival [60e5f5]Lv.3[-]");
+			game.WaitFor(() => game.Label(Support + "/objSupported/lbSupportedNickname") == "Rival [60e5f5]Lv.3[-]");
 			Assert.Equal("10 / 10", game.Label(Support + "/lbSupportTitleSub"));
-			Assert.StartsWith("23:59:", game.Label(Support + "/lbSupportedTime"));
+			Assert.Matches("^(23:59:..|24:00:00)$", game.Label(Support + "/objSupported/lbSupportedTime"));
 
 			game.Do("send " + Support + " OnClickReturn");
 			game.Do("send " + Panel + "OKCancelPopup OnClickOk");
-			game.WaitFor(() => game.Label(Support + "/lbAlertText") == "지원 받은 함선이 없습니다.");
+			game.WaitFor(() => game.Label(Support + "/spAlertTextBg/lbAlertText") == "지원 받은 함선이 없습니다.");
 		}
 	}
 
@@ -231,16 +232,16 @@ public class SocialTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			game.Do("send UI Root/UI/bottomButtons OnClickSupport");
-			game.WaitFor(() => game.Label(Support + "/lbAlertText") == "지원 받은 함선이 없습니다.");
+			game.WaitFor(() => game.Label(Support + "/spAlertTextBg/lbAlertText") == "지원 받은 함선이 없습니다.");
 			Assert.Equal("0 / 10", game.Label(Support + "/lbSupportTitleSub"));
 			game.Do("send " + Support + " OnClickRequest");
 			Assert.Equal("10", game.Label(Panel + "PopupSupportSelectShipModal/shipItem02/lbShipCount"));
 			game.Do("send " + Panel + "PopupSupportSelectShipModal/shipItem02 OnClick");
 			WaitMessage(game, "함선 지원을 요청하였습니다.");
-			Assert.Equal("지원 요청 중", game.Label(Support + "/lbAlertText"));
-			Assert.Equal("10", game.Label(Support + "/lbSupportedShipCount"));
+			Assert.Equal("지원 요청 중", game.Label(Support + "/spAlertTextBg/lbAlertText"));
+			Assert.Equal("10", game.Label(Support + "/objSupported/lbSupportedShipCount"));
 			game.Do("send " + Support + " OnClickCancel");
-			game.WaitFor(() => game.Label(Support + "/lbAlertText") == "지원 받은 함선이 없습니다.");
+			game.WaitFor(() => game.Label(Support + "/spAlertTextBg/lbAlertText") == "지원 받은 함선이 없습니다.");
 			game.Do("send " + Support + " OnClose");
 
 			BefriendRival(game);
