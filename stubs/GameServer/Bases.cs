@@ -64,7 +64,8 @@ namespace GameServer
 			{
 				if (GameData.Unit(ship) == null) continue;
 				var u = UnitForChange(a, ship);
-				u.Level = 1; u.Count = count;
+				Orders.FinishResearch(a, ship * 100 + u.SpecializationId); // level 1 by its research (OrdersPlanet.cs)
+				u.Count = count;
 				a.Values["starport_population_use"] += GameData.Population(ship) * count;
 			}
 			var debris = AddDefense(a, 9997, 1, 1, -450, -380); // left by the attack that the opening replays
@@ -107,13 +108,9 @@ namespace GameServer
 			var ids = GameData.UnitIds();
 			if (ids != null && !ids.Contains(unitid)) return null;
 			var map = GameData.Map(1);
-			int cx = 0, cy = 0, minx = -2000, maxx = 2000, miny = -2000, maxy = 2000;
-			if (map != null)
-			{
-				minx = GameData.Int(map, "minx"); maxx = GameData.Int(map, "maxx");
-				miny = GameData.Int(map, "miny"); maxy = GameData.Int(map, "defender_maxy", GameData.Int(map, "maxy"));
-				cx = (minx + maxx) / 2; cy = (miny + maxy) / 2;
-			}
+			int minx = GameData.Int(map, "minx"), maxx = GameData.Int(map, "maxx");
+			int miny = GameData.Int(map, "miny"), maxy = GameData.Int(map, "defender_maxy", GameData.Int(map, "maxy"));
+			int cx = (minx + maxx) / 2, cy = (miny + maxy) / 2;
 			// the layout spans about ±700 x ±450 around the centre: shrink it to a smaller defender area
 			double scale = Math.Min(1.0, Math.Min((maxx - minx) / 1400.0, (maxy - miny) / 900.0));
 			int x = Math.Clamp(cx + (int)(dx * scale), minx, maxx) / 10 * 10;
@@ -169,7 +166,7 @@ namespace GameServer
 		}
 
 		/// <summary>The account's state of a unit kind; a default one (not stored) when unchanged: its first specialization
-		/// in unit.xml, level 1 if that specialization's level-1 row needs no research (or unit.xml does not exist yet),
+		/// in unit.xml, level 1 if that specialization's level-1 row needs no research,
 		/// else 0 (to be researched), no free ships, at most Maxcount.</summary>
 		public static UnitState UnitOf(Account a, int unitid)
 		{
@@ -208,7 +205,6 @@ namespace GameServer
 
 		static int DefaultLevel(int unitid, int spec)
 		{
-			if (GameData.Xml("unit") == null) return spec == 0 ? 1 : 0;
 			var row = GameData.UnitLevel(unitid, spec, 1);
 			if (row == null) return spec == 0 ? 1 : 0;
 			return GameData.Int(row, "required_research") > 0 ? 0 : 1;
@@ -243,10 +239,9 @@ namespace GameServer
 		// ---- resources and energy ----
 
 		/// <summary>Production per hour of a resource ("crystal", "gas", "antimatter"): the sum of the add_&lt;res&gt;_inc_hour
-		/// of the level rows of the finished defence units (unit.xml); fixed rates while unit.xml does not exist.</summary>
+		/// of the level rows of the finished defence units (unit.xml).</summary>
 		public static int IncHour(Account a, string res, int now)
 		{
-			if (GameData.Xml("unit") == null) return res == "crystal" ? 1200 : res == "gas" ? 600 : 120;
 			int sum = 0;
 			foreach (var d in a.Defense)
 			{

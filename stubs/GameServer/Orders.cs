@@ -30,6 +30,7 @@ namespace GameServer
 					int before = State.Accounts.Count;
 					account = State.GetOrCreate(Uuid, Now);
 					if (State.Accounts.Count != before) Changed = true;
+					account.Values["rank"] = Orders.RankOf(this, account); // userdata's rank: its place in the ranking (OrdersSocial.cs)
 				}
 				return account;
 			}
@@ -104,8 +105,8 @@ namespace GameServer
 			{
 				["ret"] = 1,
 				["time"] = r.Now,
-				["appversion"] = AppVersion,
-				["maintainance"] = 0,
+				["appversion"] = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_APPVERSION"), out int version) ? version : AppVersion,
+				["maintainance"] = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_MAINTENANCE"), out int maintenance) ? maintenance : 0,
 				["notice_ids"] = Replies.List(new[] { 1 }),
 				// the client splits the list at commas and turns a written \n into a line break
 				["notice_contexts"] = Replies.List(new[] { "은하 전쟁에 오신 것을 환영합니다!\\n이 서버는 개발용 대역입니다." }),
@@ -119,7 +120,6 @@ namespace GameServer
 		static JsonObject GetAccount(Req r)
 		{
 			var a = r.Account;
-			Bases.Accrue(a, r.Now);
 			var o = Ok(r);
 			o["gameserver"] = r.ServerUri;
 			o["accountno"] = a.Accountno;
@@ -139,13 +139,15 @@ namespace GameServer
 		}
 
 		/// <summary>Google sign-in: idtoken (Aes-encrypted). ret 1 = linked to this account (now or before);
-		/// ret 2 = another account is linked to that token → new_uuid (Aes-encrypted) to merge into; ret 0 = bad token.</summary>
+		/// ret 2 = another account is linked to that token → new_uuid (Aes-encrypted) to merge into; ret 0 = bad token;
+		/// ret -1 = this account is linked to another Google user.</summary>
 		static JsonObject CheckAccount(Req r)
 		{
 			string token = Crypto.Decrypt(r.Str("idtoken"));
 			if (string.IsNullOrEmpty(token)) return Ok(r, 0);
 			var me = r.Account;
 			var linked = r.State.Accounts.FirstOrDefault(x => x.GoogleToken == token);
+			if (linked == null && me.GoogleToken != null && me.GoogleToken != token) return Ok(r, -1);
 			if (linked == null)
 			{
 				me.GoogleToken = token;
@@ -208,6 +210,7 @@ namespace GameServer
 			o["unitdata"] = Replies.UnitData(a);
 			o["unitspecializationdata"] = Replies.UnitSpecializationData(a);
 			o["defensedata"] = Replies.DefenseData(a);
+			foreach (var d in a.Defense) d.Destroyed = 0; // what it was shown destroyed, the client repairs (DefenseScript)
 			o["changescene"] = r.Int("changescene");
 			r.Changed = true; // resources/energy brought up to now
 			return o;

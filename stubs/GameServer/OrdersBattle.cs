@@ -156,7 +156,8 @@ namespace GameServer
 		}
 
 		/// <summary>search_enemy / search_first_enemy / revenge_enemy / excersice_friend: a new battle becomes the account's current
-		/// one (get_warsim_info). search costs 1 energy (ret -1 without it; -10 no other base with ships or buildings to find);
+		/// one (get_warsim_info). search costs 1 energy (ret -1 without it; -10 no other base with ships or buildings to find;
+		/// wantnew=1 skips the current defender when there is another);
 		/// revenge: -16 opponent shielded, -15 in a battle; the first attack is against an abandoned AI base.</summary>
 		static JsonObject SearchEnemy(Req r, string kind)
 		{
@@ -166,7 +167,8 @@ namespace GameServer
 			if (kind == "attack")
 			{
 				if (a.Energy < 1) return Ok(r, -1);
-				enemy = r.State.Accounts.Where(x => x != a && x.Defense.Count > 0 && x.Shieldtime <= r.Now && !string.IsNullOrEmpty(x.Nickname)).OrderBy(x => x.Accountno).FirstOrDefault();
+				long last = r.Int("wantnew") == 1 ? FindBattle(r.State, (long?)BattleArea(a)["current"] ?? 0, out _)?.Defender ?? 0 : 0; // "next target": another one first
+				enemy = r.State.Accounts.Where(x => x != a && x.Defense.Count > 0 && x.Shieldtime <= r.Now && !string.IsNullOrEmpty(x.Nickname)).OrderBy(x => x.Accountno == last).ThenBy(x => x.Accountno).FirstOrDefault();
 				if (enemy == null) return Ok(r, -10);
 				a.Energy--;
 				a.Shieldtime = 0;
@@ -317,7 +319,7 @@ namespace GameServer
 			var s = new JsonObject { ["regtime"] = b.Regtime };
 			Side(s, "attacker", att, r.Now);
 			Side(s, "defender", def, r.Now);
-			s["attackerrankingwin"] = RankGet(1, 3)[0] + RankGet(1, 3)[1];
+			s["attackerrankingwin"] = RankGet(1, 3).Sum() / 2; // PlayUI shows it doubled
 			s["attackerrankinglose"] = RankGet(2, 0)[0];
 			s["attackerenergy"] = att?.Energy ?? 0;
 			s["attackerenergymax"] = att?.Values.GetValueOrDefault("userenergymax") ?? 0;
@@ -344,7 +346,7 @@ namespace GameServer
 			s["defenderunit_crystals"] = Replies.List(defs.Select(u => u.Crystal));
 			s["defenderunit_gass"] = Replies.List(defs.Select(u => u.Gas));
 			s["defenderunit_antimatters"] = Replies.List(defs.Select(u => u.Antimatter));
-			s["bonus_crystal"] = 0; s["bonus_gas"] = 0; s["bonus_antimatter"] = 0;
+			foreach (string res in HbResources) s["bonus_" + res] = GameData.Int(StageReward(att, b), "reward_" + res);
 			s["battle_started"] = b.Started; s["battle_ended"] = b.Ended;
 			s["battle_adjutant_id"] = b.AdjutantId; s["battle_formationid"] = b.Formationid;
 			s["battle_consumable_skill_id"] = b.SkillId; s["battle_consumable_skill_level"] = b.SkillLevel; s["battle_consumable_skill_count"] = b.SkillCount;
@@ -491,7 +493,7 @@ namespace GameServer
 		}
 
 		/// <summary>The attacker's retreat: a started battle ends 6 steps later (the client warps its fleets out meanwhile);
-		/// one that never started ends at once, without a result.</summary>
+		/// one that never started ends at once, without a result (and an empire stage's play is not used up).</summary>
 		static JsonObject EndBattle(Req r)
 		{
 			var b = FindBattle(r.State, long.Parse(r.Str("warsimno", "0")), out var keeper);
@@ -502,6 +504,7 @@ namespace GameServer
 				b.Ended = 1;
 				BattleArea(keeper)["current"] = 0L;
 				if (b.Kind == "explore") MissionArea(keeper).Remove("playing");
+				if (b.Exploreid == EmpireExploreId) ((JsonArray)EmpireRun(r)["plays"]).Remove(Plays(EmpireRun(r)).LastOrDefault(p => (long)p["accountno"] == keeper.Accountno && (int)p["stageid"] == b.Stageid)); // not a play
 			}
 			else if (b.Terminate == 0 && b.Ended == 0) b.Terminate = b.Timeid + 6;
 			SaveBattle(r, keeper, b);
@@ -638,7 +641,7 @@ namespace GameServer
 		// ---------------------------------------------------------------- result
 
 		/// <summary>The attacker's points for [core destroyed, 50 %, 100 %] when it wins (winner 1) with so many stars; a loss costs 5.</summary>
-		static int[] RankGet(int winner, int stars) { return winner == 1 ? new[] { 10, stars >= 2 ? 5 : 0, stars >= 3 ? 5 : 0 } : new[] { -5, 0, 0 }; }
+		static int[] RankGet(int winner, int stars) { return winner == 1 ? new[] { 20, stars >= 2 ? 5 : 0, stars >= 3 ? 5 : 0 } : new[] { -5, 0, 0 }; }
 
 		/// <summary>The end state into the result: destroy percent over the defender's units that count (detect type 1, 2), stars,
 		/// winner, points, exp, a tenth of the defender's resources times the destroy rate, ships lost. An attack or a revenge
@@ -668,8 +671,9 @@ namespace GameServer
 			double share = pvp ? percent / 1000.0 : 0;
 			int sc = (int)((def?.Crystal ?? 0) * share), sg = (int)((def?.Gas ?? 0) * share), sm = (int)((def?.Antimatter ?? 0) * share);
 			res["steal_crystal"] = sc; res["steal_gas"] = sg; res["steal_antimatter"] = sm;
-			int bonus = def == null && changes ? 500 * stars : 0;
-			res["attacker_bonus_crystal"] = bonus; res["attacker_bonus_gas"] = bonus; res["attacker_bonus_antimatter"] = 0;
+			var reward = winner == 1 ? StageReward(att, b) : null;
+			int[] bonus = HbResources.Select(x => b.Kind == "first" && x != "antimatter" ? 500 * stars : GameData.Int(reward, "reward_" + x)).ToArray();
+			res["attacker_bonus_crystal"] = bonus[0]; res["attacker_bonus_gas"] = bonus[1]; res["attacker_bonus_antimatter"] = bonus[2];
 			var ships = b.Units.Where(u => u.Owner == 1).GroupBy(u => u.Id).Select(g => (id: g.Key, spec: g.First().Spec, level: g.First().Level, total: g.Sum(u => u.StartCount), left: g.Sum(u => u.Count))).ToList();
 			res["attacker_ship_ids"] = Replies.List(ships.Select(x => x.id));
 			res["attacker_ship_specialization_ids"] = Replies.List(ships.Select(x => x.spec));
@@ -696,11 +700,10 @@ namespace GameServer
 					e -= att.Values["userexpmax"];
 					att.Values["userlevel"] = att.Values.GetValueOrDefault("userlevel") + 1;
 					att.Values["userexpmax"] = att.Values["userlevel"] * 100;
-					att.Values["levelup_notify_required"] = 1;
 				}
 				att.Values["userexp"] = e;
-				att.Values["ranking_point"] = att.Values.GetValueOrDefault("ranking_point") + get.Sum();
-				att.Crystal += sc + bonus; att.Gas += sg + bonus; att.Antimatter += sm;
+				AddRanking(att, get.Sum());
+				att.Crystal += sc + bonus[0]; att.Gas += sg + bonus[1]; att.Antimatter += sm + bonus[2];
 				if (b.Kind != "first")
 					foreach (var x in ships)
 					{
@@ -729,7 +732,19 @@ namespace GameServer
 			{
 				Bases.Accrue(def, r.Now);
 				def.Crystal -= sc; def.Gas -= sg; def.Antimatter -= sm;
-				def.Values["ranking_point"] = Math.Max(0, def.Values.GetValueOrDefault("ranking_point") + defGet.Sum());
+				def.Values["briefing_stolen_crystal"] += sc; def.Values["briefing_stolen_gas"] += sg; def.Values["briefing_stolen_antimatter"] += sm;
+				foreach (var u in b.Units.Where(u => u.Owner == 2)) // its fleets keep the ships left, its destroyed units are down
+				{
+					var d = def.Defense.FirstOrDefault(x => x.Unitno == u.No);
+					if (d != null && d.Unitid > 100 && d.Unitid < 200)
+					{
+						def.Values["starport_population_use"] = Math.Max(0, def.Values.GetValueOrDefault("starport_population_use") - GameData.Population(d.Unitid) * (d.Unitcount - u.Count));
+						d.Unitcount = u.Count;
+						if (u.Count == 0) d.Unitid = 0;
+					}
+					else if (d != null && u.Alive == 0) d.Destroyed = 1;
+				}
+				AddRanking(def, defGet.Sum());
 				def.IsWarsim = 0;
 				def.Shieldtime = r.Now + ShieldSeconds;
 			}
@@ -740,6 +755,22 @@ namespace GameServer
 				Report(r, def, b, att, 0, percent, res);
 			}
 			r.Changed = true;
+		}
+
+		/// <summary>Adds ranking points (not below 0); a tier of league.xml crossed asks for the league popup (1 up, -1 down).</summary>
+		static void AddRanking(Account a, int add)
+		{
+			int Tier() { return GameData.Rows("league").Elements("tier").Count(t => GameData.Int(t, "min_score") <= a.Values.GetValueOrDefault("ranking_point")); }
+			int before = Tier();
+			a.Values["ranking_point"] = Math.Max(0, a.Values.GetValueOrDefault("ranking_point") + add);
+			if (Tier() != before) a.Values["leagueup_notify_required"] = Math.Sign(Tier() - before);
+		}
+
+		/// <summary>The explore stage (explore2.xml) whose reward_* a won battle pays: an empire stage, or a normal one not cleared yet; else null.</summary>
+		static XElement StageReward(Account a, Battle b)
+		{
+			if (b.Kind != "explore" || a == null || b.Exploreid != EmpireExploreId && b.Stageid <= Cleared(a, b.Exploreid)) return null;
+			return ExploreRow(b.Exploreid)?.Elements().FirstOrDefault(x => GameData.Int(x, "stageid") == b.Stageid);
 		}
 
 		static void Report(Req r, Account a, Battle b, Account opponent, int iAmAttacker, int percent, JsonObject res)

@@ -127,7 +127,7 @@ namespace GameServer
 			o["mark_pattern_color"] = e.PatternColor;
 		}
 
-		/// <summary>get_empire_info / create_empire / set_empire_notice: the player's empire (ret 0 = in none).</summary>
+		/// <summary>get_empire_info / create_empire / set_empire_notice: the player's empire (ret 0 = in none) with its subjugation.</summary>
 		static JsonObject EmpireInfo(Req r, EmpireRow e)
 		{
 			if (e == null) return Ok(r, 0);
@@ -137,26 +137,28 @@ namespace GameServer
 			o["membercount"] = e.Members.Count(m => m.IsMember == 1);
 			EmpireMark(o, e);
 			o["empirenotice"] = e.Notice;
-			o["explore_state"] = 0;
-			o["explore_endtime"] = 0;
-			o["explore_stagecount"] = 0;
-			o["explore_stageclearcount"] = 0;
+			var explore = EmpireExploreReply(r); // OrdersMissions.cs: the empire's subjugation
+			foreach (string f in new[] { "explore_state", "explore_endtime", "explore_stagecount", "explore_stageclearcount" }) o[f] = explore[f]?.DeepClone() ?? 0;
+			r.Account.Areas["empire_seen"] = new JsonObject { ["time"] = r.Now, ["members"] = o["membercount"].DeepClone() }; // the chat is open: its news seen
+			r.Changed = true;
 			o["ministers"] = Replies.List(e.Ministers);
 			o["emperor"] = e.Emperor;
 			return o;
 		}
 
-		/// <summary>get_empire_status (DefenseScript, PopupEmpireChat) and the chat orders: empireno, notify_*, the chat
-		/// messages after last_messageno and the war reports they share.</summary>
+		/// <summary>get_empire_status (DefenseScript, PopupEmpireChat) and the chat orders: empireno, notify_* (members, others'
+		/// messages and a subjugation started since the chat was last open), the chat messages after last_messageno and the
+		/// war reports they share.</summary>
 		static JsonObject EmpireStatus(Req r)
 		{
 			var e = EmpireOf(r, EmpireBookOf(r));
 			var o = Ok(r);
 			o["empireno"] = e?.Empireno ?? 0;
-			o["notify_newbie"] = 0;
+			var seen = r.Account.Areas["empire_seen"] ?? new JsonObject { ["time"] = 0, ["members"] = 0 }; // when the chat was last open
+			o["notify_newbie"] = Math.Max(0, (e?.Members.Count(m => m.IsMember == 1) ?? 0) - (int)seen["members"]);
 			o["notify_applyer"] = e != null && RulesEmpire(e, r.Account.Accountno) ? e.Members.Count(m => m.IsMember == 0) : 0;
-			o["notify_message"] = 0;
-			o["notify_explore"] = 0;
+			o["notify_message"] = e?.Messages.Count(m => m.Regdate > (int)seen["time"] && m.Accountno != r.Account.Accountno) ?? 0;
+			o["notify_explore"] = e != null && EmpireState(EmpireRun(r), r.Now) == 1 && (int)EmpireRun(r)["starttime"] > (int)seen["time"] ? 1 : 0;
 			var messages = new JsonArray();
 			var reports = new JsonArray();
 			long after = long.TryParse(r.Str("last_messageno"), out long n) ? n : 0;

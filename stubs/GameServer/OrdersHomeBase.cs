@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the home base's own orders (the defence units of the Defense scene, the satellite
 // hangar, the defence fleets, debris, emergency training) and the arrival notices of get_defense_data. Costs, times and
-// populations follow unit.xml; the hangar and the attendance days are kept in Areas["HomeBase"].
+// populations follow unit.xml; the hangar, the attendance days and the debris gathered are kept in Areas["HomeBase"].
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,7 +50,7 @@ namespace GameServer
 		static DefenseUnit HbUnit(Req r) { return r.Account.Defense.FirstOrDefault(d => d.Unitno == r.Int("unitno")); }
 
 		/// <summary>Arrival on the home base (get_defense_data changescene=1): the day's attendance point (1-5, once a day)
-		/// and the resources produced while away; userdata carries them once.</summary>
+		/// with its reward message, and the resources produced while away; userdata carries them once.</summary>
 		static void HbArrive(Req r)
 		{
 			var a = r.Account;
@@ -61,6 +61,7 @@ namespace GameServer
 				hb["daily_day"] = today;
 				hb["daily_point"] = (int?)hb["daily_point"] % 5 + 1 ?? 1;
 				a.Values["daily_point_now"] = (int)hb["daily_point"];
+				AddMessage(a, r.Now, 2); // the attendance reward comes by message (DailyRewardPopup)
 			}
 			double[] before = { a.Crystal, a.Gas, a.Antimatter };
 			Bases.Accrue(a, r.Now);
@@ -293,6 +294,8 @@ namespace GameServer
 			a.Gas = Gather(a.Gas, debris.Sum(d => d.Gas), "gas");
 			a.Antimatter = Gather(a.Antimatter, debris.Sum(d => d.Antimatter), "antimatter");
 			a.Defense.RemoveAll(debris.Contains);
+			var gathers = (JsonArray)(HbArea(a)["gathers"] ??= new JsonArray()); // their times, for the daily quest (OrdersShop.cs)
+			foreach (var d in debris) gathers.Add(r.Now);
 			r.Changed = true;
 			return HbReply(r, 0);
 		}

@@ -223,7 +223,7 @@ namespace GameServer
 
 		/// <summary>A research reaches its next level; a ship's research (unit id * 100 + specialization id) raises that
 		/// specialization's level, and the ship's own level while it is the one in use.</summary>
-		static void FinishResearch(Account a, int id)
+		public static void FinishResearch(Account a, int id)
 		{
 			var x = LevelSlot(PlanetArea(a, "research"), id);
 			int level = Num(x, "level") + 1;

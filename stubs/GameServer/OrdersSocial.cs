@@ -293,7 +293,7 @@ namespace GameServer
 				.OrderByDescending(x => Value(x, "ranking_point")).ThenBy(x => x.Accountno).ToList();
 		}
 
-		static int RankOf(Req r, Account a) { return Ranked(r).IndexOf(a) + 1; }
+		public static int RankOf(Req r, Account a) { return Ranked(r).IndexOf(a) + 1; }
 
 		/// <summary>rank and rank_last (the number of ranked players); season and accumulated ranks are the same ranking.</summary>
 		static JsonObject MyRank(Req r)

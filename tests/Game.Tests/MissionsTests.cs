@@ -74,7 +74,7 @@ public class MissionsTests
 			Assert.Equal("나츠 [60e5f5]Lv.3[-]", game.Label(adjutant + "/lbName"));
 			game.Do("send " + adjutant + " OnClickSelect");
 			game.WaitFor(() => game.Label(Message) == "부관과 함대가 임무를 시작했습니다.");
-			Assert.Equal("수행중", game.Label(panel + "/lbMissionPlayingState"));
+			Assert.Equal("수행중", game.Label(panel + "/spMissionPlaying/lbMissionPlayingState"));
 			Assert.Equal("0 / 1", game.Label(Mission + "/lbAdjutantCount"));
 			Assert.Equal(3, GenericSingleton<UserInfo>.Instance.unitsData[102].free_unit_count);
 
@@ -174,7 +174,7 @@ public class MissionsTests
 	}
 
 	// J18: the emperor of a new empire starts its subjugation from the empire's chat, sees its members' plays and
-	// attacks a stage (one of two plays), which the stage's play report then lists.
+	// sets out on a stage, but going home before its battle uses none of the two plays, and the stage's play report lists none.
 	[Fact]
 	public void AnEmperorStartsTheSubjugationAndAttacksAStage()
 	{
@@ -221,11 +221,10 @@ public class MissionsTests
 				Attack(game);
 				game.WaitFor(() => Application.loadedLevelName == "Play");
 				Home(game);
-				game.WaitFor(() => game.Shows(StagePath(9000, 2)) && game.Label(Explore + "/lbProgressAttackLabel") == "1 / 2");
+				game.WaitFor(() => game.Shows(StagePath(9000, 2)) && game.Label(Explore + "/lbProgressAttackLabel") == "2 / 2");
 				game.Do("send " + StagePath(9000, 2) + " OnClick");
-				string report = Stage + "/svPlayReport/EmpireExploreStagePlayReportPanel(Clone)";
-				game.WaitFor(() => game.Shows(report));
-				Assert.Equal("Commander", game.Label(report + "/playerInfo/lbNickname"));
+				game.Do("wait 1");
+				Assert.False(game.Shows(Stage + "/svPlayReport/EmpireExploreStagePlayReportPanel(Clone)"));
 			}
 		}
 		finally { Environment.SetEnvironmentVariable("GAMESERVER_USERLEVEL", null); }

@@ -82,7 +82,7 @@ public class PlanetTests
 			game.Do("send " + mine + " OnClickBuildingBg");
 			Assert.Equal("수정 채굴기 [60e5f5]Lv.1[-]", game.Label(BuildModal + "/lbTitle"));
 			Assert.Equal("100", game.Label(BuildModal + "/lbResource2"));
-			Assert.Equal("30초", game.Label(BuildModal + "/lbUpgradeTime"));
+			Assert.Equal("30초", game.Label(BuildModal + "/btnUpgrade/lbUpgradeTime"));
 			int crystal = User.crystal;
 			game.Do("send " + BuildModal + " OnClickUpgrade");
 			game.WaitFor(() => User.buildingData[101].upgradeTime > 0);
@@ -92,7 +92,7 @@ public class PlanetTests
 
 			game.Do("send " + mine + " OnClickBuildingBg");
 			game.WaitFor(() => game.Shows(BuildModal + "/btnUpgradeNow"));
-			Assert.Equal("1", game.Label(BuildModal + "/lbUpgradeNowStarCredit"));
+			Assert.Equal("1", game.Label(BuildModal + "/btnUpgradeNow/lbUpgradeNowStarCredit"));
 			int credits = User.starcredit;
 			game.Do("send " + BuildModal + " OnClickBuildNow");
 			Ok(game);
@@ -115,7 +115,7 @@ public class PlanetTests
 
 			Assert.Equal("[898989]수정 저장고[-]", Item(102).lbName.text);
 			Tap(game, Item(102), "OnClickBuildingBg");
-			Assert.Equal("[ff0000]Lv.1 수정 채굴기 필요[-]", game.Label(BuildModal + "/lbUpgrade"));
+			Assert.Equal("[ff0000]Lv.1 수정 채굴기 필요[-]", game.Label(BuildModal + "/btnUpgrade/lbUpgrade"));
 			game.Do("send " + BuildModal + " OnClickUpgrade");
 			Assert.Equal("필요건물을 먼저 건설해야 합니다.", game.Label(Panel + "ConfirmPopup/label"));
 			game.Do("send " + Panel + "ConfirmPopup OnClickOk");
@@ -148,7 +148,7 @@ public class PlanetTests
 			OpenResearchItem(game, 1, 101);
 			Assert.Equal("자원 채굴 기술 [60e5f5]Lv.1[-]", game.Label(ResearchModal + "/lbTitle"));
 			Assert.Equal("200", game.Label(ResearchModal + "/lbResource2"));
-			Assert.Equal(" Lv.1 연구하기", game.Label(ResearchModal + "/lbUpgrade"));
+			Assert.Equal(" Lv.1 연구하기", game.Label(ResearchModal + "/btnUpgrade/lbUpgrade"));
 
 			game.Do("send " + ResearchModal + " OnClickUpgrade");
 			string project = Research + "/trContext/Projects/ResearchProject1";
@@ -160,7 +160,7 @@ public class PlanetTests
 
 			OpenResearchItem(game, 1, 101);
 			Assert.Equal("[a4d2d7]현재 연구를 진행중입니다.[-]", game.Label(ResearchModal + "/lbText2"));
-			Assert.Equal("1", game.Label(ResearchModal + "/lbUpgradeNowStarCredit"));
+			Assert.Equal("1", game.Label(ResearchModal + "/btnUpgradeNow/lbUpgradeNowStarCredit"));
 			int credits = User.starcredit;
 			game.Do("send " + ResearchModal + " OnClickUpgradeNow");
 			Ok(game);
@@ -179,7 +179,7 @@ public class PlanetTests
 		{
 			Open(game, "OnClickResearch");
 			OpenResearchItem(game, 1, 102);
-			Assert.Equal("[ff0000]선행연구 필요[-]", game.Label(ResearchModal + "/lbUpgrade"));
+			Assert.Equal("[ff0000]선행연구 필요[-]", game.Label(ResearchModal + "/btnUpgrade/lbUpgrade"));
 			Assert.Equal("자원 채굴 기술", game.Label(ResearchModal + "/trRequiredResearchItemBg/RequiredItemSlot1/nameLabel"));
 			game.Do("send " + ResearchModal + " OnClickUpgrade");
 			Assert.Equal("선행 연구가 완료되지 않았습니다.", game.Label(Message));
@@ -251,7 +251,7 @@ public class PlanetTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			Open(game, "OnClickResearch");
-			ResearchNow(game, 100, 10211);
+			Assert.Equal(1, User.researchsData[10211].research_level); // the starting fighters' own type
 			ResearchNow(game, 100, 10221);
 			game.Do("send " + Research + " OnClose");
 

@@ -166,7 +166,7 @@ public class ShopTests
 	}
 
 	// J34: the inbox holds the defence report of the raid on the base (its attacker and ships; the nickname opens the
-	// player menu) and the welcome message, whose star credits are received once.
+	// player menu), the day's attendance reward and the welcome message, whose star credits are received once.
 	[Fact]
 	public void TheInboxShowsTheRaidsReportAndPaysAMessagesReward()
 	{
@@ -185,6 +185,8 @@ public class ShopTests
 			Assert.True(game.Shows("UI Root/InstantPanel/NicknameClickPanel"));
 
 			game.Do("send " + popup + " SelectTabButton 3");
+			Assert.Equal("출석 보상", game.Label(row + "/lbTitle"));
+			row += "#2";
 			Assert.Equal("운영팀 선물", game.Label(row + "/lbTitle"));
 			Assert.Equal("[ff0079]100스타크레딧[-]", game.Label(row + "/lbReward"));
 			game.Do("send " + row + " OnClickReward");
@@ -207,7 +209,10 @@ public class ShopTests
 			game.Do("input " + coupon + "/inputLabel/mInput GALAXY2015");
 			game.Do("send " + coupon + " OnClickOk");
 			game.WaitFor(() => game.Label(Message) == "쿠폰 보상을 수령하였습니다.\n메세지를 확인해 주세요.");
-			Assert.Equal(2, User.unread_message_count);
+			Assert.Equal(3, User.unread_message_count); // the welcome and attendance messages, and the coupon's
+			Assert.False(game.Shows(coupon));
+			game.Do("send UI Root/InstantPanel/SettingPopup OnClickCoupon");
+			game.Do("input " + coupon + "/inputLabel/mInput GALAXY2015");
 			game.Do("send " + coupon + " OnClickOk");
 			game.WaitFor(() => game.Label(Message) == "이미 보상을 수령하였습니다.");
 		}
