@@ -57,6 +57,7 @@ namespace GamePlayer
 				"objAttackerResources: attackerEnergy attackerCrystal attackerGas attackerAntimatter",
 				"objDefenderInfo: lbDefenderNickname lbDefenderLevel lbDefenderRankLabel spDefenderRankEmblem",
 				"objDefenderDefense: lbDefenderPoint lbDefenderDifficulty", "objDefenderResources: defenderCrystal defenderGas defenderAntimatter",
+				"objRankChange: lbRankChangeWinLabel lbRankChangeWinRankLabel lbRankChangeWinRankLabelBonus spRankChangeWinRankEmblem lbRankChangeLoseLabel lbRankChangeLoseRankLabel spRankChangeLoseRankEmblem",
 				"btnMenuAutoBattle: spMenuAutoBattle lbMenuBtnAutoBattle", "objMenuExpand: spMenuExpandBg lbMenuExpandBg btnMenuAutoBattle btnMenuReturn lbMenuBtnReturn",
 				"objMenu: spMenu btnMenu objMenuExpand" } },
 			{ "PlayerInfoPopup", new[] { "btnVisit: lbVisitLabel", "objTabPage3: svShipScrollView" } },
