@@ -504,7 +504,11 @@ namespace GameServer
 				b.Ended = 1;
 				BattleArea(keeper)["current"] = 0L;
 				if (b.Kind == "explore") MissionArea(keeper).Remove("playing");
-				if (b.Exploreid == EmpireExploreId) ((JsonArray)EmpireRun(r)["plays"]).Remove(Plays(EmpireRun(r)).LastOrDefault(p => (long)p["accountno"] == keeper.Accountno && (int)p["stageid"] == b.Stageid)); // not a play
+				if (b.Exploreid == EmpireExploreId) // not a play
+				{
+					var run = EmpireRun(r);
+					((JsonArray)run["plays"]).Remove(Plays(run).LastOrDefault(p => (long)p["accountno"] == keeper.Accountno && (int)p["stageid"] == b.Stageid));
+				}
 			}
 			else if (b.Terminate == 0 && b.Ended == 0) b.Terminate = b.Timeid + 6;
 			SaveBattle(r, keeper, b);

@@ -158,7 +158,8 @@ namespace GameServer
 			o["notify_newbie"] = Math.Max(0, (e?.Members.Count(m => m.IsMember == 1) ?? 0) - (int)seen["members"]);
 			o["notify_applyer"] = e != null && RulesEmpire(e, r.Account.Accountno) ? e.Members.Count(m => m.IsMember == 0) : 0;
 			o["notify_message"] = e?.Messages.Count(m => m.Regdate > (int)seen["time"] && m.Accountno != r.Account.Accountno) ?? 0;
-			o["notify_explore"] = e != null && EmpireState(EmpireRun(r), r.Now) == 1 && (int)EmpireRun(r)["starttime"] > (int)seen["time"] ? 1 : 0;
+			var run = EmpireRun(r);
+			o["notify_explore"] = e != null && EmpireState(run, r.Now) == 1 && (int)run["starttime"] > (int)seen["time"] ? 1 : 0;
 			var messages = new JsonArray();
 			var reports = new JsonArray();
 			long after = long.TryParse(r.Str("last_messageno"), out long n) ? n : 0;

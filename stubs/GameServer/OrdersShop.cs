@@ -269,10 +269,10 @@ namespace GameServer
 			if (questno == 2)
 				return Bases.UnitIds(a).Where(id => id > 100 && id < 200).Sum(id => Bases.UnitOf(a, id).Count) + a.Defense.Where(d => d.Unitid > 100 && d.Unitid < 200).Sum(d => d.Unitcount);
 			if (questno == 4) return a.Defense.Count(d => d.Unitid > 200 && d.Unitid < 300);
+			if (questno == 1002) return (HbArea(a)["gathers"] as JsonArray)?.Count(t => (int)t / 86400 == Server.Now() / 86400) ?? 0;
 			var attacks = Reports(a).Where(x => (int)x["i_am_attacker"] == 1).ToList(); // the war reports of OrdersBattle.cs
 			if (questno == 3) return attacks.Count(x => (int)x["winner"] == 1);
 			if (questno == 1001) return attacks.Count(x => (int)x["regdate"] / 86400 == Server.Now() / 86400);
-			if (questno == 1002) return (HbArea(a)["gathers"] as JsonArray)?.Count(t => (int)t / 86400 == Server.Now() / 86400) ?? 0;
 			return 0;
 		}
 
