@@ -706,7 +706,7 @@ namespace GameServer
 					att.Values["userexpmax"] = att.Values["userlevel"] * 100;
 				}
 				att.Values["userexp"] = e;
-				AddRanking(att, get.Sum());
+				AddRanking(att, get.Sum(), false); // PlayResultPopup shows the attacker's league change
 				att.Crystal += sc + bonus[0]; att.Gas += sg + bonus[1]; att.Antimatter += sm + bonus[2];
 				if (b.Kind != "first")
 					foreach (var x in ships)
@@ -748,7 +748,7 @@ namespace GameServer
 					}
 					else if (d != null && u.Alive == 0) d.Destroyed = 1;
 				}
-				AddRanking(def, defGet.Sum());
+				AddRanking(def, defGet.Sum(), true);
 				def.IsWarsim = 0;
 				def.Shieldtime = r.Now + ShieldSeconds;
 			}
@@ -761,13 +761,13 @@ namespace GameServer
 			r.Changed = true;
 		}
 
-		/// <summary>Adds ranking points (not below 0); a tier of league.xml crossed asks for the league popup (1 up, -1 down).</summary>
-		static void AddRanking(Account a, int add)
+		/// <summary>Adds ranking points (not below 0); a tier of league.xml crossed asks for the league popup at home (1 up, -1 down) when notify.</summary>
+		static void AddRanking(Account a, int add, bool notify)
 		{
 			int Tier() { return GameData.Rows("league").Elements("tier").Count(t => GameData.Int(t, "min_score") <= a.Values.GetValueOrDefault("ranking_point")); }
 			int before = Tier();
 			a.Values["ranking_point"] = Math.Max(0, a.Values.GetValueOrDefault("ranking_point") + add);
-			if (Tier() != before) a.Values["leagueup_notify_required"] = Math.Sign(Tier() - before);
+			if (notify && Tier() != before) a.Values["leagueup_notify_required"] = Math.Sign(Tier() - before);
 		}
 
 		/// <summary>The explore stage (explore2.xml) whose reward_* a won battle pays: an empire stage, or a normal one not cleared yet; else null.</summary>
