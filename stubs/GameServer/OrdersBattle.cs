@@ -83,7 +83,6 @@ namespace GameServer
 			r.Changed = true;
 		}
 
-
 		// ---------------------------------------------------------------- attack entry
 
 		static JsonObject GetAttackEntryData(Req r)
@@ -106,7 +105,6 @@ namespace GameServer
 		{
 			return code == 0 || ((int?)a.Areas["Planet"]?["research"]?[(code / 100).ToString()]?["level"] ?? 0) >= code % 100;
 		}
-
 
 		/// <summary>The level of a tactical item the account has: the highest level row whose research is done (null: none).</summary>
 		static XElement ConsumableLevel(Account a, int id)

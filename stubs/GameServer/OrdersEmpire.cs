@@ -111,7 +111,6 @@ namespace GameServer
 			return book.Empires.FirstOrDefault(e => e.Members.Any(m => m.Accountno == r.Account.Accountno && m.IsMember == 1));
 		}
 
-
 		static bool RulesEmpire(EmpireRow e, long accountno) { return e.Emperor == accountno || e.Ministers.Contains(accountno); }
 
 		static int EmpireScore(Req r, EmpireRow e)

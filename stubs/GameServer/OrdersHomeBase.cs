@@ -109,7 +109,6 @@ namespace GameServer
 			if (time <= 0) Bases.FinishConstruction(a, d);
 		}
 
-
 		// ---------------------------------------------------------------- orders
 
 		/// <summary>unitno, focus_unitno, x, y, patrol_x, patrol_y: the unit moved (-1 outside the defender area).</summary>

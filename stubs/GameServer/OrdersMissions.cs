@@ -44,7 +44,6 @@ namespace GameServer
 			return m;
 		}
 
-
 		static XElement MissionRow(int type) { return GameData.Rows("mission").FirstOrDefault(e => GameData.Int(e, "mission_type") == type); }
 
 		static List<int> RequiredShips(XElement row)
@@ -166,7 +165,6 @@ namespace GameServer
 		}
 
 		// ---------------------------------------------------------------- explore
-
 
 		static XElement ExploreRow(int id) { return GameData.Rows("explore2").FirstOrDefault(e => GameData.Int(e, "exploreid") == id); }
 

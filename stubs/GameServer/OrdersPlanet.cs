@@ -47,7 +47,6 @@ namespace GameServer
 
 		static void AddUse(Account a, string value, int add) { a.Values[value] = Math.Max(0, a.Values.GetValueOrDefault(value) + add); }
 
-
 		/// <summary>Takes the costs of a row (energy, crystal, gas, antimatter under the given attribute names, times count):
 		/// -1 when paid, else which one is lacking (0 energy, 1 crystal, 2 gas, 3 antimatter), nothing taken.</summary>
 		static int PayCosts(Account a, XElement row, string[] names, int count = 1)

@@ -366,7 +366,6 @@ namespace GameServer
 
 		// ---------------------------------------------------------------- fleet support
 
-
 		/// <summary>The account's support slot, emptied when the supporting ships' time is over.</summary>
 		static JsonObject SupportOf(Req r, Account a)
 		{
