@@ -3,6 +3,7 @@
 // runs the frame loop and turns typed commands into what a user's taps would deliver.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -88,8 +89,8 @@ namespace GamePlayer
 			EngineHost.Scenes["Loading"] = () => Activate(Root(typeof(LoadingScript)));
 			EngineHost.Scenes["Intro"] = () => Activate(Root(typeof(IntroScript)));
 			EngineHost.Scenes["SelectAdjutant"] = () => Activate(Root(typeof(SelectAdjutantScript)));
-			EngineHost.Scenes["Defense"] = () => Space(Root(typeof(DefenseScript)), typeof(DefenseFloatingDragController), typeof(DefenseFloatingDragControllerForPatrolPoint)).SetActive(true);
-			EngineHost.Scenes["Play"] = () => Space(Root(typeof(PlayScript)), typeof(PlayFloatingDragController), null).SetActive(true);
+			EngineHost.Scenes["Defense"] = () => Space(Root(typeof(DefenseScript)), typeof(DefenseFloatingDragController), typeof(DefenseFloatingDragControllerForPatrolPoint), typeof(DefenseDummyCollider)).SetActive(true);
+			EngineHost.Scenes["Play"] = () => Space(Root(typeof(PlayScript)), typeof(PlayFloatingDragController), null, typeof(PlayDummyCollider)).SetActive(true);
 			EngineHost.Scenes["Test"] = () => Activate(Root(typeof(TestScript)));
 			Application.LoadLevel("Splash");
 			EngineHost.RunFrame();
@@ -109,8 +110,9 @@ namespace GamePlayer
 			return root;
 		}
 
-		// The battle and home base scenes: Space with its trail panel and drag controllers, the scroll panel and zoom.
-		static GameObject Space(GameObject root, Type dragController, Type patrolDragController)
+		// The battle and home base scenes: Space with its trail panel and drag controllers, the scroll panel and zoom, and
+		// the collider of empty space behind everything (two levels under the scene's script, as PlayDummyCollider finds it).
+		static GameObject Space(GameObject root, Type dragController, Type patrolDragController, Type dummyCollider)
 		{
 			GameObject space = Child(root, "Space");
 			Child(space, "TrailPanel");
@@ -121,6 +123,8 @@ namespace GamePlayer
 			scrollSpace.AddComponent<UIScrollView>();
 			root.AddComponent<TouchZoom>().scrollPanel = scrollSpace.GetComponent<UIPanel>();
 			root.GetComponent<SceneBase>().GetType().GetField("space").SetValue(root.GetComponent<SceneBase>(), space);
+			Component dummy = Child(root.transform.Find("Camera").gameObject, "DummyCollider").AddComponent(dummyCollider);
+			dummyCollider.GetField("space").SetValue(dummy, space);
 			return root;
 		}
 
@@ -147,11 +151,15 @@ namespace GamePlayer
 			{
 				case "": return "";
 				case "show": return Show(rest.Length > 0 ? rest : "UI Root");
-				case "wait": EngineHost.RunFor(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return "";
+				case "wait":
+					if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds)) return "wait <seconds>: not a number " + rest + "\n";
+					EngineHost.RunFor(seconds); return "";
 				case "quit": EngineHost.QuitRequested = true; return "";
 				case "send": return Send(rest);
 				case "input": return Input(rest);
-				case "key": EngineHost.PressKey(Enum.Parse<KeyCode>(rest)); EngineHost.RunFrame(); EngineHost.RunFrame(); return "";
+				case "key":
+					if (!Enum.TryParse(rest, out KeyCode key)) return "no key " + rest + "\n";
+					EngineHost.PressKey(key); EngineHost.RunFrame(); EngineHost.RunFrame(); return "";
 			}
 			return "unknown command: " + words[0] + "\n";
 		}
@@ -164,14 +172,15 @@ namespace GamePlayer
 			if (p.Length < 2) return "send <path> <Method> [argument]\n";
 			// the Java side's message (the store's answer) is not a tap
 			if (p[1] == "JavaCallback") return "JavaCallback is the store's answer, not a tap\n";
+			if (!go.GetComponents<Component>().Any(c => Methods(c.GetType()).Any(m => m.Name == p[1]))) return "no method " + p[1] + " on " + p[0] + "\n";
+			// the pointer is where a finger on that object would be, or the screen point typed after a method that takes no argument
+			if (UICamera.currentCamera != null) EngineHost.PointerPosition = UICamera.currentCamera.WorldToScreenPoint(go.transform.position);
 			object arg = null;
 			if (p.Length > 2)
 			{
 				try { arg = Argument(go, p[1], p[2]); }
 				catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) { return "cannot convert " + p[2] + ": " + e.Message + "\n"; }
 			}
-			// the pointer is where a finger on that object would be
-			if (UICamera.currentCamera != null) EngineHost.PointerPosition = UICamera.currentCamera.WorldToScreenPoint(go.transform.position);
 			if (arg == null) go.SendMessage(p[1]); else go.SendMessage(p[1], arg);
 			EngineHost.RunFrame();
 			return "";
@@ -245,25 +254,25 @@ namespace GamePlayer
 			foreach (Transform child in go.transform) yield return child.gameObject;
 		}
 
-		// The argument as the receiving method takes it; a Vector2/Vector3 is typed x,y or x,y,z.
+		static IEnumerable<MethodInfo> Methods(Type type)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return m;
+		}
+
+		// The argument as the receiving method takes it; a Vector2/Vector3 is typed x,y or x,y,z. After a method that takes
+		// no argument, x,y is the screen point that the finger touches (an empty space's collider).
 		static object Argument(GameObject go, string method, string text)
 		{
-			foreach (Component c in go.GetComponents<Component>())
-			{
-				for (Type t = c.GetType(); t != null; t = t.BaseType)
-				{
-					MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-					if (m == null || m.GetParameters().Length != 1) continue;
-					Type type = m.GetParameters()[0].ParameterType;
-					if (type != typeof(Vector2) && type != typeof(Vector3))
-						return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
-					string[] xyz = text.Split(',');
-					if (xyz.Length != (type == typeof(Vector2) ? 2 : 3)) throw new FormatException("a " + type.Name + " is typed " + (type == typeof(Vector2) ? "x,y" : "x,y,z"));
-					float[] v = Array.ConvertAll(xyz, x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
-					return type == typeof(Vector2) ? new Vector2(v[0], v[1]) : (object)new Vector3(v[0], v[1], v[2]);
-				}
-			}
-			return text;
+			MethodInfo m = go.GetComponents<Component>().SelectMany(c => Methods(c.GetType())).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == 1);
+			Type type = m == null ? typeof(Vector2) : m.GetParameters()[0].ParameterType;
+			if (type != typeof(Vector2) && type != typeof(Vector3))
+				return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+			string[] xyz = text.Split(',');
+			if (xyz.Length != (type == typeof(Vector2) ? 2 : 3)) throw new FormatException("a " + (m == null ? "screen point" : type.Name) + " is typed " + (type == typeof(Vector2) ? "x,y" : "x,y,z"));
+			float[] v = Array.ConvertAll(xyz, x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+			if (m == null) EngineHost.PointerPosition = new Vector3(v[0], v[1], 0f);
+			return m == null ? null : type == typeof(Vector2) ? new Vector2(v[0], v[1]) : (object)new Vector3(v[0], v[1], v[2]);
 		}
 
 		// The screen: active objects under the path with each label's text, sprite's name and input's value.
@@ -283,7 +292,8 @@ namespace GamePlayer
 			sb.Append(' ', depth * 2).Append(t.name);
 			if (number > 1) sb.Append('#').Append(number);
 			UILabel label = t.GetComponent<UILabel>();
-			if (label != null) sb.Append(" [label] ").Append((label.text ?? "").Replace("\n", "\\n"));
+			// a label that the game has made fully transparent shows no text
+			if (label != null) sb.Append(" [label] ").Append(label.alpha > 0f ? (label.text ?? "").Replace("\n", "\\n") : "");
 			UISprite sprite = t.GetComponent<UISprite>();
 			if (sprite != null) sb.Append(" [sprite] ").Append(sprite.spriteName);
 			UIInput input = t.GetComponent<UIInput>();

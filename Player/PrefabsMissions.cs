@@ -1,6 +1,7 @@
 // The start: what the mission and explore popups' prefab files hold beyond wired fields: the explore categories with
 // their explore ids (in the category scroll view of the context), the stages' scroll space, each explore's stage
-// buttons with their stage ids, and the lists that the mission panels and the adjutant selection find by name.
+// buttons with their stage ids, the collider of the space around the stage popup, and the lists that the mission
+// panels and the adjutant selection find by name.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,6 +29,7 @@ namespace GamePlayer
 						GameObject space = Child(p.objStages, "ScrollSpace");
 						space.AddComponent<UIPanel>();
 						space.AddComponent<UIScrollView>();
+						Child(go, "DummyCollider").AddComponent<ExploreDummyCollider>().popupExplore = p;
 					} },
 				{ "PopupMissionPanel", go => Child(go, "RequiredShips") },
 				{ "MissionAdjutantSelectPopup", go => Child(go, "ScrollView").AddComponent<UIScrollView>() },

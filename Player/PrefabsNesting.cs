@@ -1,7 +1,7 @@
 // The start: what the prefab files nest. A label or icon sits inside the background, button, badge or group that the
-// game's code hides and shows, so that it goes with it (the wired fields are built as siblings); and the OK/Cancel
-// buttons of the input and question popups close their popup after the popup's own method, as a button's second
-// action does.
+// game's code hides and shows, so that it goes with it (the wired fields are built as siblings), and a page's fields sit
+// in the tab page that the popup shows with them; and the OK/Cancel buttons of the input and question popups close
+// their popup after the popup's own method, as a button's second action does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,10 +75,21 @@ namespace GamePlayer
 			{ "ShopDefenseUnitItem", newBadge.Concat(new[] { "objBackPage: labelBackPage", "resourceNum1: resourceIcon1", "resourceNum2: resourceIcon2" }).ToArray() },
 			{ "PopupShop", new[] { "spNewCount: lbNewCountLabel" } },
 			{ "FriendPopup", new[] { "spNewFriendRequest: lbNewFriendRequestLabel" } },
-			{ "MessagePopup", new[] { "objNewTab1: lbNewTab1", "objNewTab2: lbNewTab2", "objNewTab3: lbNewTab3", "objNewTab4: lbNewTab4" } },
-			{ "RankPopup", new[] { "objNewTab3: lbNewTab3", "objNewTab4: lbNewTab4", "btnShowRanker: lbShowRankerLabel" } },
-			{ "PopupEmpireManage", new[] { "spEmpireNewMember: lbEmpireNewMemberLabel", "spEmpireNewApply: lbEmpireNewApplyLabel", "btnEmpireJoin: lbBtnEmpireJoin" } },
-			{ "PopupEmpireChat", new[] { "spEmpireNew: lbEmpireNewLabel" } },
+			{ "MessagePopup", new[] { "objNewTab1: lbNewTab1", "objNewTab2: lbNewTab2", "objNewTab3: lbNewTab3", "objNewTab4: lbNewTab4",
+				"objTabPage1: svDefenseReportScrollView", "objTabPage2: svAttackReportScrollView", "objTabPage3: svMessageScrollView lbSubTitle lbSubTitleDesc",
+				"objTabPage4: svMissionScrollView" } },
+			{ "RankPopup", new[] { "objNewTab3: lbNewTab3", "objNewTab4: lbNewTab4", "btnShowRanker: lbShowRankerLabel", "objTabPage1: svRankAccumScrollView",
+				"objTabPage2: svRankScrollView", "objTabPage3: leaqueItem01 leaqueItem02 leaqueItem03 leaqueItem04 leaqueItem05 leaqueItem06 spSelectedLeagueEmblem lbSelectedLeague lbSelectedLeagueScore lbSelectedLeagueReward lbSelectedLeagueRewardCrystal lbSelectedLeagueRewardGas lbSelectedLeagueRewardAntimatter",
+				"objTabPage4: svRewardScrollView", "objTabPage5: svEmpireRankScrollView lbShowEmpireRankerLabel" } },
+			{ "PopupEmpireManage", new[] { "spEmpireNewMember: lbEmpireNewMemberLabel", "spEmpireNewApply: lbEmpireNewApplyLabel", "btnEmpireJoin: lbBtnEmpireJoin",
+				"objTabPage1: empireMark lbEmpireName inputEmpireIntro btnEditEmpireMark lbBtnEditEmpireIntro btnEmpireJoin lbEmpireRank lbEmpireScore lbEmpireMemberCount playerInfoEmperor playerInfoMinister01 playerInfoMinister02",
+				"objTabPage2: lbPage2EmpireMember lbPage2EmpireMemberCount scrollViewMemberList", "objTabPage3: scrollViewApplyList" } },
+			{ "PopupEmpireChat", new[] { "spEmpireNew: lbEmpireNewLabel",
+				"objIntroPage: lbIntroPageBtnCreateTitle lbIntroPageBtnCreateSubTitle lbIntroPageBtnJoinTitle lbIntroPageBtnJoinSubTitle lbIntroPageDesc",
+				"objCreatePage: inputLabelCreatePageEmpireName inputLabelCreatePageEmpireIntroduce empireMarkCreatePage",
+				"objJoinPage: scrollViewEmpireList inputLabelJoinPageEmpireSearch",
+				"objChatPage: lbEmpireMemberCount spEmpireNew scrollViewMessage inputEmpireNotice inputLabelChat btnChangeNotice lbExploreTime lbExploreProgress" } },
+			{ "FriendPopupFriendPanel", new[] { "lbRankingPoint: lbRankingPointLabel", "lbGiveCount: lbGiveCountLabel", "lbTakeCount: lbTakeCountLabel" } },
 			{ "SettingPopup", new[] { "objTabPage1/btnGoogleLogout: lbBtnGoogleLogout", "objTabPage1/btnClearTutorial: lbBtnClearTutorial" } },
 			{ "PopupAttackEntry", newBadge }, { "FormationItem", newBadge },
 			{ "ShipBuildPanel", newBadge.Concat(new[] { "labelRes1: spRes1", "labelRes2: spRes2" }).ToArray() },

@@ -8,7 +8,7 @@ public class BattleTests
 	const string Entry = "UI Root/InstantPanel/PopupAttackEntry";
 	const string FreeShips = Entry + "/mUI/AttackEntryFreeShips(Clone)/";
 	const string Message = "UI Root/InstantPanel/InstantMessage/msgLabel";
-	const string Report = "UI Root/InstantPanel/MessagePopup/svDefenseReportScrollView/MessagePopupReportPanel(Clone)";
+	const string Report = "UI Root/InstantPanel/MessagePopup/objTabPage1/svDefenseReportScrollView/MessagePopupReportPanel(Clone)";
 	const string Result = "UI Root/InstantPanel/PlayResultPopup";
 
 	static PlayInfo Play { get { return GenericSingleton<PlayInfo>.Instance; } }

@@ -27,8 +27,8 @@ public class EmpireTests
 			{
 				OpenEmpire(game);
 				game.Do("send " + Chat + " OnClickEmpireCreate");
-				game.Do("input " + Chat + "/inputLabelCreatePageEmpireName/mInput Orion");
-				game.Do("input " + Chat + "/inputLabelCreatePageEmpireIntroduce/mInput 함께 은하를 지켜요");
+				game.Do("input " + Chat + "/objCreatePage/inputLabelCreatePageEmpireName/mInput Orion");
+				game.Do("input " + Chat + "/objCreatePage/inputLabelCreatePageEmpireIntroduce/mInput 함께 은하를 지켜요");
 				game.Do("send " + Chat + " OnClickChangeMark");
 				game.WaitFor(() => game.Shows(Mark + "/trContext/MarkScrollView"));
 				game.Do("send " + Mark + "/trContext/MarkScrollView/EmpireMarkSelector(Clone) OnClick");
@@ -38,22 +38,22 @@ public class EmpireTests
 				game.Do("send " + Chat + " OnClickEmpireCreateNow");
 				game.WaitFor(() => game.Shows(Chat + "/objChatPage"));
 				Assert.Equal("Orion ( ", game.Label(Chat + "/lbEmpireName"));
-				Assert.Equal("1 / 20 ", game.Label(Chat + "/lbEmpireMemberCount"));
+				Assert.Equal("1 / 20 ", game.Label(Chat + "/objChatPage/lbEmpireMemberCount"));
 				Assert.Equal("mark_pattern_1_1", GameObject.Find(Chat + "/empireMark/spPattern").GetComponent<UISprite>().spriteName);
 				Assert.True(GenericSingleton<UserInfo>.Instance.empireno > 0);
 
-				game.Do("input " + Chat + "/inputLabelChat/mInput 반갑습니다");
+				game.Do("input " + Chat + "/objChatPage/inputLabelChat/mInput 반갑습니다");
 				game.Do("send " + Chat + " OnClickSendMessage");
 				game.WaitFor(() => ChatLines(game).Contains("[ffd92a]반갑습니다[-]")); // the emperor's colour
 
 				game.Do("send " + Chat + " OnClickChangeNotice");
-				game.Do("input " + Chat + "/inputEmpireNotice/mInput 매일 접속!");
+				game.Do("input " + Chat + "/objChatPage/inputEmpireNotice/mInput 매일 접속!");
 				game.Do("send " + Chat + " OnClickChangeNotice");
 				game.WaitFor(() => game.Label(Message) == "공지를 변경하였습니다.");
 
 				game.Do("send " + Chat + " SendReportMessage 7"); // a report panel's share button
-				game.WaitFor(() => game.Shows(Chat + "/scrollViewMessage/EmpireChatMessagePanel(Clone)/EmpireChatMessageReportPanel(Clone)"));
-				Assert.Equal("Commander", game.Label(Chat + "/scrollViewMessage/EmpireChatMessagePanel(Clone)/EmpireChatMessageReportPanel(Clone)/lbNickname"));
+				game.WaitFor(() => game.Shows(Chat + "/objChatPage/scrollViewMessage/EmpireChatMessagePanel(Clone)/EmpireChatMessageReportPanel(Clone)"));
+				Assert.Equal("Commander", game.Label(Chat + "/objChatPage/scrollViewMessage/EmpireChatMessagePanel(Clone)/EmpireChatMessageReportPanel(Clone)/lbNickname"));
 			}
 		}
 		finally { Environment.SetEnvironmentVariable("GAMESERVER_USERLEVEL", null); }
@@ -66,18 +66,18 @@ public class EmpireTests
 		{
 			OpenEmpire(game);
 			game.Do("send " + Chat + " OnClickEmpireCreate");
-			game.Do("input " + Chat + "/inputLabelCreatePageEmpireName/mInput Orion");
+			game.Do("input " + Chat + "/objCreatePage/inputLabelCreatePageEmpireName/mInput Orion");
 			game.Do("send " + Chat + " OnClickEmpireCreateNow");
 			Assert.Equal("플레이어 레벨 10 이상에서 제국을 생성할 수 있습니다.", game.Label(Message));
 
 			game.Do("send " + Chat + " OnClickBackButton");
 			game.Do("send " + Chat + " OnClickEmpireJoin");
-			string panel = Chat + "/scrollViewEmpireList/PopupEmpireChatEmpirePanel(Clone)";
+			string panel = Chat + "/objJoinPage/scrollViewEmpireList/PopupEmpireChatEmpirePanel(Clone)";
 			game.WaitFor(() => game.Shows(panel));
-			game.Do("input " + Chat + "/inputLabelJoinPageEmpireSearch/mInput zzz");
+			game.Do("input " + Chat + "/objJoinPage/inputLabelJoinPageEmpireSearch/mInput zzz");
 			game.Do("send " + Chat + " OnClickSearchEmpire");
 			game.WaitFor(() => !game.Shows(panel));
-			game.Do("input " + Chat + "/inputLabelJoinPageEmpireSearch/mInput neb");
+			game.Do("input " + Chat + "/objJoinPage/inputLabelJoinPageEmpireSearch/mInput neb");
 			game.Do("send " + Chat + " OnClickSearchEmpire");
 			game.WaitFor(() => game.Shows(panel));
 			Assert.Equal("Nebula", game.Label(panel + "/lbEmpireName"));
@@ -101,7 +101,7 @@ public class EmpireTests
 		{
 			RuleNebula(game);
 			game.Do("send " + Manage + " OnClickEditEmpireIntro");
-			game.Do("input " + Manage + "/inputEmpireIntro/mInput 새 황제의 제국");
+			game.Do("input " + Manage + "/objTabPage1/inputEmpireIntro/mInput 새 황제의 제국");
 			game.Do("send " + Manage + " OnClickEditEmpireIntro");
 			game.WaitFor(() => game.Label(Message) == "제국 소개글을 변경하였습니다.");
 
@@ -111,7 +111,7 @@ public class EmpireTests
 			game.Do("send " + Mark + "/trContext/ColorScrollView/EmpireColorSelector(Clone) OnClick");
 			game.Do("send " + Mark + " OnClickConfirm");
 			game.WaitFor(() => game.Label(Message) == "제국 마크를 변경하였습니다.");
-			Assert.Equal(Color.black, GameObject.Find(Manage + "/empireMark/spPattern").GetComponent<UISprite>().color);
+			Assert.Equal(Color.black, GameObject.Find(Manage + "/objTabPage1/empireMark/spPattern").GetComponent<UISprite>().color);
 
 			game.Do("send " + Manage + "/trContext/TabButtonGroup/Tab2 OnClickTabButton");
 			string rival = Members(game);
@@ -122,7 +122,7 @@ public class EmpireTests
 			Assert.Equal("[81979f]총리[-]", game.Label(rival + "/lbPlace"));
 
 			game.Do("send " + Manage + "/trContext/TabButtonGroup/Tab1 OnClickTabButton");
-			Assert.Equal("탈퇴하기", game.Label(Manage + "/btnEmpireJoin/lbBtnEmpireJoin"));
+			Assert.Equal("탈퇴하기", game.Label(Manage + "/objTabPage1/btnEmpireJoin/lbBtnEmpireJoin"));
 			game.Do("send " + Manage + " OnClickEmpireJoin");
 			game.Do("send " + OkCancel + " OnClickOk");
 			game.WaitFor(() => GenericSingleton<UserInfo>.Instance.empireno == 0 && !game.Shows(Manage) && !game.Shows(Chat));
@@ -140,15 +140,15 @@ public class EmpireTests
 			game.Do("send UI Root/InstantPanel/MemberClickPanel OnClickFire");
 			game.Do("send " + OkCancel + " OnClickOk");
 			game.WaitFor(() => game.Label(Message) == "제국원을 추방하였습니다.");
-			Assert.Equal("1 / 20 ", game.Label(Manage + "/lbPage2EmpireMemberCount"));
+			Assert.Equal("1 / 20 ", game.Label(Manage + "/objTabPage2/lbPage2EmpireMemberCount"));
 
-			string applicant = Manage + "/scrollViewApplyList/PopupEmpireManageMemberPanel(Clone)";
+			string applicant = Manage + "/objTabPage3/scrollViewApplyList/PopupEmpireManageMemberPanel(Clone)";
 			foreach (var answer in new[] { ("OnClickJoinDeny", "가입을 거부하였습니다."), ("OnClickJoinAccept", "가입을 수락하였습니다.") })
 			{
 				AsRival("empire_join_request", "empireno", "1", "message", "다시 받아주세요");
 				game.Do("send " + Manage + " OnClose");
 				game.Do("send " + Chat + " OnClickEmpireInfo");
-				game.WaitFor(() => game.Shows(Manage + "/playerInfoEmperor"));
+				game.WaitFor(() => game.Shows(Manage + "/objTabPage1/playerInfoEmperor"));
 				game.Do("send " + Manage + "/trContext/TabButtonGroup/Tab3 OnClickTabButton");
 				game.WaitFor(() => game.Shows(applicant));
 				Assert.Equal("다시 받아주세요", game.Label(applicant + "/lbMessage"));
@@ -166,8 +166,8 @@ public class EmpireTests
 			Assert.Equal("[dacb1e]황제[-]", game.Label(rival + "/lbPlace"));
 			Assert.False(game.Shows(rival + "/btnSet"));
 			game.Do("send " + Manage + "/trContext/TabButtonGroup/Tab1 OnClickTabButton");
-			Assert.Equal("Rival", game.Label(Manage + "/playerInfoEmperor/lbNickname"));
-			Assert.False(game.Shows(Manage + "/btnEditEmpireMark")); // no longer rules: no intro or mark editing
+			Assert.Equal("Rival", game.Label(Manage + "/objTabPage1/playerInfoEmperor/lbNickname"));
+			Assert.False(game.Shows(Manage + "/objTabPage1/btnEditEmpireMark")); // no longer rules: no intro or mark editing
 		}
 	}
 
@@ -184,12 +184,12 @@ public class EmpireTests
 	{
 		OpenEmpire(game);
 		game.Do("send " + Chat + " OnClickEmpireJoin");
-		string panel = Chat + "/scrollViewEmpireList/PopupEmpireChatEmpirePanel(Clone)";
+		string panel = Chat + "/objJoinPage/scrollViewEmpireList/PopupEmpireChatEmpirePanel(Clone)";
 		game.WaitFor(() => game.Shows(panel));
 		game.Do("send " + panel + " OnClickEmpire");
-		game.WaitFor(() => game.Shows(Manage) && game.Label(Manage + "/lbEmpireName") == "Nebula");
-		Assert.Equal("가입하기", game.Label(Manage + "/btnEmpireJoin/lbBtnEmpireJoin"));
-		Assert.Equal("Rival", game.Label(Manage + "/playerInfoEmperor/lbNickname"));
+		game.WaitFor(() => game.Shows(Manage) && game.Label(Manage + "/objTabPage1/lbEmpireName") == "Nebula");
+		Assert.Equal("가입하기", game.Label(Manage + "/objTabPage1/btnEmpireJoin/lbBtnEmpireJoin"));
+		Assert.Equal("Rival", game.Label(Manage + "/objTabPage1/playerInfoEmperor/lbNickname"));
 		game.Do("send " + Manage + " OnClickEmpireJoin");
 		game.Do("input " + Input + "/inputLabel/mInput 받아주세요");
 		game.Do("send " + Input + " OnClickOk");
@@ -204,13 +204,13 @@ public class EmpireTests
 		game.Do("send UI Root/UI OnClickEmpire");
 		game.WaitFor(() => ChatLines(game).Contains("[ffffff]어서 오세요, 통치자님![-]"));
 		game.Do("send " + Chat + " OnClickEmpireInfo");
-		game.WaitFor(() => game.Shows(Manage + "/playerInfoEmperor") && game.Label(Manage + "/playerInfoEmperor/lbNickname") == "Commander");
+		game.WaitFor(() => game.Shows(Manage + "/objTabPage1/playerInfoEmperor") && game.Label(Manage + "/objTabPage1/playerInfoEmperor/lbNickname") == "Commander");
 	}
 
 	// The Rival's row on the members tab.
 	static string Members(GameSession game)
 	{
-		string row = Manage + "/scrollViewMemberList/PopupEmpireManageMemberPanel(Clone)";
+		string row = Manage + "/objTabPage2/scrollViewMemberList/PopupEmpireManageMemberPanel(Clone)";
 		game.WaitFor(() => game.Shows(row));
 		Assert.Equal("Rival", game.Label(row + "/lbNickname"));
 		return row;
@@ -218,7 +218,7 @@ public class EmpireTests
 
 	static string[] ChatLines(GameSession game)
 	{
-		GameObject view = GameObject.Find(Chat + "/scrollViewMessage");
+		GameObject view = GameObject.Find(Chat + "/objChatPage/scrollViewMessage");
 		return view == null ? new string[0] : view.GetComponentsInChildren<EmpireChatMessagePanel>().Select(p => p.lbMessage.text).ToArray();
 	}
 

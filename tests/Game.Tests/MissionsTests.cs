@@ -86,7 +86,7 @@ public class MissionsTests
 
 			game.Do("send UI Root/UI OnClickMail");
 			game.Do("send " + Panel + "MessagePopup SelectTabButton 4");
-			string report = Panel + "MessagePopup/svMissionScrollView/MessagePopupMissionReportPanel(Clone)";
+			string report = Panel + "MessagePopup/objTabPage4/svMissionScrollView/MessagePopupMissionReportPanel(Clone)";
 			game.WaitFor(() => game.Shows(report));
 			Assert.Equal("수송선 호위", game.Label(report + "/lbTitle"));
 			Assert.Equal("성공", game.Label(report + "/lbResult"));
@@ -188,7 +188,7 @@ public class MissionsTests
 				game.WaitFor(() => game.Shows(chat + "/objIntroPage"));
 				game.Do("wait 1");
 				game.Do("send " + chat + " OnClickEmpireCreate");
-				game.Do("input " + chat + "/inputLabelCreatePageEmpireName/mInput Orion");
+				game.Do("input " + chat + "/objCreatePage/inputLabelCreatePageEmpireName/mInput Orion");
 				game.Do("send " + chat + " OnClickChangeMark");
 				game.WaitFor(() => game.Shows(mark + "/trContext/MarkScrollView"));
 				game.Do("send " + mark + "/trContext/MarkScrollView/EmpireMarkSelector(Clone) OnClick");

@@ -256,7 +256,7 @@ public class SettingsTests
 			Assert.Equal("[aad7c0]보상 받기 버튼을 누르세요.[-]", game.Label(P + "TutorialArrowBottom/lbText"));
 			string popup = P + "MessagePopup";
 			game.Do("send " + popup + " SelectTabButton 3");
-			game.WaitFor(() => game.Shows(popup + "/svMessageScrollView/MessagePopupMessagePanel(Clone)"));
+			game.WaitFor(() => game.Shows(popup + "/objTabPage3/svMessageScrollView/MessagePopupMessagePanel(Clone)"));
 			var rows = GameObject.Find(popup).GetComponentsInChildren<MessagePopupMessagePanel>();
 			Assert.Equal("레벨 5 달성 축하", rows.Single(m => m.message_type == 97).lbTitle.text);
 			rows.Single(m => m.message_type == 99).SendMessage("OnClickReward");

@@ -173,8 +173,8 @@ public class ShopTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			string popup = "UI Root/InstantPanel/MessagePopup";
-			string report = popup + "/svDefenseReportScrollView/MessagePopupReportPanel(Clone)";
-			string row = popup + "/svMessageScrollView/MessagePopupMessagePanel(Clone)";
+			string report = popup + "/objTabPage1/svDefenseReportScrollView/MessagePopupReportPanel(Clone)";
+			string row = popup + "/objTabPage3/svMessageScrollView/MessagePopupMessagePanel(Clone)";
 			game.Do("send UI Root/UI OnClickMail");
 			game.WaitFor(() => game.Shows(report) && game.Shows(row));
 			game.Do("send " + popup + " SelectTabButton 1");

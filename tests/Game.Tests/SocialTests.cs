@@ -154,30 +154,30 @@ public class SocialTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			game.Do("send UI Root/UI OnClickRank");
-			game.WaitFor(() => Row<RankPopupPlayerItem>(Rank + "/svRankAccumScrollView", "Commander") != null);
-			Assert.Equal("1 위", Row<RankPopupPlayerItem>(Rank + "/svRankAccumScrollView", "Rival").lbRankLabel.text);
-			Assert.Equal("2 위", Row<RankPopupPlayerItem>(Rank + "/svRankAccumScrollView", "Commander").lbRankLabel.text);
+			game.WaitFor(() => Row<RankPopupPlayerItem>(Rank + "/objTabPage1/svRankAccumScrollView", "Commander") != null);
+			Assert.Equal("1 위", Row<RankPopupPlayerItem>(Rank + "/objTabPage1/svRankAccumScrollView", "Rival").lbRankLabel.text);
+			Assert.Equal("2 위", Row<RankPopupPlayerItem>(Rank + "/objTabPage1/svRankAccumScrollView", "Commander").lbRankLabel.text);
 
 			game.Do("send " + Rank + " SelectTabButton 2");
-			game.WaitFor(() => Row<RankPopupPlayerItem>(Rank + "/svRankScrollView", "Rival") != null);
-			Assert.Equal("100", Row<RankPopupPlayerItem>(Rank + "/svRankScrollView", "Rival").lbScore.text);
+			game.WaitFor(() => Row<RankPopupPlayerItem>(Rank + "/objTabPage2/svRankScrollView", "Rival") != null);
+			Assert.Equal("100", Row<RankPopupPlayerItem>(Rank + "/objTabPage2/svRankScrollView", "Rival").lbScore.text);
 			Assert.Equal("주간 랭킹 순위", game.Label(Rank + "/lbSubTitle"));
 
 			game.Do("send " + Rank + " SelectTabButton 3");
-			Assert.Equal("브론즈 견습", game.Label(Rank + "/lbSelectedLeague"));
-			Assert.Equal("100", game.Label(Rank + "/lbSelectedLeagueRewardCrystal"));
+			Assert.Equal("브론즈 견습", game.Label(Rank + "/objTabPage3/lbSelectedLeague"));
+			Assert.Equal("100", game.Label(Rank + "/objTabPage3/lbSelectedLeagueRewardCrystal"));
 			game.Do("send " + Rank + " OnClickNextLeagueTier");
-			Assert.Equal("브론즈 5", game.Label(Rank + "/lbSelectedLeague"));
+			Assert.Equal("브론즈 5", game.Label(Rank + "/objTabPage3/lbSelectedLeague"));
 
 			game.Do("send " + Rank + " SelectTabButton 4");
-			game.WaitFor(() => game.Shows(Rank + "/svRewardScrollView/RankPopupRankRewardItem(Clone)"));
-			var mine = GameObject.Find(Rank + "/svRewardScrollView").GetComponentsInChildren<RankPopupRankRewardItem>().Single(i => i.spBg.spriteName == "basic_popup_rainkinginfo2_back1");
+			game.WaitFor(() => game.Shows(Rank + "/objTabPage4/svRewardScrollView/RankPopupRankRewardItem(Clone)"));
+			var mine = GameObject.Find(Rank + "/objTabPage4/svRewardScrollView").GetComponentsInChildren<RankPopupRankRewardItem>().Single(i => i.spBg.spriteName == "basic_popup_rainkinginfo2_back1");
 			Assert.Equal("2위 ~ 10위", mine.lbTitle.text);
 
 			game.Do("send " + Rank + " SelectTabButton 5");
-			game.WaitFor(() => game.Shows(Rank + "/svEmpireRankScrollView/RankPopupEmpireItem(Clone)"));
-			Assert.Equal("Nebula", game.Label(Rank + "/svEmpireRankScrollView/RankPopupEmpireItem(Clone)/lbEmpirename"));
-			Assert.Equal("1 위", game.Label(Rank + "/svEmpireRankScrollView/RankPopupEmpireItem(Clone)/lbRankLabel"));
+			game.WaitFor(() => game.Shows(Rank + "/objTabPage5/svEmpireRankScrollView/RankPopupEmpireItem(Clone)"));
+			Assert.Equal("Nebula", game.Label(Rank + "/objTabPage5/svEmpireRankScrollView/RankPopupEmpireItem(Clone)/lbEmpirename"));
+			Assert.Equal("1 위", game.Label(Rank + "/objTabPage5/svEmpireRankScrollView/RankPopupEmpireItem(Clone)/lbRankLabel"));
 		}
 	}
 
@@ -187,7 +187,7 @@ public class SocialTests
 		using (var game = GameSession.AtHomeBase())
 		{
 			game.Do("send UI Root/UI OnClickRank");
-			string list = Rank + "/svRankAccumScrollView";
+			string list = Rank + "/objTabPage1/svRankAccumScrollView";
 			game.WaitFor(() => Row<RankPopupPlayerItem>(list, "Commander") != null);
 			var mine = Row<RankPopupPlayerItem>(list, "Commander");
 			Assert.False(Row<RankPopupPlayerItem>(list, "Rival").btnSetIntro.gameObject.activeSelf);
