@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIRoot, UICamera and NGUITools, written for this project's callers: the root holds its manual
-// height; UICamera.current/currentCamera are the camera the start's input arrives through (the one last set, else
+// height and is scaled by it; UICamera.current/currentCamera are the camera the start's input arrives through (the one last set, else
 // the first live UICamera and its Camera); NGUITools.AddChild makes an empty child object.
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,6 +7,9 @@ using UnityEngine;
 public class UIRoot : MonoBehaviour
 {
 	public int manualHeight = 720;
+
+	// Its scale makes manualHeight units two world units high, the height that a camera of orthographicSize 1 sees.
+	void Update() { transform.localScale = Vector3.one * (2f / manualHeight); }
 }
 
 public class UICamera : MonoBehaviour

@@ -141,7 +141,8 @@ public class BattleTests
 			Assert.Equal(left, GenericSingleton<UserInfo>.Instance.unitsData[102].free_unit_count);
 			Assert.Equal(5, GenericSingleton<UserInfo>.Instance.userexp);
 			game.Do("send UI Root/UI OnClickMail");
-			game.WaitFor(() => game.Shows(Report));
+			game.WaitFor(() => GameObject.Find("UI Root/InstantPanel/MessagePopup")?.GetComponent<MessagePopup>().defense_report_count > 0);
+			game.Do("send UI Root/InstantPanel/MessagePopup SelectTabButton 1"); // the popup opens on the newest report's tab
 			game.Do("send " + Report + " OnClickRevenge");
 			game.WaitFor(() => game.Label(Message).Length > 0);
 			Assert.Equal("지금은 공격할 수 없습니다.\n쉴드가 작동중입니다.", game.Label(Message));

@@ -176,7 +176,7 @@ public class ShopTests
 			string report = popup + "/objTabPage1/svDefenseReportScrollView/MessagePopupReportPanel(Clone)";
 			string row = popup + "/objTabPage3/svMessageScrollView/MessagePopupMessagePanel(Clone)";
 			game.Do("send UI Root/UI OnClickMail");
-			game.WaitFor(() => game.Shows(report) && game.Shows(row));
+			game.WaitFor(() => GameObject.Find(popup)?.GetComponent<MessagePopup>().message_count > 0);
 			game.Do("send " + popup + " SelectTabButton 1");
 			Assert.True(game.Shows(popup + "/objTabPage1"));
 			Assert.Equal("Rival", game.Label(report + "/lbNickname"));
