@@ -61,7 +61,7 @@ namespace GameServer
 				hb["daily_day"] = today;
 				hb["daily_point"] = (int?)hb["daily_point"] % 5 + 1 ?? 1;
 				a.Values["daily_point_now"] = (int)hb["daily_point"];
-				AddMessage(a, r.Now, 2); // the attendance reward comes by message (DailyRewardPopup)
+				AddMessage(a, r.Now, 20 + (int)hb["daily_point"]); // the day's attendance reward comes by message (message.xml 21-25: DailyRewardPopup's days)
 			}
 			double[] before = { a.Crystal, a.Gas, a.Antimatter };
 			Bases.Accrue(a, r.Now);
