@@ -153,7 +153,9 @@ namespace GameServer
 			var e = EmpireOf(r, EmpireBookOf(r));
 			var o = Ok(r);
 			o["empireno"] = e?.Empireno ?? 0;
-			var seen = r.Account.Areas["empire_seen"] ?? new JsonObject { ["time"] = 0, ["members"] = 0 }; // when the chat was last open
+			var seen = r.Account.Areas["empire_seen"] ?? new JsonObject { ["time"] = 0, ["members"] = 1 }; // when the chat was last open (the member herself is no news)
+			// the open chat polls every 5 s from get_empire_info on (the home base every 60 s, never while the chat is open): what it shows is seen
+			if (r.Now - (int)seen["time"] <= 10) { seen["time"] = r.Now; r.Changed = true; }
 			o["notify_newbie"] = Math.Max(0, (e?.Members.Count(m => m.IsMember == 1) ?? 0) - (int)seen["members"]);
 			o["notify_applyer"] = e != null && RulesEmpire(e, r.Account.Accountno) ? e.Members.Count(m => m.IsMember == 0) : 0;
 			o["notify_message"] = e?.Messages.Count(m => m.Regdate > (int)seen["time"] && m.Accountno != r.Account.Accountno) ?? 0;
