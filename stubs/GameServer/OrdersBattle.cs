@@ -192,7 +192,8 @@ namespace GameServer
 			var b = new Battle { Warsimno = a.Accountno * 100000 + n, Attacker = a.Accountno, Defender = enemy?.Accountno ?? 0, Kind = kind, Regtime = r.Now };
 			if (enemy != null)
 			{
-				foreach (var d in enemy.Defense.Where(d => d.Destroyed == 0 && d.Unitid != 9997))
+				// the units an attack destroyed too, as search_enemy counts them: their repair is free, the mark only tells the owner's next login
+				foreach (var d in enemy.Defense.Where(d => d.Unitid != 9997))
 				{
 					var u = Bases.UnitOf(enemy, d.Unitid);
 					b.Units.Add(NewUnit(2, d.Unitno, d.Unitid, d.Unitid < 200 ? u.SpecializationId : 0, d.Unitid < 200 ? Math.Max(u.Level, 1) : d.Unitlevel, d.Unitcount, d.X, d.Y, d.Crystal, d.Gas, d.Antimatter));
