@@ -148,10 +148,18 @@ namespace GameServer
 			while (a.Values.GetValueOrDefault("userexpmax") > 0 && a.Values["userexp"] >= a.Values["userexpmax"])
 			{
 				a.Values["userexp"] -= a.Values["userexpmax"];
-				a.Values["userlevel"] = a.Values.GetValueOrDefault("userlevel") + 1;
-				a.Values["userexpmax"] = a.Values["userlevel"] * 100;
+				LevelUp(a);
 				a.Values["levelup_notify_required"] = 1;
 			}
+		}
+
+		/// <summary>One level up: the next level's exp (level x 100), maximum energy +1 and skill card storage +3 (LevelUpPopup).</summary>
+		public static void LevelUp(Account a)
+		{
+			a.Values["userlevel"] = a.Values.GetValueOrDefault("userlevel") + 1;
+			a.Values["userexpmax"] = a.Values["userlevel"] * 100;
+			a.Values["userenergymax"] = a.Values.GetValueOrDefault("userenergymax") + 1;
+			a.Values["max_skillcard_count"] = a.Values.GetValueOrDefault("max_skillcard_count") + 3;
 		}
 
 		// ---- unit kinds ----

@@ -701,8 +701,7 @@ namespace GameServer
 				while (att.Values.GetValueOrDefault("userexpmax") > 0 && e >= att.Values["userexpmax"])
 				{
 					e -= att.Values["userexpmax"];
-					att.Values["userlevel"] = att.Values.GetValueOrDefault("userlevel") + 1;
-					att.Values["userexpmax"] = att.Values["userlevel"] * 100;
+					Bases.LevelUp(att);
 				}
 				att.Values["userexp"] = e;
 				AddRanking(att, get.Sum(), false); // PlayResultPopup shows the attacker's league change

@@ -115,7 +115,7 @@ namespace GameServer
 			if (nick != "" && Accounts.Any(x => x.Nickname == nick)) nick = "";
 			a = Create(uuid, nick);
 			Bases.FillNewPlayer(a, now);
-			if (int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_USERLEVEL"), out int level)) a.Values["userlevel"] = level;
+			if (int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_USERLEVEL"), out int level)) while (a.Values["userlevel"] < level) Bases.LevelUp(a);
 			if (nick != "") Bases.FillReturningPlayer(a, now);
 			return a;
 		}
