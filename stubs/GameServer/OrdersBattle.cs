@@ -664,6 +664,8 @@ namespace GameServer
 			int[] get = pvp ? RankGet(winner, stars) : new int[3];
 			get[0] = Math.Max(get[0], -(att?.Values.GetValueOrDefault("ranking_point") ?? 0)); // points do not go below 0
 			int[] defGet = get.Select(x => -x).ToArray();
+			int defPoints = def?.Values.GetValueOrDefault("ranking_point") ?? 0; // nor the defender's
+			for (int i = 0; i < 3; i++) { defGet[i] = Math.Max(defGet[i], -defPoints); defPoints += defGet[i]; }
 			var res = new JsonObject
 			{
 				["attackernickname"] = att?.Nickname ?? "", ["defendernickname"] = def?.Nickname ?? "버려진 본부", ["winner"] = winner,
