@@ -316,8 +316,8 @@ namespace GameServer
 			var att = r.State.FindNo(b.Attacker);
 			var def = r.State.FindNo(b.Defender);
 			var s = new JsonObject { ["regtime"] = b.Regtime };
-			Side(s, "attacker", att, r.Now);
-			Side(s, "defender", def, r.Now);
+			Side(r, s, "attacker", att);
+			Side(r, s, "defender", def);
 			s["attackerrankingwin"] = RankGet(1, 3).Sum() / 2; // PlayUI shows it doubled
 			s["attackerrankinglose"] = RankGet(2, 0)[0];
 			s["attackerenergy"] = att?.Energy ?? 0;
@@ -368,15 +368,15 @@ namespace GameServer
 			return o;
 		}
 
-		static void Side(JsonObject s, string side, Account a, int now)
+		static void Side(Req r, JsonObject s, string side, Account a)
 		{
-			if (a != null) Bases.Accrue(a, now);
+			if (a != null) Bases.Accrue(a, r.Now);
 			s[side + "nickname"] = a?.Nickname ?? "";
 			s[side + "galaxy_id"] = a?.GalaxyId ?? "null";
 			s[side + "solarsystem_id"] = a?.SolarsystemId ?? "null";
 			s[side + "empireno"] = (a?.Empireno ?? 0).ToString();
 			s[side + "ranking"] = a?.Values.GetValueOrDefault("ranking_point") ?? 0;
-			s[side + "rank"] = a?.Values.GetValueOrDefault("rank") ?? 0;
+			s[side + "rank"] = a == null ? 0 : RankOf(r, a);
 			s[side + "level"] = a?.Values.GetValueOrDefault("userlevel") ?? 1;
 			s[side + "power"] = a?.Values.GetValueOrDefault("defense_power") ?? 0;
 			foreach (string res in new[] { "crystal", "gas", "antimatter" })
@@ -789,9 +789,9 @@ namespace GameServer
 				["opponentnickname"] = opponent.Nickname, ["regdate"] = r.Now, ["winner"] = res["winner"].DeepClone(), ["destroy_percent"] = percent,
 				["defenderpower"] = defender.Values.GetValueOrDefault("defense_power"), ["attacker_adjutant"] = b.AdjutantId, ["attacker_adjutant_level"] = attacker.Adjutants.FirstOrDefault(j => j.Adjutantid == b.AdjutantId)?.Levelno ?? 0,
 				["attacker_ranking"] = attacker.Values.GetValueOrDefault("ranking_point"), ["attacker_ranking_get"] = (int)res["attacker_ranking_get1"] + (int)res["attacker_ranking_get2"] + (int)res["attacker_ranking_get3"],
-				["attacker_rank"] = attacker.Values.GetValueOrDefault("rank"), ["defender_ranking"] = defender.Values.GetValueOrDefault("ranking_point"),
+				["attacker_rank"] = RankOf(r, attacker), ["defender_ranking"] = defender.Values.GetValueOrDefault("ranking_point"),
 				["defender_ranking_get"] = (int)res["defender_ranking_get1"] + (int)res["defender_ranking_get2"] + (int)res["defender_ranking_get3"],
-				["defender_rank"] = defender.Values.GetValueOrDefault("rank"),
+				["defender_rank"] = RankOf(r, defender),
 				["steal_crystal"] = res["steal_crystal"].DeepClone(), ["steal_gas"] = res["steal_gas"].DeepClone(), ["steal_antimatter"] = res["steal_antimatter"].DeepClone(),
 				["attacker_bonus_crystal"] = 0, ["attacker_bonus_gas"] = 0, ["attacker_bonus_antimatter"] = 0,
 				["attacker_ship_ids"] = Replies.List(Ten(g => g.Key)), ["attacker_ship_counts"] = Replies.List(Ten(g => g.Sum(u => u.StartCount))),

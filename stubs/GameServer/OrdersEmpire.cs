@@ -294,7 +294,7 @@ namespace GameServer
 				{
 					["accountno"] = a.Accountno, ["gameserverid"] = 1, ["nickname"] = a.Nickname,
 					["userlevel"] = a.Values.GetValueOrDefault("userlevel"), ["ranking_point"] = a.Values.GetValueOrDefault("ranking_point"),
-					["rank"] = a.Values.GetValueOrDefault("rank"), ["defense_power"] = a.Values.GetValueOrDefault("defense_power"),
+					["rank"] = RankOf(r, a), ["defense_power"] = a.Values.GetValueOrDefault("defense_power"),
 					["is_member"] = m.IsMember, ["lastlogin"] = a.ResourceTime, ["requestmsg"] = m.Requestmsg,
 				});
 			}

@@ -294,7 +294,7 @@ namespace GameServer
 				{
 					["plays"] = Replies.List(mine.Select(p => (int)p["stageid"])), ["playssuccess"] = Replies.List(mine.Select(p => (int)p["success"])),
 					["accountno"] = m.Accountno, ["nickname"] = m.Nickname, ["userlevel"] = m.Values.GetValueOrDefault("userlevel"),
-					["ranking_point"] = m.Values.GetValueOrDefault("ranking_point"), ["rank"] = m.Values.GetValueOrDefault("rank"),
+					["ranking_point"] = m.Values.GetValueOrDefault("ranking_point"), ["rank"] = RankOf(r, m),
 				});
 			}
 			var o = Ok(r);
@@ -316,7 +316,7 @@ namespace GameServer
 					{
 						["warsimno"] = (long)p["warsimno"], ["warserver"] = r.ServerUri, ["regtime"] = (int)p["regtime"], ["success"] = (int)p["success"],
 						["accountno"] = m?.Accountno ?? 0, ["nickname"] = m?.Nickname ?? "", ["userlevel"] = m?.Values.GetValueOrDefault("userlevel") ?? 0,
-						["ranking_point"] = m?.Values.GetValueOrDefault("ranking_point") ?? 0, ["rank"] = m?.Values.GetValueOrDefault("rank") ?? 0,
+						["ranking_point"] = m?.Values.GetValueOrDefault("ranking_point") ?? 0, ["rank"] = m == null ? 0 : RankOf(r, m),
 					});
 				}
 			var o = Ok(r);

@@ -265,6 +265,7 @@ namespace GameServer
 			if (b == null) return Ok(r, 0);
 			var o = Ok(r);
 			o["visituserdata"] = Replies.UserData(b, r.Now);
+			o["visituserdata"]["rank"] = RankOf(r, b); // its place now (its stored rank is of its own last request)
 			o["unitdata"] = Replies.UnitData(b);
 			o["defensedata"] = Replies.DefenseData(b);
 			r.Changed = true;
