@@ -192,7 +192,8 @@ namespace GameServer
 			var b = new Battle { Warsimno = a.Accountno * 100000 + n, Attacker = a.Accountno, Defender = enemy?.Accountno ?? 0, Kind = kind, Regtime = r.Now };
 			if (enemy != null)
 			{
-				foreach (var d in enemy.Defense.Where(d => d.Destroyed == 0 && d.Unitid != 9997))
+				// the units an attack destroyed too, as search_enemy counts them: their repair is free, the mark only tells the owner's next login
+				foreach (var d in enemy.Defense.Where(d => d.Unitid != 9997))
 				{
 					var u = Bases.UnitOf(enemy, d.Unitid);
 					b.Units.Add(NewUnit(2, d.Unitno, d.Unitid, d.Unitid < 200 ? u.SpecializationId : 0, d.Unitid < 200 ? Math.Max(u.Level, 1) : d.Unitlevel, d.Unitcount, d.X, d.Y, d.Crystal, d.Gas, d.Antimatter));
@@ -315,8 +316,8 @@ namespace GameServer
 			var att = r.State.FindNo(b.Attacker);
 			var def = r.State.FindNo(b.Defender);
 			var s = new JsonObject { ["regtime"] = b.Regtime };
-			Side(s, "attacker", att, r.Now);
-			Side(s, "defender", def, r.Now);
+			Side(r, s, "attacker", att);
+			Side(r, s, "defender", def);
 			s["attackerrankingwin"] = RankGet(1, 3).Sum() / 2; // PlayUI shows it doubled
 			s["attackerrankinglose"] = RankGet(2, 0)[0];
 			s["attackerenergy"] = att?.Energy ?? 0;
@@ -367,15 +368,15 @@ namespace GameServer
 			return o;
 		}
 
-		static void Side(JsonObject s, string side, Account a, int now)
+		static void Side(Req r, JsonObject s, string side, Account a)
 		{
-			if (a != null) Bases.Accrue(a, now);
+			if (a != null) Bases.Accrue(a, r.Now);
 			s[side + "nickname"] = a?.Nickname ?? "";
 			s[side + "galaxy_id"] = a?.GalaxyId ?? "null";
 			s[side + "solarsystem_id"] = a?.SolarsystemId ?? "null";
 			s[side + "empireno"] = (a?.Empireno ?? 0).ToString();
 			s[side + "ranking"] = a?.Values.GetValueOrDefault("ranking_point") ?? 0;
-			s[side + "rank"] = a?.Values.GetValueOrDefault("rank") ?? 0;
+			s[side + "rank"] = a == null ? 0 : RankOf(r, a);
 			s[side + "level"] = a?.Values.GetValueOrDefault("userlevel") ?? 1;
 			s[side + "power"] = a?.Values.GetValueOrDefault("defense_power") ?? 0;
 			foreach (string res in new[] { "crystal", "gas", "antimatter" })
@@ -663,6 +664,8 @@ namespace GameServer
 			int[] get = pvp ? RankGet(winner, stars) : new int[3];
 			get[0] = Math.Max(get[0], -(att?.Values.GetValueOrDefault("ranking_point") ?? 0)); // points do not go below 0
 			int[] defGet = get.Select(x => -x).ToArray();
+			int defPoints = def?.Values.GetValueOrDefault("ranking_point") ?? 0; // nor the defender's
+			for (int i = 0; i < 3; i++) { defGet[i] = Math.Max(defGet[i], -defPoints); defPoints += defGet[i]; }
 			var res = new JsonObject
 			{
 				["attackernickname"] = att?.Nickname ?? "", ["defendernickname"] = def?.Nickname ?? "버려진 본부", ["winner"] = winner,
@@ -700,8 +703,7 @@ namespace GameServer
 				while (att.Values.GetValueOrDefault("userexpmax") > 0 && e >= att.Values["userexpmax"])
 				{
 					e -= att.Values["userexpmax"];
-					att.Values["userlevel"] = att.Values.GetValueOrDefault("userlevel") + 1;
-					att.Values["userexpmax"] = att.Values["userlevel"] * 100;
+					Bases.LevelUp(att);
 				}
 				att.Values["userexp"] = e;
 				AddRanking(att, get.Sum(), false); // PlayResultPopup shows the attacker's league change
@@ -787,9 +789,9 @@ namespace GameServer
 				["opponentnickname"] = opponent.Nickname, ["regdate"] = r.Now, ["winner"] = res["winner"].DeepClone(), ["destroy_percent"] = percent,
 				["defenderpower"] = defender.Values.GetValueOrDefault("defense_power"), ["attacker_adjutant"] = b.AdjutantId, ["attacker_adjutant_level"] = attacker.Adjutants.FirstOrDefault(j => j.Adjutantid == b.AdjutantId)?.Levelno ?? 0,
 				["attacker_ranking"] = attacker.Values.GetValueOrDefault("ranking_point"), ["attacker_ranking_get"] = (int)res["attacker_ranking_get1"] + (int)res["attacker_ranking_get2"] + (int)res["attacker_ranking_get3"],
-				["attacker_rank"] = attacker.Values.GetValueOrDefault("rank"), ["defender_ranking"] = defender.Values.GetValueOrDefault("ranking_point"),
+				["attacker_rank"] = RankOf(r, attacker), ["defender_ranking"] = defender.Values.GetValueOrDefault("ranking_point"),
 				["defender_ranking_get"] = (int)res["defender_ranking_get1"] + (int)res["defender_ranking_get2"] + (int)res["defender_ranking_get3"],
-				["defender_rank"] = defender.Values.GetValueOrDefault("rank"),
+				["defender_rank"] = RankOf(r, defender),
 				["steal_crystal"] = res["steal_crystal"].DeepClone(), ["steal_gas"] = res["steal_gas"].DeepClone(), ["steal_antimatter"] = res["steal_antimatter"].DeepClone(),
 				["attacker_bonus_crystal"] = 0, ["attacker_bonus_gas"] = 0, ["attacker_bonus_antimatter"] = 0,
 				["attacker_ship_ids"] = Replies.List(Ten(g => g.Key)), ["attacker_ship_counts"] = Replies.List(Ten(g => g.Sum(u => u.StartCount))),
