@@ -1,6 +1,6 @@
 // Stand-in for NGUI's UIRoot, UICamera and NGUITools, written for this project's callers: the root holds its manual
-// height and is scaled by it; UICamera.current/currentCamera are the camera the start's input arrives through (the one last set, else
-// the first live UICamera and its Camera); NGUITools.AddChild makes an empty child object.
+// height and is scaled by it; UICamera.current/currentCamera are the camera the start's input arrives through (the one
+// last set, else the first live UICamera and its Camera); NGUITools.AddChild makes an empty child object.
 using System.Collections.Generic;
 using UnityEngine;
 
