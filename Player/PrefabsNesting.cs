@@ -60,14 +60,19 @@ namespace GamePlayer
 				"objRankChange: lbRankChangeWinLabel lbRankChangeWinRankLabel lbRankChangeWinRankLabelBonus spRankChangeWinRankEmblem lbRankChangeLoseLabel lbRankChangeLoseRankLabel spRankChangeLoseRankEmblem",
 				"btnMenuAutoBattle: spMenuAutoBattle lbMenuBtnAutoBattle", "objMenuExpand: spMenuExpandBg lbMenuExpandBg btnMenuAutoBattle btnMenuReturn lbMenuBtnReturn",
 				"objMenu: spMenu btnMenu objMenuExpand" } },
-			{ "PlayerInfoPopup", new[] { "btnVisit: lbVisitLabel", "objTabPage3: svShipScrollView" } },
+			{ "PlayerInfoPopup", new[] { "btnVisit: lbVisitLabel", "objTabPage1: lbDesc " + Fields<PlayerInfoPopup>("achieveItem"),
+				"objTabPage2: " + Fields<PlayerInfoPopup>("lbAdjutant", "lbResourceEnergy", "lbCost", "lbTime", "lbBattle"), "objTabPage3: svShipScrollView" } },
 			{ "AttackEntryAdjutantSelectItem", timer.Append("btnSelectStatusBg: btnSelectStatusLabel").ToArray() },
 			{ "MissionAdjutantSelectItem", timer.Append("btnSelectBonusValue: btnSelectBonusValuePlus").ToArray() },
 			{ "PopupDefenseInformationModal", upgradeButtons.Append("spFolderTabBox: lbQueueTitle lbQueue").ToArray() },
 			{ "PopupResearchItemResearchModal", upgradeButtons.Concat(skillToolTip).Concat(new[] { "btnInfo: lbInfoLabel",
 				"objLevelBar: lbLevelStatus lbLevelNumber spLevelFill", "objTextBg: lbTextDesc" }).ToArray() },
 			{ "PopupBuildItemConstructionModal", upgradeButtons },
-			{ "PopupShipyard", skillToolTip },
+			{ "PopupShipyard", skillToolTip.Concat(new[] {
+				"objProducePage: shipSelectScrollView trBuildWindow lbTotalTime trFleetPanel lbShipPopulation lbShipPopulationNumber",
+				"objShipInfoPage: objShipInfoFrontPage objShipInfoBackPage lbShipInfoName twShipInfoIcon spShipInfoImage lbShipInfoTime lbShipInfoPop lbShipInfoDetailText "
+					+ "spShipInfoSkillToolTip lbDescText btnChangeSpecialization lbChangeSpecialization spTypeBg lbTypeLabel " + Fields<PopupShipyard>("lbShipInfoSpec",
+					"spShipInfoSpec", "spShipInfoSkillIcon", "lbShipInfoSkillIcon", "objShipInfoSkillIcon", "shipyardSpecialization", "spArrow") }).ToArray() },
 			{ "PopupMissionPlayModal", new[] { "lbResource1: spResource1Icon", "lbResource2: spResource2Icon", "lbResource3: spResource3Icon",
 				"btnAccidentChoice3: btnAccidentChoice3Label" } },
 			{ "ShopItem", new[] { "spBonus: lbBonusLabel", "objBackPage: lbBackPageLabel", "lbAmount: spAmountIcon", "lbAmountText: spAmountTextIcon",
@@ -99,6 +104,9 @@ namespace GamePlayer
 			{ "PopupExplore", new[] { "spRewardToolTip: lbRewardToolTipDesc" } },
 			{ "LevelUpPopup", new[] { "objUserBg: lbUserLevel lbUserLevelUpDesc", "objAdjutantBg: spAdjutantImage" } },
 		};
+
+		// The names of T's fields that begin with one of the prefixes.
+		static string Fields<T>(params string[] prefixes) => string.Join(" ", typeof(T).GetFields().Select(f => f.Name).Where(n => prefixes.Any(n.StartsWith)));
 
 		// Adds the nesting to each prefab's values (after what its own values build).
 		static void AddNests()

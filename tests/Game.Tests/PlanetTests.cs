@@ -204,11 +204,11 @@ public class PlanetTests
 			Select(game, 1007);
 			Assert.Equal(-216f, GameObject.Find("UI Root/UI/bottomButtons/trAnchor/ShipyardBtn").transform.localPosition.y);
 			Open(game, "OnClickShipyard");
-			string probe = Yard + "/shipSelectScrollView/ShipBuildPanel(Clone)";
+			string probe = Yard + "/objProducePage/shipSelectScrollView/ShipBuildPanel(Clone)";
 			game.WaitFor(() => game.Shows(probe) && game.Label(probe + "/labelShipName") == "[888888]탐사정[-]");
 			Assert.Equal("[ff0000]함선 연구 필요[-]", game.Label(probe + "/labelResearchAlert"));
 			game.Do("send " + probe + " OnClickShipIcon");
-			Assert.Equal("[ff0000]탐사정 Lv.1 연구가 필요합니다.[-]", game.Label(Yard + "/lbDescText"));
+			Assert.Equal("[ff0000]탐사정 Lv.1 연구가 필요합니다.[-]", game.Label(Yard + "/objShipInfoPage/lbDescText"));
 			game.Do("send " + Yard + " OnClickChangeSpecialization");
 			Ok(game);
 			game.WaitFor(() => game.Shows(ResearchModal) && !game.Shows(Yard));
@@ -229,7 +229,7 @@ public class PlanetTests
 			int crystal = User.crystal;
 			game.Do("send " + probe + "/btnBuildShip OnPress true");
 			game.Do("send " + probe + "/btnBuildShip OnPress false");
-			string queue = Yard + "/trBuildWindow/ShipBuildQueue1";
+			string queue = Yard + "/objProducePage/trBuildWindow/ShipBuildQueue1";
 			Assert.Equal("[367c8f]1[-]", game.Label(queue + "/labelShipCount"));
 			Assert.Equal("mss_10111", GameObject.Find(queue + "/spShipIcon").GetComponent<UISprite>().spriteName);
 			game.WaitFor(() => User.producesData[0].next_produce_time > 0);
@@ -241,7 +241,7 @@ public class PlanetTests
 			game.WaitFor(() => User.unitsData[101].free_unit_count == 1);
 			Assert.Equal("", game.Label(queue + "/labelShipCount"));
 			Assert.Equal(0, User.producesData[0].unitcount);
-			Assert.Contains("msb_10111", GameObject.Find(Yard + "/trFleetPanel").GetComponentsInChildren<ShipyardCurrentShipIcon>().Select(i => i.spShipIcon.spriteName));
+			Assert.Contains("msb_10111", GameObject.Find(Yard + "/objProducePage/trFleetPanel").GetComponentsInChildren<ShipyardCurrentShipIcon>().Select(i => i.spShipIcon.spriteName));
 		}
 	}
 
@@ -258,11 +258,11 @@ public class PlanetTests
 			Open(game, "OnClickShipyard");
 			ShipBuildPanel Fighter() => GameObject.Find(Yard).GetComponentsInChildren<ShipBuildPanel>().First(p => p.unitid == 102);
 			Tap(game, Fighter(), "OnClickShipIcon");
-			Assert.Equal("[a4d2d7]현재 사용중인 함선타입입니다.[-]", game.Label(Yard + "/lbDescText"));
-			Assert.Equal("fleet_upgrade_pan2", GameObject.Find(Yard + "/shipyardSpecializationIcon21/spBg").GetComponent<UISprite>().spriteName);
-			game.Do("send " + Yard + "/shipyardSpecializationIcon21 OnClick");
-			Assert.Equal("[a4d2d7]선택된 타입으로 함선을 교체할 수 있습니다.[-]", game.Label(Yard + "/lbDescText"));
-			Assert.Equal("[6891be]개량형[-]", game.Label(Yard + "/lbTypeLabel"));
+			Assert.Equal("[a4d2d7]현재 사용중인 함선타입입니다.[-]", game.Label(Yard + "/objShipInfoPage/lbDescText"));
+			Assert.Equal("fleet_upgrade_pan2", GameObject.Find(Yard + "/objShipInfoPage/shipyardSpecializationIcon21/spBg").GetComponent<UISprite>().spriteName);
+			game.Do("send " + Yard + "/objShipInfoPage/shipyardSpecializationIcon21 OnClick");
+			Assert.Equal("[a4d2d7]선택된 타입으로 함선을 교체할 수 있습니다.[-]", game.Label(Yard + "/objShipInfoPage/lbDescText"));
+			Assert.Equal("[6891be]개량형[-]", game.Label(Yard + "/objShipInfoPage/lbTypeLabel"));
 			game.Do("send " + Yard + " OnClickChangeSpecialization");
 			game.WaitFor(() => game.Label(Message) == "함선을 교체하였습니다.");
 			Assert.Equal(21, User.unitsData[102].free_unit_specialization_id);
@@ -283,7 +283,7 @@ public class PlanetTests
 			Open(game, "OnClickShipyard");
 			int room = User.starport_population_max + User.starport_population_max_add - User.starport_population_use;
 			Assert.InRange(room, User.produce_queue_max_reserve + 1, 2 * User.produce_queue_max_reserve);
-			string probe = Yard + "/shipSelectScrollView/ShipBuildPanel(Clone)", queues = Yard + "/trBuildWindow/ShipBuildQueue";
+			string probe = Yard + "/objProducePage/shipSelectScrollView/ShipBuildPanel(Clone)", queues = Yard + "/objProducePage/trBuildWindow/ShipBuildQueue";
 
 			game.Do("send " + probe + "/btnBuildShip OnPress true");
 			game.Do("wait 3");

@@ -106,11 +106,11 @@ public class SocialTests
 			OpenFriendRequests(game);
 			game.Do("send " + FriendRow + " OnClickProfile");
 			game.Do("send " + Nickname + " OnClickShowProfile");
-			game.WaitFor(() => game.Shows(Profile + "/achieveItem01/lbValue"));
+			game.WaitFor(() => game.Shows(Profile + "/objTabPage1/achieveItem01/lbValue"));
 			Assert.Equal("Rival", game.Label(Profile + "/lbNicknameLabel"));
 			Assert.Equal("[60e5f5]LV.3[-]", game.Label(Profile + "/lbLevel"));
 			Assert.Equal("Nebula", game.Label(Profile + "/lbEmpirename"));
-			Assert.Equal("방어력 300", game.Label(Profile + "/achieveItem03/lbDesc").Replace("[9a9e9f]", "").Replace("[-]", ""));
+			Assert.Equal("방어력 300", game.Label(Profile + "/objTabPage1/achieveItem03/lbDesc").Replace("[9a9e9f]", "").Replace("[-]", ""));
 			Assert.True(game.Shows(Profile + "/btnAddFriend"));
 			game.Do("send " + Profile + " SelectTabButton 3");
 			Assert.Contains(GameObject.Find(Profile + "/objTabPage3/svShipScrollView").GetComponentsInChildren<PlayerInfoPopupShipItem>(), s => s.lbLevel.text == "[60e5f5]LV.1[-]");
@@ -266,7 +266,7 @@ public class SocialTests
 			game.Do("send " + Friends + " OnClose");
 			game.Do("send UI Root/UI/bottomButtons OnClickShipyard");
 			string yard = Panel + "PopupShipyard";
-			game.WaitFor(() => game.Shows(yard + "/shipSelectScrollView/ShipBuildPanel(Clone)") && GenericSingleton<UserInfo>.Instance.producesData.Count > 0);
+			game.WaitFor(() => game.Shows(yard + "/objProducePage/shipSelectScrollView/ShipBuildPanel(Clone)") && GenericSingleton<UserInfo>.Instance.producesData.Count > 0);
 			var fighter = GameObject.Find(yard).GetComponentsInChildren<ShipBuildPanel>().First(p => p.unitid == 102).transform.Find("btnBuildShip").gameObject;
 			for (int i = 0; i < 5; i++) { fighter.SendMessage("OnPress", true); fighter.SendMessage("OnPress", false); game.Do("wait 0.1"); }
 			game.WaitFor(() => GenericSingleton<UserInfo>.Instance.producesData[0].unitcount == 5 && GenericSingleton<UserInfo>.Instance.producesData[0].next_produce_time > 0);
