@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -292,16 +293,21 @@ public class PlanetTests
 			int second = room - User.produce_queue_max_reserve;
 			Assert.Equal("[878787]" + User.produce_queue_max_reserve + "[-]", game.Label(queues + "1/labelShipCount"));
 			Assert.Equal("[367c8f]" + second + "[-]", game.Label(queues + "2/labelShipCount"));
-			game.WaitFor(() => User.producesData[1].unitcount == second && User.producesData[0].unitcount == User.produce_queue_max_reserve);
+			// a probe takes one place, queued or built; the queues go on building meanwhile (a probe each 10 s)
+			int places = User.starport_population_max + User.starport_population_max_add;
+			Func<int> taken = () => User.starport_population_use + User.producesData.Sum(p => p.unitcount);
+			game.WaitFor(() => taken() == places);
 
-			int crystal = User.crystal, full = User.produce_queue_max_reserve;
+			int crystal = User.crystal;
 			for (int press = 0; press < 2; press++) // the first press selects the queue, the next takes a ship out
 			{
 				game.Do("send " + queues + "1/btnSubtract OnPress true");
 				game.Do("send " + queues + "1/btnSubtract OnPress false");
 			}
-			Assert.Equal("[367c8f]" + (full - 1) + "[-]", game.Label(queues + "1/labelShipCount"));
-			game.WaitFor(() => User.producesData[0].unitcount == full - 1 && User.crystal >= crystal + 35);
+			Assert.Equal("[367c8f]" + User.producesData[0].unitcount + "[-]", game.Label(queues + "1/labelShipCount"));
+			Assert.Equal(places - 1, taken());
+			game.Do("wait 1"); // the server's answer
+			game.WaitFor(() => taken() == places - 1 && User.crystal >= crystal + 35);
 		}
 	}
 }
