@@ -166,6 +166,8 @@ namespace GamePlayer
 
 		static string Send(string rest)
 		{
+			// the game's clock catches up with the moment of the tap, as Unity's frames run all the while
+			EngineHost.RunFrame();
 			string[] p = SplitPath(rest, 3);
 			GameObject go = Find(p[0]);
 			if (go == null) return "no object " + p[0] + "\n";

@@ -301,6 +301,7 @@ public class PlanetTests
 			int crystal = User.crystal;
 			for (int press = 0; press < 2; press++) // the first press selects the queue, the next takes a ship out
 			{
+				System.Threading.Thread.Sleep(1000); // the user's pause: no frame runs between typed commands
 				game.Do("send " + queues + "1/btnSubtract OnPress true");
 				game.Do("send " + queues + "1/btnSubtract OnPress false");
 			}
