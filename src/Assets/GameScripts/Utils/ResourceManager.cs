@@ -458,6 +458,8 @@ public class ResourceManager : NetworkMessageReceiver
 					assetbyte = null;
 					if (abc.assetBundle == null)
 					{
+						GameManager.Instance.Log("bundle " + bundlename + " could not be created from cache");
+						p.Value.loaded = false;
 					}
 					else
 					{
