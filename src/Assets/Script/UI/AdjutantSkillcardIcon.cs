@@ -76,20 +76,22 @@ public class AdjutantSkillcardIcon : MonoBehaviour
                 }
 
                 if (spClass != null)
+                {
                     spClass.gameObject.SetActive(true);
 
 
 
-                if (_skillcard_class == 5)
-                    spClass.spriteName = "adjutant_skillclass-s";
-                else if (_skillcard_class == 4)
-                    spClass.spriteName = "adjutant_skillclass-a";
-                else if (_skillcard_class == 3)
-                    spClass.spriteName = "adjutant_skillclass-b";
-                else if (_skillcard_class == 2)
-                    spClass.spriteName = "adjutant_skillclass-c";
-                else if (_skillcard_class == 1)
-                    spClass.spriteName = "adjutant_skillclass-d";
+                    if (_skillcard_class == 5)
+                        spClass.spriteName = "adjutant_skillclass-s";
+                    else if (_skillcard_class == 4)
+                        spClass.spriteName = "adjutant_skillclass-a";
+                    else if (_skillcard_class == 3)
+                        spClass.spriteName = "adjutant_skillclass-b";
+                    else if (_skillcard_class == 2)
+                        spClass.spriteName = "adjutant_skillclass-c";
+                    else if (_skillcard_class == 1)
+                        spClass.spriteName = "adjutant_skillclass-d";
+                }
             }
 
             if (_skillcard_id < 200)
