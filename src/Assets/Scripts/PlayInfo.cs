@@ -255,6 +255,20 @@ public class PlayInfo : GenericSingleton<PlayInfo> {
 		attacker_adjutant_passive_skill_effect_types = GameUtils.GetPacketIntList(setupdata["attackeradjutant_passive_skill_effect_types"].Value);
 		attacker_adjutant_passive_skill_effect_values = GameUtils.GetPacketFloatList(setupdata["attackeradjutant_passive_skill_effect_values"].Value);
 
+		adjutant_skill_attacker_ship_small_attack_inc = adjutant_skill_attacker_ship_medium_attack_inc = adjutant_skill_attacker_ship_big_attack_inc = 0f;
+		adjutant_skill_attacker_ship101_attack_inc = adjutant_skill_attacker_ship102_attack_inc = adjutant_skill_attacker_ship103_attack_inc = adjutant_skill_attacker_ship104_attack_inc = adjutant_skill_attacker_ship105_attack_inc = 0f;
+		adjutant_skill_attacker_ship106_attack_inc = adjutant_skill_attacker_ship107_attack_inc = adjutant_skill_attacker_ship108_attack_inc = adjutant_skill_attacker_ship109_attack_inc = adjutant_skill_attacker_ship110_attack_inc = 0f;
+		adjutant_skill_attacker_absorb_cannon = adjutant_skill_attacker_absorb_missile = adjutant_skill_attacker_absorb_laser = 0f;
+		adjutant_skill_attacker_skill_10121_up = adjutant_skill_attacker_skill_10211_up = adjutant_skill_attacker_skill_10221_up = adjutant_skill_attacker_skill_10231_up = adjutant_skill_attacker_skill_10232_up = 0f;
+		adjutant_skill_attacker_skill_10311_up = adjutant_skill_attacker_skill_10321_up = adjutant_skill_attacker_skill_10411_up = adjutant_skill_attacker_skill_10421_up = adjutant_skill_attacker_skill_10521_up = 0f;
+		adjutant_skill_attacker_skill_10531_up = adjutant_skill_attacker_skill_10611_up = adjutant_skill_attacker_skill_10621_up = adjutant_skill_attacker_skill_10631_up = adjutant_skill_attacker_skill_10632_up = 0f;
+		adjutant_skill_attacker_skill_10711_up = adjutant_skill_attacker_skill_10721_up = adjutant_skill_attacker_skill_10731_up = adjutant_skill_attacker_skill_10811_up = adjutant_skill_attacker_skill_10821_up = 0f;
+		adjutant_skill_attacker_skill_10911_up = adjutant_skill_attacker_skill_10921_up = adjutant_skill_attacker_skill_10931_up = adjutant_skill_attacker_skill_10932_up = adjutant_skill_attacker_skill_11021_up = 0f;
+		adjutant_skill_attacker_enemy_emp_duration_dec = adjutant_skill_attacker_enemy_mine_attack_dec = 0f;
+		adjutant_skill_attacker_formation_triangle_bonus = adjutant_skill_attacker_formation_dual_triangle_bonus = adjutant_skill_attacker_formation_inverse_triangle_bonus = adjutant_skill_attacker_formation_dual_inverse_triangle_bonus = 0f;
+		adjutant_skill_attacker_formation_horizontal_bonus = adjutant_skill_attacker_formation_dual_horizontal_bonus = adjutant_skill_attacker_formation_vertical_bonus = adjutant_skill_attacker_formation_dual_vertical_bonus = 0f;
+		adjutant_skill_attacker_ship_survive_rate = adjutant_skill_attacker_repair = 0f;
+
 		for(int i = 0; i < attacker_adjutant_passive_skill_effect_types.Count; i++)
 		{
 			if( attacker_adjutant_passive_skill_effect_types[i] == (int)NetworkDefine.ADJUTANT_SKILL_EFFECTS.ALL_ATTACK_INCREASE_SMALL_BY_PERCENT)
@@ -557,6 +571,10 @@ public class PlayInfo : GenericSingleton<PlayInfo> {
 
 		defender_adjutant_skill_effect_types = GameUtils.GetPacketIntList(setupdata["defenderadjutant_skill_effect_types"].Value);
 		defender_adjutant_skill_effect_values = GameUtils.GetPacketFloatList(setupdata["defenderadjutant_skill_effect_values"].Value);
+
+		adjutant_skill_defender_reinforce = 0;
+		adjutant_skill_defender_satellite_hp_inc = adjutant_skill_defender_ship_hp_inc = adjutant_skill_defender_enemy_nuclear_damage_dec = 0f;
+		adjutant_skill_defender_enemy_antimatter_damage_dec = adjutant_skill_defender_enemy_hacking_time_dec = adjutant_skill_defender_enemy_emp_time_dec = 0f;
 
 		for(int i = 0; i < defender_adjutant_skill_effect_types.Count; i++)
 		{
