@@ -180,7 +180,7 @@ public class PopupMissionPlayModal : PopupModal
 					{
 						missionship_count++;
 
-						if (GenericSingleton<UserInfo>.Instance.unitsData.ContainsKey(requred_ship_ids[i]) &&
+						if (!GenericSingleton<UserInfo>.Instance.unitsData.ContainsKey(requred_ship_ids[i]) ||
 						   GenericSingleton<UserInfo>.Instance.unitsData[requred_ship_ids[i]].free_unit_count < requred_ship_cnts[i])
 							ship_ok = false;
 					}
