@@ -507,7 +507,7 @@ public class SkillEffectAdjutantSecretWeapon : SkillEffect
 		fireRepeatCount = _targetPoints.Count;
 		if (fireRepeatCount > 0)	fireRepeatPeriod = 0.5f / fireRepeatCount;
 
-		fireRepeating = true;
+		fireRepeating = fireRepeatCount > 0;
 		fireRepeatingCount = 0;
 		fireRepeatingTimer = Time.time;
 		targetPoints = _targetPoints;
