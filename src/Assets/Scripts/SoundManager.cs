@@ -187,7 +187,7 @@ public class SoundManager : MonoBehaviour
 			} else {
 				effectLoopingTimes.Add(name, Time.time + playTime);
 			}
-			if(soundAudios.ContainsKey(name) == true) {
+			if(soundAudios.ContainsKey(name) == true && IsLoopPlaying(soundAudios[name]) == false) {
 				for(int i = 0, max = audioSourceLoopEffects.Count; i < max; i++) {
 					if(audioSourceLoopEffects[i].isPlaying == false) {
 						audioSourceLoopEffects[i].clip = soundAudios[name];
@@ -199,6 +199,16 @@ public class SoundManager : MonoBehaviour
 				}
 			}
 		}
+	}
+
+	private bool IsLoopPlaying(AudioClip clip)
+	{
+		for(int i = 0, max = audioSourceLoopEffects.Count; i < max; i++) {
+			if(audioSourceLoopEffects[i].isPlaying == true && audioSourceLoopEffects[i].clip == clip) {
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public void SetBgmMode(string _mode)
