@@ -549,10 +549,10 @@ public class PlaySpaceObject : SpaceObject {
                 else if (skillId == 10731) {
                     // 스킬ID 10731 반물질장갑장착 - 패시브 스킬
                     if (owner_type == 1) {
-                        skill_ability_titanium_armour_power = skillInfo.skill_power + Mathf.RoundToInt(GenericSingleton<PlayInfo>.Instance.adjutant_skill_attacker_skill_10731_up);
+                        skill_ability_antimatter_armour_power = skillInfo.skill_power + Mathf.RoundToInt(GenericSingleton<PlayInfo>.Instance.adjutant_skill_attacker_skill_10731_up);
                     }
                     else {
-                        skill_ability_titanium_armour_power = skillInfo.skill_power;
+                        skill_ability_antimatter_armour_power = skillInfo.skill_power;
                     }
                 }
                 else if (skillId == 10811) {
