@@ -284,7 +284,7 @@ public class PopupEmpireManage : PopupFullscreen {
 					objTabPage3.SetActive(false);
 
 					lbPage2EmpireMember.text = "제국원 ( ";
-					lbPage2EmpireMemberCount.text = ( empireinfo["membercount"].AsInt + " / 20 " );
+					lbPage2EmpireMemberCount.text = ( empireinfo != null ? empireinfo["membercount"].AsInt + " / 20 " : string.Empty );
 					
 					scrollView = scrollViewMemberList;
 				} else {
