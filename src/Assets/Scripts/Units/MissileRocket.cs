@@ -54,6 +54,7 @@ public class MissileRocket : MonoBehaviour {
 			target = null;
 			targetPos = startPos;
 			HideForCaching();
+			return;
 		}
 
 		spBulletBody.alpha = 1f;
