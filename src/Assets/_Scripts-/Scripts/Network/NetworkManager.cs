@@ -153,7 +153,7 @@ public class NetworkManager : NetworkMessageReceiver {
 				GameManager.Instance.Log( "Error : " + www.error ); //연결오류
 				GameManager.Instance.Log( "Error Text : " + www.text ); //연결오류
 			}
-		} catch( UnityException e ) {
+		} catch( System.Exception e ) {
 			Debug.LogException( e );
 		}
 
@@ -233,7 +233,7 @@ public class NetworkManager : NetworkMessageReceiver {
 				GameManager.Instance.Log( "Error : " + www.error ); //연결오류
 				GameManager.Instance.Log( "Error Text : " + www.text ); //연결오류
 			}
-		} catch( UnityException e ) {
+		} catch( System.Exception e ) {
 			Debug.LogException( e );
 		}
 		
@@ -333,7 +333,7 @@ public class NetworkManager : NetworkMessageReceiver {
 				GameManager.Instance.Log( "Error Text : " + www.text ); //연결오류
 				GameManager.Instance.ChangeScene( "Splash" );
 			}
-		} catch( UnityException e ) {
+		} catch( System.Exception e ) {
 			Debug.LogException( e );
 		}
 
@@ -413,7 +413,7 @@ public class NetworkManager : NetworkMessageReceiver {
 				GameManager.Instance.Log( "Error : " + www.error ); //연결오류
 				GameManager.Instance.Log( "Error Text : " + www.text ); //연결오류
 			}
-		} catch( UnityException e ) {
+		} catch( System.Exception e ) {
 			Debug.LogException( e );
 		}
 		
