@@ -78,6 +78,7 @@ public class SkillObjectNuclear : SkillObject
 
 						missileNuclear = newObject.GetComponent<MissileNuclear>();
 						missileNuclear.Init(firePoint, targetPlaySpaceObject.transform, firingSpaceObject.unit_attack);
+						break;
 					}
 				}
 			}
