@@ -47,6 +47,7 @@ public class Drone : MonoBehaviour
 			targetPos = startPos;
 
 			HideForCaching();
+			return;
 		}
 
 		hit = false;
