@@ -404,7 +404,8 @@ public class PopupBuildItemConstructionModal : PopupModal
 
 					#region --- canupgrade check
 
-					int requiredCount = GenericSingleton<UserInfo>.Instance.buildingData[buildingid].requiredBuildings.Count;
+					int requiredCount = GenericSingleton<UserInfo>.Instance.buildingData.ContainsKey(buildingid)
+						? GenericSingleton<UserInfo>.Instance.buildingData[buildingid].requiredBuildings.Count : 0;
 
 					for (int i = 0; i < requiredCount; i++)
 					{
