@@ -759,7 +759,7 @@ public class PlayerInfoPopup : PopupFullscreen
 
 	public void OnClickExcersice()
 	{
-		if( !is_me && !is_friend && empireno != GenericSingleton<UserInfo>.Instance.empireno ) {
+		if( !is_me && !is_friend && ( empireno <= 0L || empireno != GenericSingleton<UserInfo>.Instance.empireno ) ) {
 			UIManager.Instance.ShowInstantMessage( "모의전투은 같은 제국원이나 친구간에만 실시할 수 있습니다.", 2 );
 		}
 		else {
