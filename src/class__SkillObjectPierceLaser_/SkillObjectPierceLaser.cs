@@ -65,6 +65,7 @@ public class SkillObjectPierceLaser : SkillObject {
 						                action_end_tick);
 							
 							firingSpaceObject.SetAimTarget (targetPso, 1, (action_end_tick - action_start_tick) * 0.5f);
+							break;
 						}
 					}
 				}
