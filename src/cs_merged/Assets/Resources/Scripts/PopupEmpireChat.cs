@@ -419,7 +419,10 @@ public class PopupEmpireChat : PopupFullscreen
                         UIManager.Instance.ShowInstantMessage("공지를 변경하였습니다.");
                     }
 
-                    mode = "chat";
+                    if (GenericSingleton<UserInfo>.Instance.empireno != 0)
+                    {
+                        mode = "chat";
+                    }
 
 
                     lbEmpireName.text = data["empirename"].Value + " ( ";
