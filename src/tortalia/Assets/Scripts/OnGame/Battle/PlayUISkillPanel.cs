@@ -186,19 +186,19 @@ public class PlayUISkillPanel : MonoBehaviour
 
     public string GetActiveSkillWaitTargetType()
     {
-        if(tactical_active_skill_wait_target_type == "ground"
+        if(tactical_active_skill_wait_target && (tactical_active_skill_wait_target_type == "ground"
             || tactical_active_skill_wait_target_type == "friend"
-            || tactical_active_skill_wait_target_type == "enemy")
+            || tactical_active_skill_wait_target_type == "enemy"))
         {
             return tactical_active_skill_wait_target_type;
-        }else if(adjutant_active_skill_wait_target_types[0] == "ground" || adjutant_active_skill_wait_target_types[1] == "ground")
+        }else if((adjutant_active_skill_wait_targets[0] && adjutant_active_skill_wait_target_types[0] == "ground") || (adjutant_active_skill_wait_targets[1] && adjutant_active_skill_wait_target_types[1] == "ground"))
         {
             return "ground";
-        }else if (adjutant_active_skill_wait_target_types[0] == "friend" || adjutant_active_skill_wait_target_types[1] == "friend")
+        }else if ((adjutant_active_skill_wait_targets[0] && adjutant_active_skill_wait_target_types[0] == "friend") || (adjutant_active_skill_wait_targets[1] && adjutant_active_skill_wait_target_types[1] == "friend"))
         {
             return "friend";
         }
-        else if (adjutant_active_skill_wait_target_types[0] == "enemy" || adjutant_active_skill_wait_target_types[1] == "enemy")
+        else if ((adjutant_active_skill_wait_targets[0] && adjutant_active_skill_wait_target_types[0] == "enemy") || (adjutant_active_skill_wait_targets[1] && adjutant_active_skill_wait_target_types[1] == "enemy"))
         {
             return "enemy";
         }
