@@ -52,6 +52,7 @@ public class CannonBullet : MonoBehaviour {
 			target = null;
 			targetPos = startPos;
 			HideForCaching();
+			return;
 		}
 
 		spBulletBody.alpha = 1.0f;
