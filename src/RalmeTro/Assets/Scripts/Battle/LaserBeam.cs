@@ -59,6 +59,7 @@ public class LaserBeam : MonoBehaviour
 			targetPos = startPos;
 			
 			HideForCaching();
+			return;
 		}
 
 
