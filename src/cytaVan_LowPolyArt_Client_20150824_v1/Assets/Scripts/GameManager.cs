@@ -890,7 +890,7 @@ public class GameManager : NetworkMessageReceiver
 					long accountno = data["accountno"].AsLong;
 					long empireno = data["empireno"].AsLong;
 
-					if (is_me || is_friend || empireno == GenericSingleton<UserInfo>.Instance.empireno)
+					if (is_me || is_friend || (empireno > 0 && empireno == GenericSingleton<UserInfo>.Instance.empireno))
 					{
 						GameObject obj = UIManager.Instance.GetInstantPanelPopup("UI", "PopupAttackEntry");
 						if (obj != null)
