@@ -223,7 +223,7 @@ public class EmpireTests
 	}
 
 	// The other player's own taps (there is no second client here): an order to the login server as the Rival.
-	static JSONNode AsRival(string order, params string[] fields)
+	internal static JSONNode AsRival(string order, params string[] fields)
 	{
 		string time = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
 		var form = new Dictionary<string, string> { ["uuid"] = Aes.EncryptString("rival:" + time), ["order"] = Aes.EncryptString(order + ":" + time), ["version"] = "38" };

@@ -138,6 +138,20 @@ public class SocialTests
 			WaitMessage(game, "모의전투은 같은 제국원이나 친구간에만 실시할 수 있습니다.");
 			Assert.False(game.Shows(Panel + "PopupAttackEntry"));
 
+			// The Rival leaves Nebula, its last member: two players in no empire are not in the same one.
+			EmpireTests.AsRival("empire_withdraw", "empireno", "1");
+			GameObject.Find(Message).GetComponent<UILabel>().text = ""; // the refusal is told again, not still on screen
+			game.Do("send " + FriendRow + " OnClickProfile");
+			game.Do("send " + Nickname + " OnClickExercises");
+			WaitMessage(game, "모의전투은 같은 제국원이나 친구간에만 실시할 수 있습니다.");
+			Assert.False(game.Shows(Panel + "PopupAttackEntry"));
+			game.Do("send " + FriendRow + " OnClickProfile");
+			game.Do("send " + Nickname + " OnClickShowProfile");
+			game.WaitFor(() => game.Label(Profile + "/lbNicknameLabel") == "Rival");
+			game.Do("send " + Profile + " OnClickExcersice");
+			Assert.False(game.Shows(Panel + "PopupAttackEntry"));
+			game.Do("send " + Profile + " OnClose");
+
 			game.Do("send " + FriendRow + " OnClickAcceptBtn");
 			WaitMessage(game, "친구 관계를 맺었습니다.");
 			game.Do("send " + Friends + " SelectTabButton 1");
