@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the adjutant and skill-card orders (J04, J23, J24). Adjutants and cards are kept in
+// Stand-in for the game's servers: the adjutant and skill-card orders. Adjutants and cards are kept in
 // Account.Adjutants / Account.Skillcards; card rows, slot roles and required levels follow adjutant.xml and
 // adjutant_skillcard.xml. Enhancing always succeeds and combining gives a fixed card: the odds are not rebuilt.
 using System;

@@ -1,5 +1,5 @@
-// Stand-in for the game's servers: missions (J16, mission.xml), explore (J17, explore2.xml), empire subjugation
-// (J18, explore 9000) and the map editor (J41, mapeditor.php). Kept in Account.Areas["missions"]:
+// Stand-in for the game's servers: missions (mission.xml), explore (explore2.xml), empire subjugation
+// (explore 9000) and the map editor (mapeditor.php). Kept in Account.Areas["missions"]:
 //   running{mission_type: {adjutantid, mission_time, choices, ships{unitid: count}}}, reports[] (read by get_messages:
 //   reportno, regdate, mission_type, resultno, reward_crystal/gas/antimatter), next_reportno,
 //   explore{exploreid: cleared_stageid}, playing{exploreid, stageid, battleid} (the explore battle started last),

@@ -1,5 +1,5 @@
-// Stand-in for the game's servers: the orders between players (J27 friends, J28 profiles, visits and mock battles,
-// J30 ranking, J35 fleet support). Each account keeps its side in Areas["Social"]: friends {accountno: {regdate, give,
+// Stand-in for the game's servers: the orders between players (friends, profiles, visits and mock battles,
+// ranking and fleet support). Each account keeps its side in Areas["Social"]: friends {accountno: {regdate, give,
 // take}}, requests {accountno: {is_sender (1 = the other one asked), regdate}}, intro, support {ship_id, friendno,
 // count, spec, level} (the ships' end: Account.SupportRemainTime); friendships and requests are written on both accounts. The Rival asks every new player
 // to be friends and asks its friends for fighters; as a friend it answers a player's request for ships at once (nobody

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Adjutants and skill cards (J04, J23, J24, the Test bench). The returning player "Commander" has adjutant 1 (나츠, level 3)
+// Adjutants, skill cards and the Test bench. The returning player "Commander" has adjutant 1 (나츠, level 3)
 // as its main adjutant and five class-1 cards: 304, 101, 101, 201, 302 (newest last).
 public class AdjutantsTests
 {

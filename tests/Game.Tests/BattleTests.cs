@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Attack preparation, the battle in the Play scene, its result, replays and revenge (J03's end, J19 to J22, J29).
+// Attack preparation, the battle in the Play scene, its result, replays (the opening's end among them) and revenge.
 public class BattleTests
 {
 	const string Entry = "UI Root/InstantPanel/PopupAttackEntry";
@@ -38,7 +38,7 @@ public class BattleTests
 		game.WaitFor(() => Play.battle_started && Play.first_sync_ok);
 	}
 
-	// J03's end: the new nickname leads to the replay of the raid on the base, its narration, then the home base.
+	// The opening's end: the new nickname leads to the replay of the raid on the base, its narration, then the home base.
 	[Fact]
 	public void TheOpeningReplaysTheRaidOnTheNewBaseThenTheHomeBase()
 	{
@@ -61,7 +61,7 @@ public class BattleTests
 		}
 	}
 
-	// J19: the ships placed in a formation slot leave the free ships; the search costs an energy and finds the Rival.
+	// The ships placed in a formation slot leave the free ships; the search costs an energy and finds the Rival.
 	[Fact]
 	public void AnAttackSetsOutWithTheShipsPlacedAndCostsAnEnergy()
 	{
@@ -89,7 +89,7 @@ public class BattleTests
 		}
 	}
 
-	// J20: the fleet warps in, the battle runs on the warsim's syncs and the unit the player targets loses ships.
+	// The fleet warps in, the battle runs on the warsim's syncs and the unit the player targets loses ships.
 	[Fact]
 	public void TheTargetedEnemyLosesShipsInTheSimulatedBattle()
 	{
@@ -111,7 +111,7 @@ public class BattleTests
 		}
 	}
 
-	// J21: a retreat ends the battle a few steps later; the result is a defeat with the ships left, which is all the
+	// A retreat ends the battle a few steps later; the result is a defeat with the ships left, which is all the
 	// player keeps; the attacked Rival is shielded, so a revenge on it is refused.
 	[Fact]
 	public void ARetreatEndsInADefeatThatCostsTheLostShipsAndShieldsTheRival()
@@ -149,7 +149,7 @@ public class BattleTests
 		}
 	}
 
-	// J22: a defence report's replay plays the raid back from the warsim's frames to its result.
+	// A defence report's replay plays the raid back from the warsim's frames to its result.
 	[Fact]
 	public void ADefenceReportReplaysTheRaidToItsResult()
 	{
@@ -171,7 +171,7 @@ public class BattleTests
 		}
 	}
 
-	// J29: a defence report's revenge opens the attack entry against its attacker and leads into that battle.
+	// A defence report's revenge opens the attack entry against its attacker and leads into that battle.
 	[Fact]
 	public void ADefenceReportLeadsToARevengeOnItsAttacker()
 	{

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Missions (J16), explore (J17), empire subjugation (J18) and the map editor (J41).
+// Missions, explore, empire subjugation and the map editor.
 public class MissionsTests
 {
 	const string Panel = "UI Root/InstantPanel/";
@@ -49,7 +49,7 @@ public class MissionsTests
 		return string.Format(Explore + "/objStages/ScrollSpace/ExploreStages{0}(Clone)/Stage{1:00}", exploreid, stageid);
 	}
 
-	// J16: briefing, two accidents with their choices, the adjutant; the mission runs, is completed at once for star
+	// Briefing, two accidents with their choices, the adjutant; the mission runs, is completed at once for star
 	// credits, and its report arrives in the messages.
 	[Fact]
 	public void AMissionIsPlannedRunAndCompletedAndItsReportArrivesInTheMessages()
@@ -94,7 +94,7 @@ public class MissionsTests
 		}
 	}
 
-	// J16's checks before the accidents: ships lacking, then no free adjutant once the only one is on a mission.
+	// The mission's checks before the accidents: ships lacking, then no free adjutant once the only one is on a mission.
 	[Fact]
 	public void AMissionWithoutItsShipsOrAFreeAdjutantIsNotPlanned()
 	{
@@ -123,7 +123,7 @@ public class MissionsTests
 		}
 	}
 
-	// J17: the warp gate's explore, a category's stages, the first stage's briefing and its attack: the stage is started
+	// The warp gate's explore, a category's stages, the first stage's briefing and its attack: the stage is started
 	// on the server (one energy) and the battle scene opens; back home, the explore opens again at that stage.
 	[Fact]
 	public void AnExploreStageIsChosenAndItsAttackStartsTheBattle()
@@ -152,7 +152,7 @@ public class MissionsTests
 		}
 	}
 
-	// J17's refusals in the client: a stage after one not cleared yet, and the empire's explore outside an empire.
+	// The explore's refusals in the client: a stage after one not cleared yet, and the empire's explore outside an empire.
 	[Fact]
 	public void AStageAfterAnUnclearedOneAndTheEmpireExploreWithoutAnEmpireAreRefused()
 	{
@@ -173,7 +173,7 @@ public class MissionsTests
 		}
 	}
 
-	// J18: the emperor of a new empire starts its subjugation from the empire's chat, sees its members' plays and
+	// The emperor of a new empire starts its subjugation from the empire's chat, sees its members' plays and
 	// sets out on a stage, but going home before its battle uses none of the two plays, and the stage's play report lists none.
 	[Fact]
 	public void AnEmperorStartsTheSubjugationAndAttacksAStage()
@@ -230,7 +230,7 @@ public class MissionsTests
 		finally { Environment.SetEnvironmentVariable("GAMESERVER_USERLEVEL", null); }
 	}
 
-	// J41: a unit is added to an explore battle's map, the map is saved on the editor server under a battle id and
+	// A unit is added to an explore battle's map, the map is saved on the editor server under a battle id and
 	// loaded back (another battle id's map is empty).
 	[Fact]
 	public void AMapEditorMapIsSavedAndLoadedByBattleId()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The planet: buildings (J12), research (J13) and the shipyard (J14), opened from the selected unit's bottom buttons.
+// The planet: buildings, research and the shipyard, opened from the selected unit's bottom buttons.
 public class PlanetTests
 {
 	const string Panel = "UI Root/InstantPanel/";

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Tutorials and advice (J38), settings and account (J36), quit (J42). The returning player "Commander" (adjutant 나츠)
+// Tutorials and advice, settings and account, quit. The returning player "Commander" (adjutant 나츠)
 // arrives at the home base to the server's notice; its device is signed in as a guest.
 public class SettingsTests
 {
@@ -65,7 +65,7 @@ public class SettingsTests
 		}
 	}
 
-	// J36: the arrival's notice marks the settings NEW; the settings clear the mark, switch their tabs, show the notice
+	// The arrival's notice marks the settings NEW; the settings clear the mark, switch their tabs, show the notice
 	// again (its written \n as a line break) and link the account to the device's Google user.
 	[Fact]
 	public void TheSettingsShowTheNoticeAndLinkTheAccountToGoogle()
@@ -97,7 +97,7 @@ public class SettingsTests
 		}
 	}
 
-	// J36: the options are kept on the device; the next start reads them back (the settings show them as they were left).
+	// The options are kept on the device; the next start reads them back (the settings show them as they were left).
 	[Fact]
 	public void OptionsAreKeptOnTheDeviceAndReadBackAtTheNextStart()
 	{
@@ -137,7 +137,7 @@ public class SettingsTests
 		game.WaitFor(() => game.Shows(P + "ConfirmPopupSystem"));
 	}
 
-	// J36: a linked account logs out to the start and comes back as a guest; as such it cannot be deleted until it
+	// A linked account logs out to the start and comes back as a guest; as such it cannot be deleted until it
 	// signs in to Google again; then the deletion clears the device and ends the app.
 	[Fact]
 	public void ALinkedAccountIsDeletedOnlyWhenSignedInToGoogle()
@@ -170,7 +170,7 @@ public class SettingsTests
 		}
 	}
 
-	// J36: the account linked to Google on one phone is found from a new phone's Google sign-in, which offers to leave
+	// The account linked to Google on one phone is found from a new phone's Google sign-in, which offers to leave
 	// the new phone's fresh account for it.
 	[Fact]
 	public void ALinkedAccountIsTakenOverOnANewDevice()
@@ -198,7 +198,7 @@ public class SettingsTests
 		}
 	}
 
-	// J38: the quest tutorial: the main adjutant talks (full screen, a tap each), a window points at the quest button,
+	// The quest tutorial: the main adjutant talks (full screen, a tap each), a window points at the quest button,
 	// whose tap ends the tutorial on the device; the rank tutorial follows once the quests close, and the settings skip it.
 	[Fact]
 	public void ATutorialGuidesStepByStepAndIsKeptClearedOnTheDevice()
@@ -233,7 +233,7 @@ public class SettingsTests
 		}
 	}
 
-	// J38: the first-skill-card and level-5 tutorials each ask the server for their gift, which arrives in the inbox
+	// The first-skill-card and level-5 tutorials each ask the server for their gift, which arrives in the inbox
 	// (the tutorial points at its reward button); started again mid-way, the tutorials ask again, are refused (given
 	// once) and close themselves.
 	[Fact]
@@ -270,7 +270,7 @@ public class SettingsTests
 		}
 	}
 
-	// J38: the advice on debris comes after the arrival's messages: a full-screen page, then a window that the tap on
+	// The advice on debris comes after the arrival's messages: a full-screen page, then a window that the tap on
 	// the debris itself closes.
 	[Fact]
 	public void AdviceOnDebrisLeadsToTheDebris()

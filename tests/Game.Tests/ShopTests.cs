@@ -26,7 +26,7 @@ public class ShopTests
 		game.WaitFor(() => game.Shows(Shop + "/svScrollView/ShopItem(Clone)"));
 	}
 
-	// J32: the shield button opens the shop's "etc" tab; the 1-day shield takes the player's 100 star credits.
+	// The shield button opens the shop's "etc" tab; the 1-day shield takes the player's 100 star credits.
 	[Fact]
 	public void AShieldIsBoughtWithStarCreditsAndTheNextIsRefusedWithoutThem()
 	{
@@ -45,7 +45,7 @@ public class ShopTests
 		}
 	}
 
-	// J33: the store (billing stand-in) answers unpaid; the test's own purchase and consume callbacks, with the sku and
+	// The store (billing stand-in) answers unpaid; the test's own purchase and consume callbacks, with the sku and
 	// payload that buy_cash_prepare issued, credit the star credits, which then hire an adjutant.
 	[Fact]
 	public void StarCreditsBoughtWithMoneyHireAnAdjutant()
@@ -145,7 +145,7 @@ public class ShopTests
 		}
 	}
 
-	// J31: the satellite quest is done at the start; its reward is paid once and the quest leaves the "doing" list.
+	// The satellite quest is done at the start; its reward is paid once and the quest leaves the "doing" list.
 	[Fact]
 	public void ACompletedQuestPaysItsReward()
 	{
@@ -165,7 +165,7 @@ public class ShopTests
 		}
 	}
 
-	// J34: the inbox holds the defence report of the raid on the base (its attacker and ships; the nickname opens the
+	// The inbox holds the defence report of the raid on the base (its attacker and ships; the nickname opens the
 	// player menu), the day's attendance reward and the welcome message, whose star credits are received once.
 	[Fact]
 	public void TheInboxShowsTheRaidsReportAndPaysAMessagesReward()
@@ -197,7 +197,7 @@ public class ShopTests
 		}
 	}
 
-	// J37: a coupon from the settings gives a reward message once; the same code again is refused.
+	// A coupon from the settings gives a reward message once; the same code again is refused.
 	[Fact]
 	public void ACouponGivesAMessageOnce()
 	{
@@ -218,7 +218,7 @@ public class ShopTests
 		}
 	}
 
-	// J39: the check_recommend tutorial (the notices and advice before it dismissed) asks for a recommender; an unknown
+	// The check_recommend tutorial (the notices and advice before it dismissed) asks for a recommender; an unknown
 	// nickname is refused, another player's is taken.
 	[Fact]
 	public void ARecommenderIsNamedOnce()

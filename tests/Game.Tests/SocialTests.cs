@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Between players: friends (J27), other players' profiles, visits and mock battles (J28), ranking (J30) and fleet
-// support between friends (J35). The other player is the Rival, who asks every new player to be friends.
+// Between players: friends, other players' profiles, visits and mock battles, ranking and fleet
+// support between friends. The other player is the Rival, who asks every new player to be friends.
 public class SocialTests
 {
 	const string Panel = "UI Root/InstantPanel/";
@@ -38,7 +38,6 @@ public class SocialTests
 		return GameObject.Find(list).GetComponentsInChildren<T>().FirstOrDefault(r => r.transform.Find("lbNickname").GetComponent<UILabel>().text.StartsWith(nickname));
 	}
 
-	// J27
 	[Fact]
 	public void TheRivalsFriendRequestIsAccepted_ThenTheFriendIsDeleted()
 	{
@@ -97,7 +96,6 @@ public class SocialTests
 		}
 	}
 
-	// J28
 	[Fact]
 	public void TheRivalsProfileIsShown_AndItsBaseVisitedAndLeft()
 	{
@@ -161,7 +159,6 @@ public class SocialTests
 		}
 	}
 
-	// J30
 	[Fact]
 	public void TheRankingListsPlayersByPoints_WithLeagueRewardsWeeklyRewardsAndEmpires()
 	{
@@ -219,7 +216,6 @@ public class SocialTests
 		}
 	}
 
-	// J35
 	[Fact]
 	public void AFriendSendsTheShipsAskedFor_WhichAreSentBack()
 	{
