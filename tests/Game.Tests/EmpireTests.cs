@@ -175,7 +175,9 @@ public class EmpireTests
 	{
 		game.Do("send UI Root/UI OnClickEmpire");
 		game.WaitFor(() => game.Shows(Chat + "/objIntroPage"));
-		game.Do("wait 1"); // get_empire_status answered: in no empire
+		game.Do("wait 1"); // get_empire_status is asked 0.2 s after opening
+		var waiting = typeof(PopupFullscreen).GetField("network_waiting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		game.WaitFor(() => !(bool)waiting.GetValue(GameObject.Find(Chat).GetComponent<PopupEmpireChat>())); // answered: in no empire
 	}
 
 	// The Commander asks to join Nebula from its info page; the Rival takes him in and hands him the throne.
