@@ -38,4 +38,20 @@ public class StartTests
 			Assert.Equal("Newcomer", GenericSingleton<UserInfo>.Instance.nickname);
 		}
 	}
+
+	[Fact]
+	public void ABundleThatCannotBeDownloadedStopsTheLoading()
+	{
+		using (var game = new GameSession("Commander", "ConfirmContract", "SignInMode"))
+		{
+			string popup = "UI Root/InstantPanel/ConfirmPopupSystem";
+			game.WaitFor(() => game.Shows(popup));
+			// the download question is answered with the bundles' server out of reach (nothing listens on port 1)
+			System.Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1");
+			game.Do("send " + popup + " OnClickOk");
+			game.WaitFor(() => game.Label(popup + "/label")?.StartsWith("추가 파일을 다운로드하지 못했습니다.") == true);
+			Assert.False(ResourceManager.Instance.IsLoadingOk());
+			Assert.Equal("Loading", Application.loadedLevelName);
+		}
+	}
 }

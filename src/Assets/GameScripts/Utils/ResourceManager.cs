@@ -336,6 +336,8 @@ public class ResourceManager : NetworkMessageReceiver
 			fileDownloadingProgress = (100 * fileDownloadingCurrent) / fileDownloadingTotal; //0~100
 			
 			yield return StartCoroutine(CoDownloadBundleFile(p.Value.filename, p.Value.downloadurl, p.Value.fileversion));
+			if (loadingState == "error")
+				yield break; //download failed: loading stops at the popup
 			
 			fileDownloadingCurrent++;
 			downloadStepChanged = true;//next bundle
@@ -403,6 +405,13 @@ public class ResourceManager : NetworkMessageReceiver
 			{
 				GameManager.Instance.Log("bundle could not be cached : " + url);
 				GameManager.Instance.Log("bundle errer : " + www.error);
+				loadingState = "error";
+				GameObject confirmPopup = UIManager.Instance.GetInstantPanelPopup("System", "ConfirmPopupSystem", true);
+				if (confirmPopup != null)
+				{
+					confirmPopup.SetActive(true);
+					confirmPopup.GetComponent<ConfirmPopup>().Init(gameObject, "OnClickAbnormalExit", "추가 파일을 다운로드하지 못했습니다.\n네트워크 상태를 확인한 후 앱을 다시 실행해 주세요.");
+				}
 			}
 			
 			www.Dispose();
